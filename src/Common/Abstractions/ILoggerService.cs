@@ -1,0 +1,9 @@
+using System;
+
+namespace welbeTra.Core.Common.Abstractions
+{
+    public interface ILoggerService
+    {
+        void LogException(Exception e);
+    }
+}

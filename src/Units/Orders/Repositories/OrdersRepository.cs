@@ -1,0 +1,16 @@
+using welbeTra.Core.Common.Database.Abstractions;
+using welbeTra.Core.Common.Database.Repositories;
+using welbeTra.Core.Units.Orders.Entities;
+
+namespace welbeTra.Core.Units.Orders.Repositories
+{
+    /// <summary>
+    /// Stores the order entities in SQLite. All behaviour comes from BaseRepository.
+    /// </summary>
+    internal class OrdersRepository : BaseRepository<OrderEntity>
+    {
+        public OrdersRepository(ISqliteConnectionService connection) : base(connection)
+        {
+        }
+    }
+}

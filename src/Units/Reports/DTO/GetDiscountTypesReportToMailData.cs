@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace welbeTra.Core.Units.Reports.DTO
+{
+    /// <summary>
+    /// Adds the recipients under "mail" so the report is mailed.
+    /// </summary>
+    public class GetDiscountTypesReportToMailData : GetDiscountTypesReportData
+    {
+        [JsonProperty(PropertyName = "mail")]
+        public IEnumerable<string> Emails;
+    }
+}

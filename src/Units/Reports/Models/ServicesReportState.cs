@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+
+namespace welbeTra.Core.Units.Reports.Models
+{
+    /// <summary>
+    /// Saved settings for the services report, loaded and saved by ServicesReportStateSaveService.
+    /// </summary>
+    public class ServicesReportState
+    {
+        public ReportType ReportType { get; set; }
+
+        public DateTime? DateFrom { get; set; }
+
+        public DateTime? DateTo { get; set; }
+
+        public int? SelectedMonthIndex { get; set; }
+
+        public ReportPeriodType SelectedReportPeriodType { get; set; }
+
+        public bool PdfSelected { get; set; }
+
+        public bool XlsSelected { get; set; }
+
+        public List<string> SelectedDepartmentIds { get; set; }
+
+        public string Email { get; set; }
+    }
+}
