@@ -1,6 +1,4 @@
-using welbeTra.Core.Common.Constants;
 using welbeTra.Core.Common.Network.Rest.Models.Server;
-using welbeTra.Core.Common.Network.WebSockets.Abstractions;
 using welbeTra.Core.Units.Users.API.Abstractions;
 using welbeTra.Core.Units.Users.Mappers;
 using welbeTra.Core.Units.WorkSchedules.API.Abstractions;
@@ -11,12 +9,9 @@ using MvvmCross.Platform.Logging;
 using MvvmCross.Platform;
 using MvvmCross.Core.ViewModels;
 using welbeTra.Core.Common.Database.Abstractions;
-using welbeTra.Core.Common.Models.Database.Contexts;
 using welbeTra.Core.Units.Users.Entities;
 using welbeTra.Core.Units.Users.Models;
 using System.Collections.Generic;
-using welbeTra.Core.Common.Database.Services.Abstractions;
-using welbeTra.Core.Units.Clients.Entities;
 
 namespace welbeTra.Core.Handlers
 {

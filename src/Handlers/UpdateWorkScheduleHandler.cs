@@ -1,6 +1,4 @@
-using welbeTra.Core.Common.Constants;
 using welbeTra.Core.Common.Network.Rest.Models.Server;
-using welbeTra.Core.Common.Network.WebSockets.Abstractions;
 using welbeTra.Core.Units.WorkSchedules.API.Abstractions;
 using welbeTra.Core.Units.Users.API.Abstractions;
 using Newtonsoft.Json.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using welbeTra.Core.Common.Abstractions;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Common.Network.Rest.Abstractions;
-using welbeTra.Core.Common.Network.Rest.Exceptions;
 
 namespace welbeTra.Core.Common.Services
 {

@@ -4,9 +4,6 @@ namespace welbeTra.Core.ViewModels.Abstract
     using welbeTra.Core.Common.Enums;
     using welbeTra.Core.Common.Helpers;
     using welbeTra.Core.Common.Models;
-    using welbeTra.Core.Common.ViewModels;
-    using welbeTra.Core.Test.ViewModels;
-    using welbeTra.Core.Units.Cde.ViewModels;
     using welbeTra.Core.Units.Materials.Collections;
     using welbeTra.Core.Units.Materials.Comparers;
     using welbeTra.Core.Units.Materials.Entities;

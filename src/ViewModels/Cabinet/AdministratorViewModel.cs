@@ -1,7 +1,5 @@
 using welbeTra.Core.Common.Abstractions;
-using welbeTra.Core.Constants;
 using welbeTra.Core.PlatformAbstractions;
-using welbeTra.Core.Services;
 using MvvmCross.Platform;
 using System.Threading.Tasks;
 

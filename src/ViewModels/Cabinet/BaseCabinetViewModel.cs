@@ -6,8 +6,6 @@ using MvvmCross.Platform;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Core.PlatformAbstractions;
-using welbeTra.Core.Constants;
-using welbeTra.Core.Common.Network.Rest.DBTableViewModels;
 
 namespace welbeTra.Core.ViewModels.Cabinet
 {

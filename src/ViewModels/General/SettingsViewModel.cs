@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Abstractions;
-using welbeTra.Core.Models.Common;
 using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Core.Resources;
 using welbeTra.Core.Units.Fr.Services.Abstractions;

@@ -1,7 +1,6 @@
 using welbeTra.Core.Common.Abstractions;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Common.Models;
-using welbeTra.Core.Extensions;
 using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Core.ViewModels.Units;
 using MvvmCross.Core.ViewModels;

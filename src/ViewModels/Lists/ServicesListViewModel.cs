@@ -375,7 +375,7 @@ namespace welbeTra.Core.ViewModels.Lists
 
         protected override void RefreshLocale()
         {
-            Title = GetText(nameof(Resources.TextIdentityKeys.ServicesTitle));
+            Title = GetText("ServicesTitle");
             base.RefreshLocale();
         }
 

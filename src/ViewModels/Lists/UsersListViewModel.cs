@@ -7,9 +7,6 @@ using welbeTra.Core.Common.Abstractions;
 using welbeTra.Core.Common.Collections;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Common.Models;
-using welbeTra.Core.Common.SocketMessages;
-using welbeTra.Core.Extensions;
-using welbeTra.Core.Sync.Cache.Entities.v1;
 using welbeTra.Core.Units.Departments.Entities;
 using welbeTra.Core.Units.Departments.Models;
 using welbeTra.Core.Units.Departments.Services.Abstractions;
@@ -81,7 +78,7 @@ namespace welbeTra.Core.ViewModels.Lists
 
         protected override void RefreshLocale()
         {
-            Title = GetText(nameof(AppResources.UsersTitle));
+            Title = GetText("UsersTitle");
             base.RefreshLocale();
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using welbeTra.Core.Common.Extentions;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Common.Models.ViewModelParameters;
 using welbeTra.Core.Units.GoogleServices.Abstractions;

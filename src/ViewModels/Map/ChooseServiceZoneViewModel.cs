@@ -1,6 +1,5 @@
 using System;
 using welbeTra.Core.Common.Models.ViewModelParameters;
-using welbeTra.Core.Services.Locations;
 using welbeTra.Core.ViewModels.Abstract;
 using MvvmCross.Core.ViewModels;
 

@@ -5,7 +5,6 @@ using MvvmCross.Core.ViewModels;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Helpers;
 using welbeTra.Core.Resources;
-using welbeTra.Core.Units.Addresses.Enums;
 using welbeTra.Core.Units.Addresses.Mappers;
 using welbeTra.Core.Units.Addresses.Models;
 using welbeTra.Core.Units.Callouts.Enums;

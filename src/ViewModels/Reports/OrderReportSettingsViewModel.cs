@@ -4,7 +4,6 @@ using welbeTra.Core.Common.Extensions;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Common.Models.ViewModelParameters;
 using welbeTra.Core.Common.Network.Rest.Enums;
-using welbeTra.Core.Extensions;
 using welbeTra.Core.Helpers;
 using welbeTra.Core.PlatformAbstractions;
 using welbeTra.Core.Resources;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using MvvmCross.Core.ViewModels;
 using welbeTra.Core.Common.Abstractions;
-using welbeTra.Core.Common.Constants;
 using welbeTra.Core.Common.Extensions;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Common.Models.ViewModelParameters;

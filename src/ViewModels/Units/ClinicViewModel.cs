@@ -6,7 +6,6 @@ using welbeTra.Core.Resources;
 using welbeTra.Core.ViewModels.Abstract;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Models;
-using welbeTra.Core.Extensions;
 using welbeTra.Core.PlatformAbstractions;
 using welbeTra.Core.Units.Cities.Collections;
 using welbeTra.Core.Units.Cities.Comparers;

@@ -22,7 +22,6 @@ using welbeTra.Core.Units.Addresses.Services.Abstractions;
 using welbeTra.Core.Units.Patients.DBViews;
 using welbeTra.Core.Units.Patients.Entities;
 using welbeTra.Core.Units.Patients.Helpers;
-using welbeTra.Core.Units.Patients.Providers;
 using welbeTra.Core.Units.Patients.Services.Abstractions;
 using welbeTra.Core.Units.Permissions.Abstractions;
 using welbeTra.Core.Units.Permissions.Enums;

@@ -4,7 +4,6 @@ using welbeTra.Core.Common.Helpers;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Common.Models.Messages;
 using welbeTra.Core.Common.Models.ViewModelParameters;
-using welbeTra.Core.Constants.PlatformAbstractions;
 using welbeTra.Core.Helpers;
 using welbeTra.Core.PlatformAbstractions;
 using welbeTra.Core.Units.Companies.Entities;

@@ -7,7 +7,6 @@ using welbeTra.Core.Common.Network.Rest.Abstractions;
 using welbeTra.Core.Units.GoogleServices.Abstractions;
 using welbeTra.Core.Units.GoogleServices.Models.Geocode;
 using Newtonsoft.Json;
-using Resource = welbeTra.Core.Base.Resources;
 
 namespace welbeTra.Core.Units.GoogleServices.Implementations
 {

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using welbeTra.Core.Units.OfflineData.Models;
-using welbeTra.Core.Units.Local.Attributes;
-using welbeTra.Core.Units.Local.Services;
-using welbeTra.Core.Previews.ViewModels.Orders;
-using welbeTra.Core.Common.Websocket.Models.Abstractions;
 
 
 namespace welbeTra.Core.Units.Orders.Models

@@ -1,5 +1,4 @@
 using welbeTra.Core.Common.Models.Messages;
-using welbeTra.Core.Common.Models.POCOs;
 using welbeTra.Core.Units.Patients.DBViews;
 using welbeTra.Core.Units.Patients.Enums;
 using welbeTra.Core.Units.Patients.Extensions;

@@ -15,7 +15,6 @@ using welbeTra.Core.Units.Users.DbViews;
 using welbeTra.Core.Units.Users.Enums;
 using welbeTra.Core.Common.Enums;
 using System.ComponentModel.DataAnnotations;
-using welbeTra.Core.Units.Companies.Enums;
 using welbeTra.Core.Common.Models.ViewModelParameters;
 
 namespace welbeTra.Core.Units.Users.Models

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Models;
-using welbeTra.Core.Common.Network.Rest.Http.Enums;
 using welbeTra.Core.Common.Network.Rest.RestApi.Abstractions;
 using welbeTra.Core.Units.Activation.Api.Abstractions;
 using welbeTra.Core.Units.Activation.DTO;

@@ -5,7 +5,6 @@ using welbeTra.Core.Common.Network.Rest.RestApi.Abstractions;
 using welbeTra.Core.Units.Callouts.API.Abstractions;
 using welbeTra.Core.Units.Callouts.DTO;
 using welbeTra.Core.Units.Callouts.Models;
-using static welbeTra.Core.Constants.Constants;
 
 namespace welbeTra.Core.Units.Callouts.API.Services
 {

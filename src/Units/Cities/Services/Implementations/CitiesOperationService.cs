@@ -1,9 +1,6 @@
 using welbeTra.Core.Common.Abstractions;
 using welbeTra.Core.Common.Database.Abstractions;
 using welbeTra.Core.Common.Models;
-using welbeTra.Core.Core.Navigation.Paging;
-using welbeTra.Core.Identity.Services.Abstractions;
-using welbeTra.Core.Identity.Utils;
 using welbeTra.Core.Units.Cities.API.Abstractions;
 using welbeTra.Core.Units.Cities.Entities;
 using welbeTra.Core.Units.Cities.Mappers;

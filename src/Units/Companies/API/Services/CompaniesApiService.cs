@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Common.Network.Rest.RestApi.Abstractions;
+using welbeTra.Core.Common.Network.Rest.Enums;
 using welbeTra.Core.Units.Companies.DTO;
 
 namespace welbeTra.Core.Units.Companies.API.Services
@@ -27,7 +28,7 @@ namespace welbeTra.Core.Units.Companies.API.Services
         {
             return _privateRestApiService.TryPostAsync<GetUpdatedCompaniesData, GetCompaniesResponse>(
                 new GetUpdatedCompaniesData(updatedTimestamp),
-                Common.Constants.Modules.Dentist.ToString(),
+                ((int)ApiType.Company).ToString(),
                 CompanyApiCommand.GetUpdatedCompanies.Name);
         }
 
@@ -38,7 +39,7 @@ namespace welbeTra.Core.Units.Companies.API.Services
         {
             return _privateRestApiService.TryPostAsync<GetCompaniesData, GetCompaniesResponse>(
                 new GetCompaniesData(ids),
-                Common.Constants.Modules.Dentist.ToString(),
+                ((int)ApiType.Company).ToString(),
                 CompanyApiCommand.GetCompanies.Name);
         }
     }

@@ -9,7 +9,6 @@ using welbeTra.Core.Units.Cities.Services.Abstractions;
 using welbeTra.Core.Units.Departments.Enums;
 using welbeTra.Core.Units.Departments.Models;
 using welbeTra.Core.Units.Departments.Services.Abstractions;
-using welbeTra.Core.Units.Departments.Validations.Abstractions;
 using welbeTra.Core.Units.Regions.Services.Abstractions;
 
 namespace welbeTra.Core.Units.Departments.Services.Implementations

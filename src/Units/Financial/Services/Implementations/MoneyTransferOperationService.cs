@@ -8,7 +8,6 @@ using welbeTra.Core.Units.Financial.DTO;
 using welbeTra.Core.Units.Financial.Models;
 using welbeTra.Core.Units.Financial.Services.Abstractions;
 using welbeTra.Core.Units.Profile.Abstractions;
-using welbeTra.Core.Units.Users.DbControllers;
 using welbeTra.Core.Units.Users.DbViews;
 using MvvmCross.Core.ViewModels;
 

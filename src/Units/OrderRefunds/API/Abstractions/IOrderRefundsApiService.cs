@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Models;
-using welbeTra.Core.Units.Cashboxes.Models;
 using welbeTra.Core.Units.OrderRefunds.DTO;
 using welbeTra.Core.Units.Orders.Models;
 using welbeTra.Core.Units.OrderRefunds.Models;

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Common.Network.Rest.RestApi.Abstractions;
-using welbeTra.Core.Common.Network.Rest.RestApi.Models;
-using welbeTra.Core.Infrastructure;
 using welbeTra.Core.Settings;
 using welbeTra.Core.Units.OrderRefunds.API.Abstractions;
 using welbeTra.Core.Units.OrderRefunds.DTO;
 using System.Threading.Tasks;
-using welbeTra.Core.Units.Auth.Interfaces;
+using welbeTra.Core.Common.Network.Rest.Enums;
 using MvvmCross.Platform;
 using welbeTra.Core.Units.Orders.Models;
 using welbeTra.Core.Units.OrderRefunds.Models;
@@ -33,20 +31,20 @@ namespace welbeTra.Core.Units.OrderRefunds.API.Services
         public Task<TryApiResult<GetOrderRefundsResponse>> GetUpdatedOrderRefunds(long updatedTimestamp)
         {
             // Returns a page of at most DefaultPageSize refunds updated after the given timestamp.
-            return _privateRestApiService.TryPostAsync<GetUpdatedOrderRefundsData, GetOrderRefundsResponse>(new GetUpdatedOrderRefundsData(updatedTimestamp), ServiceType.Sync.ToString(), OrderRefundsApiCommand.GetUpdatedOrderRefunds.Name);
+            return _privateRestApiService.TryPostAsync<GetUpdatedOrderRefundsData, GetOrderRefundsResponse>(new GetUpdatedOrderRefundsData(updatedTimestamp), ((int)ApiType.OrderRefund).ToString(), OrderRefundsApiCommand.GetUpdatedOrderRefunds.Name);
         }
 
         public Task<TryApiResult<GetOrderRefundsResponse>> GetOrderRefunds(IEnumerable<string> ids)
         {
             // Posts the raw id list as the body, unlike GetOrderRefundsByOrders, which wraps its
             // ids in an object.
-            return _privateRestApiService.TryPostAsync<IEnumerable<string>, GetOrderRefundsResponse>(ids, ServiceType.Sync.ToString(), OrderRefundsApiCommand.GetOrderRefunds.Name);
+            return _privateRestApiService.TryPostAsync<IEnumerable<string>, GetOrderRefundsResponse>(ids, ((int)ApiType.OrderRefund).ToString(), OrderRefundsApiCommand.GetOrderRefunds.Name);
         }
 
         public Task<TryApiResult<GetOrderRefundsResponse>> GetOrderRefundsByOrders(IEnumerable<string> orderIds)
         {
             // The ids go out under the "order_ids" key.
-            return _privateRestApiService.TryPostAsync<GetOrderRefundsData, GetOrderRefundsResponse>(new GetOrderRefundsData(orderIds), ServiceType.Sync.ToString(), OrderRefundsApiCommand.GetOrderRefundsByOrders.Name);
+            return _privateRestApiService.TryPostAsync<GetOrderRefundsData, GetOrderRefundsResponse>(new GetOrderRefundsData(orderIds), ((int)ApiType.OrderRefund).ToString(), OrderRefundsApiCommand.GetOrderRefundsByOrders.Name);
         }
 
         /// <summary>
@@ -57,13 +55,13 @@ namespace welbeTra.Core.Units.OrderRefunds.API.Services
         {
             // The refund itself is posted, not an AddOrderRefundData wrapper; the offline variant
             // can queue the request when the post fails.
-            return _privateRestApiService.TryPostAsyncWithOffline<OrderRefund,AddOrderRefundResponse>(orderRefund, ServiceType.Sync.ToString(), OrderRefundsApiCommand.AddOrderRefund.Name);
+            return _privateRestApiService.TryPostAsyncWithOffline<OrderRefund,AddOrderRefundResponse>(orderRefund, ((int)ApiType.OrderRefund).ToString(), OrderRefundsApiCommand.AddOrderRefund.Name);
         }
 
         public Task<TryOfflineApiResult<AddOrderRefundResponse>> AddCalloutOrderRefund(CalloutOrderRefund orderRefund)
         {
             // Uses a separate command from AddOrderRefund; it also may be queued for later replay.
-            return _privateRestApiService.TryPostAsyncWithOffline<CalloutOrderRefund, AddOrderRefundResponse>(orderRefund, ServiceType.Sync.ToString(), OrderRefundsApiCommand.AddCalloutOrderRefund.Name);
+            return _privateRestApiService.TryPostAsyncWithOffline<CalloutOrderRefund, AddOrderRefundResponse>(orderRefund, ((int)ApiType.OrderRefund).ToString(), OrderRefundsApiCommand.AddCalloutOrderRefund.Name);
         }
     }
 }

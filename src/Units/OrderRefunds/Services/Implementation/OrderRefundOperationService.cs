@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using welbeTra.Core.Common.DI;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Units.OrderRefunds.Entities;
 using welbeTra.Core.Units.OrderRefunds.Mappers;

@@ -1,6 +1,5 @@
 using welbeTra.Core.Common.Database.Abstractions;
 using welbeTra.Core.Common.Database.Extensions;
-using welbeTra.Core.Common.Models.Entities;
 using welbeTra.Core.Units.Orders.Entities;
 using welbeTra.Core.Units.Orders.Services.Abstractions;
 using System;

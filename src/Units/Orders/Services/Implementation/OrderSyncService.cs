@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using welbeTra.Core.Settings;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Database.Abstractions;
-using welbeTra.Core.Common.Database.Abstractions.Repositories.Attributes;
 using welbeTra.Core.Units.Orders.API.Abstractions;
 using welbeTra.Core.Units.Orders.DbViews;
 using welbeTra.Core.Units.Orders.Entities;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Database.Abstractions;
-using welbeTra.Core.Common.Database.Entities.Abstractions;
 using welbeTra.Core.Common.Enums;
-using welbeTra.Core.Common.Infrastructure.Services.Abstractions;
-using welbeTra.Core.Common.Websocket.Abstractions;
 using welbeTra.Core.Units.Orders.Entities;
 using welbeTra.Core.Units.Orders.Services.Abstractions;
 

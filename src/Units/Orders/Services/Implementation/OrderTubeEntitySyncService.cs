@@ -5,10 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Database.Abstractions;
-using welbeTra.Core.Common.Database.Entities.Abstractions;
 using welbeTra.Core.Common.Database.Extensions;
-using welbeTra.Core.Common.Infrastructure.Services.Abstractions;
-using welbeTra.Core.Common.Websocket.Abstractions;
 using welbeTra.Core.Units.Orders.Entities;
 using welbeTra.Core.Units.Orders.Services.Abstractions;
 

@@ -1,7 +1,6 @@
 using MvvmCross;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Database.Abstractions;
-using welbeTra.Core.Common.Services.Abstractions;
 using welbeTra.Core.Units.Patients.Entities;
 using System.Collections.Generic;
 using System.Linq;

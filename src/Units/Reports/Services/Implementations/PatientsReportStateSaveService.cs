@@ -1,4 +1,3 @@
-using welbeTra.Core.Common.Transactions;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.PlatformAbstractions;
 using welbeTra.Core.Helpers;

@@ -1,5 +1,4 @@
 using welbeTra.Core.Common.Database.Abstractions;
-using welbeTra.Core.Common.Database.Entities;
 using welbeTra.Core.Units.Services.Models;
 using welbeTra.Core.Units.Services.Services.Abstractions;
 using System;

@@ -2,15 +2,11 @@
 using welbeTra.Core.Common.Database.Abstractions;
 using welbeTra.Core.Common.Extensions;
 using welbeTra.Core.Common.Models;
-using welbeTra.Core.Units.Jobs.Models;
-using welbeTra.Core.Units.Normalities.Models;
 using welbeTra.Core.Units.Services.API.Abstractions;
 using welbeTra.Core.Units.Services.DbViews;
 using welbeTra.Core.Units.Services.Entities;
-using welbeTra.Core.Units.Services.Extensions;
 using welbeTra.Core.Units.Services.Mappers;
 using welbeTra.Core.Units.Services.Models;
-using welbeTra.Core.Units.Services.Models.Abstractions;
 using welbeTra.Core.Units.Services.Services.Abstractions;
 using System;
 using System.Collections.Generic;

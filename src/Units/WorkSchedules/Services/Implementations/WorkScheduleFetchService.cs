@@ -1,7 +1,6 @@
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Units.WorkSchedules.API.Abstractions;
 using welbeTra.Core.Units.WorkSchedules.DTO;
-using welbeTra.Core.Units.WorkSchedules.Mappers;
 using welbeTra.Core.Units.WorkSchedules.Models;
 using welbeTra.Core.Units.WorkSchedules.Services.Abstractions;
 using System;

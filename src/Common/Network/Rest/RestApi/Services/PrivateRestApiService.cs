@@ -10,15 +10,11 @@ using welbeTra.Core.Common.Network.Rest.Enums;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Common.Network.Rest.RestApi.Abstractions;
 using welbeTra.Core.Common.Network.Rest.Models.Server;
-using welbeTra.Core.Common.Messages;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Settings;
-using welbeTra.Core.Common.Network.Rest.ResponseHandler.Abstractions;
-using welbeTra.Core.Common.Builders;
 using welbeTra.Core.Common.Network.Rest.Factories;
 using welbeTra.Core.Common.Network.Rest.Models;
 using welbeTra.Core.Units.OfflineData.Models;
-using welbeTra.Core.Units.OfflineData.Models.Models;
 using welbeTra.Core.Units.OfflineData.Abstractions;
 using welbeTra.Core.Common.Abstractions;
 
