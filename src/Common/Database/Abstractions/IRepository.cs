@@ -40,5 +40,7 @@ namespace welbeTra.Core.Common.Database.Abstractions
 		Task<int> ExecuteAsync(string query, params object[] args);
 
 		Task<long> ExecuteScalarAsync(string query, params object[] args);
+
+		Task<TResult> ExecuteScalarAsync<TResult>(string query, params object[] args);
 	}
 }

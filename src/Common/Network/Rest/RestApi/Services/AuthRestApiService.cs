@@ -47,7 +47,7 @@ namespace welbeTra.Core.Common.Network.Rest.RestApi.Services
                 ServerHeaderExtensions.GetServerHeaders(_timelessTokenService.TimelessToken)).ConfigureAwait(false);
 
             if (!result.OperationSucceeded)
-                return $"{TypeHelpers.TypeDescription<AuthRestApiService>('|')}|failed_connection_or_data_convert_for_{type}_{command}".Unsucceed<ResponseStatus>();
+                return TryApiResult.Unsucceed<ResponseStatus>($"{TypeHelpers.TypeDescription<AuthRestApiService>('|')}|failed_connection_or_data_convert_for_{type}_{command}");
 
             ServerResponse serverResult = result.Result;
 
