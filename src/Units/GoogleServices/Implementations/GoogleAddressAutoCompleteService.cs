@@ -8,6 +8,7 @@ using welbeTra.Core.Common.Network.Rest.Abstractions;
 using welbeTra.Core.Resources;
 using welbeTra.Core.Units.GoogleServices.Abstractions;
 using welbeTra.Core.Units.GoogleServices.Models;
+using welbeTra.Core.Settings;
 
 namespace welbeTra.Core.Units.GoogleServices.Implementations
 {
@@ -23,12 +24,12 @@ namespace welbeTra.Core.Units.GoogleServices.Implementations
         /// Placeholders: {0} is the URL-encoded user input and {1} is the culture; order must match
         /// the string.Format call.
         /// </summary>
-        private string AddressAutoCompleteRequesUrl = "https://maps.googleapis.com/maps/api/place/autocomplete/json?input={0}&language={1}&key=YOUR_GOOGLE_API_KEY";
+        private string AddressAutoCompleteRequesUrl = SettingUriData.GoogleMapsUri + "maps/api/place/autocomplete/json?input={0}&language={1}&key=YOUR_GOOGLE_API_KEY";
         /// <summary>
         /// Placeholders come in a different order here: {0} language, {1} types, {2}
         /// already-encoded input.
         /// </summary>
-        private string GooglePredictionsUrl = "https://maps.googleapis.com/maps/api/place/autocomplete/json?key=YOUR_GOOGLE_API_KEY&language={0}&types={1}&input={2}";
+        private string GooglePredictionsUrl = SettingUriData.GoogleMapsUri + "maps/api/place/autocomplete/json?key=YOUR_GOOGLE_API_KEY&language={0}&types={1}&input={2}";
 
         /// <summary>
         /// Constructor de GoogleAddressAutoCompleteService

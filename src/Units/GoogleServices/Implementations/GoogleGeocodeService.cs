@@ -7,6 +7,7 @@ using welbeTra.Core.Common.Network.Rest.Abstractions;
 using welbeTra.Core.Units.GoogleServices.Abstractions;
 using welbeTra.Core.Units.GoogleServices.Models.Geocode;
 using Newtonsoft.Json;
+using welbeTra.Core.Settings;
 
 namespace welbeTra.Core.Units.GoogleServices.Implementations
 {
@@ -15,12 +16,12 @@ namespace welbeTra.Core.Units.GoogleServices.Implementations
 		readonly IRestClientService _restClientService;
 
 		string GeocodeUrl =
-			"https://maps.googleapis.com/maps/api/geocode/json?place_id={0}&language=ua&key=YOUR_GOOGLE_API_KEY";
+			SettingUriData.GoogleMapsUri + "maps/api/geocode/json?place_id={0}&language=ua&key=YOUR_GOOGLE_API_KEY";
 
 		string GeocodeAddressUrl =
-			"https://maps.googleapis.com/maps/api/geocode/json?address=Украина,+{0},+{1},+{2}" + "&key={3}";
+			SettingUriData.GoogleMapsUri + "maps/api/geocode/json?address=Украина,+{0},+{1},+{2}" + "&key={3}";
 
-		string GeocodeByLocationUrl = "https://maps.googleapis.com/maps/api/geocode/json?language=ru" + "&latlng={0},{1}&key={2}";
+		string GeocodeByLocationUrl = SettingUriData.GoogleMapsUri + "maps/api/geocode/json?language=ru" + "&latlng={0},{1}&key={2}";
 
 		public GoogleGeocodeService(IRestClientService restClientService)
 		{

@@ -1,0 +1,169 @@
+// The desktop views' part, played on the console: it shows the current screen (its view model's
+// properties and commands) and lets a user drive it with typed commands.
+using System.Collections;
+using System.Globalization;
+using System.Reflection;
+using System.Windows.Input;
+using MvvmCross.Core.ViewModels;
+
+namespace welbeTra.Host
+{
+    public class ScreenConsole(Launcher launcher, TextWriter output)
+    {
+        public const string Help = "show | list P | set P value | pick P ListP i | run C [arg] | row ListP i C [arg] | call M [args] | back | wait ms | quit   (arg: text, or @ListP[i] for a row)";
+
+        private object Screen => launcher.Current;
+
+        /// <summary>
+        /// Runs one typed command; false when the user quits.
+        /// </summary>
+        public async Task<bool> Execute(string line)
+        {
+            var words = (line ?? "quit").Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return true;
+            var rest = words.Length > 1 ? words[1] : string.Empty;
+            try
+            {
+                switch (words[0])
+                {
+                    case "quit": case "exit": return false;
+                    case "show": Show(); break;
+                    case "help": output.WriteLine(Help); break;
+                    case "list": List(Value(Screen, rest)); break;
+                    case "set": { var (p, v) = Split(rest); SetValue(Screen, p, v); break; }
+                    case "pick":
+                    {
+                        var a = rest.Split(' ');
+                        SetObject(Screen, a[0], Item(Value(Screen, a[1]), int.Parse(a[2])));
+                        break;
+                    }
+                    case "run": { var (c, arg) = Split(rest); await Run(Screen, c, arg); break; }
+                    case "row":
+                    {
+                        var a = rest.Split(' ', 4);
+                        await Run(Item(Value(Screen, a[0]), int.Parse(a[1])), a[2], a.Length > 3 ? a[3] : null);
+                        break;
+                    }
+                    case "call": { var (m, args) = Split(rest); await Call(Screen, m, args); break; }
+                    case "back": await launcher.Navigation.Close((IMvxViewModel)Screen); break;
+                    case "wait": await Task.Delay(int.Parse(rest)); break;
+                    default: output.WriteLine(Help); break;
+                }
+            }
+            catch (Exception ex)
+            {
+                output.WriteLine($"[error] {(ex is TargetInvocationException t ? t.InnerException : ex).Message}");
+            }
+            output.WriteLine($"== {Screen?.GetType().Name ?? "(no screen)"}");
+            return !launcher.Closed;
+        }
+
+        public void Show()
+        {
+            var screen = Screen;
+            if (screen == null) { output.WriteLine("(no screen)"); return; }
+            output.WriteLine($"== {screen.GetType().Name}");
+            foreach (var p in Properties(screen).Where(p => !typeof(ICommand).IsAssignableFrom(p.PropertyType)))
+                output.WriteLine($"  {p.Name} = {Format(Safe(p, screen))}");
+            output.WriteLine("  commands: " + string.Join(", ", Properties(screen).Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType)).Select(p => p.Name)));
+        }
+
+        private void List(object list)
+        {
+            var i = 0;
+            foreach (var item in list as IEnumerable ?? Array.Empty<object>())
+                output.WriteLine($"  [{i++}] {Describe(item)}");
+            output.WriteLine($"  ({i} items)");
+        }
+
+        private async Task Run(object target, string name, string arg)
+        {
+            var command = (ICommand)Value(target, name) ?? throw new InvalidOperationException($"{name} is null");
+            var parameter = Argument(command.GetType().GetGenericArguments().FirstOrDefault() ?? typeof(string), arg);
+            if (command is MvxAsyncCommandBase asyncCommand)
+                await asyncCommand.ExecuteAsync(parameter);
+            else
+                command.Execute(parameter);
+        }
+
+        private async Task Call(object target, string name, string args)
+        {
+            var values = string.IsNullOrEmpty(args) ? Array.Empty<string>() : args.Split(' ');
+            var method = target.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == values.Length);
+            var result = method.Invoke(target, method.GetParameters().Select((p, i) => Argument(p.ParameterType, values[i])).ToArray());
+            if (result is Task task) await task;
+        }
+
+        private object Argument(Type type, string text)
+        {
+            if (text == null) return null;
+            if (text.StartsWith("@"))
+            {
+                var open = text.IndexOf('[');
+                return Item(Value(Screen, text.Substring(1, open - 1)), int.Parse(text[(open + 1)..^1]));
+            }
+            return Convert(type, text);
+        }
+
+        private static void SetValue(object target, string name, string text)
+        {
+            var property = target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}");
+            property.SetValue(target, Convert(property.PropertyType, text));
+        }
+
+        private static void SetObject(object target, string name, object value)
+            => (target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).SetValue(target, value);
+
+        private static object Convert(Type type, string text)
+        {
+            var t = Nullable.GetUnderlyingType(type) ?? type;
+            if (text == "null") return null;
+            if (t == typeof(string) || t == typeof(object)) return text;
+            if (t.IsEnum) return Enum.Parse(t, text, true);
+            if (t == typeof(DateTime)) return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            return System.Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
+        }
+
+        private static object Value(object target, string name)
+            => (target?.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).GetValue(target);
+
+        private static object Item(object list, int index) => ((IEnumerable)list).Cast<object>().ElementAt(index);
+
+        private static IEnumerable<PropertyInfo> Properties(object o)
+            => o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0 && p.Name != "TextSource");
+
+        private static object Safe(PropertyInfo p, object o)
+        {
+            try { return p.GetValue(o); } catch (Exception ex) { return $"<{ex.GetBaseException().GetType().Name}>"; }
+        }
+
+        private static string Format(object value) => value switch
+        {
+            null => "null",
+            string s => $"\"{s}\"",
+            IEnumerable e => $"[{e.Cast<object>().Count()} items]",
+            _ when value.GetType().IsPrimitive || value is Enum || value is DateTime || value is decimal => System.Convert.ToString(value, CultureInfo.InvariantCulture),
+            _ => Describe(value)
+        };
+
+        /// <summary>
+        /// A row as its simple properties.
+        /// </summary>
+        public static string Describe(object item)
+        {
+            if (item == null) return "null";
+            var type = item.GetType();
+            if (type.IsPrimitive || item is string || item is Enum) return item.ToString();
+            var parts = Properties(item)
+                .Where(p => p.PropertyType.IsPrimitive || p.PropertyType == typeof(string) || p.PropertyType.IsEnum || p.PropertyType == typeof(DateTime) || Nullable.GetUnderlyingType(p.PropertyType) != null)
+                .Select(p => $"{p.Name}={Safe(p, item)}");
+            return $"{type.Name} {{{string.Join(", ", parts)}}}";
+        }
+
+        private static (string, string) Split(string text)
+        {
+            var parts = text.Split(' ', 2);
+            return (parts[0], parts.Length > 1 ? parts[1] : null);
+        }
+    }
+}
