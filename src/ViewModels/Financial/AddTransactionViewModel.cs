@@ -310,7 +310,7 @@ namespace welbeTra.Core.ViewModels.Financial
             {
                 if (_operation == Operation.Create)
                 {
-                    Units.Profile.Models.Profile profile = _profileService.Profile;
+                    welbeTra.Core.Units.Profile.Models.Profile profile = _profileService.Profile;
                     // Builds a name such as "Ivanov I. I." from the last name and the first
                     // letters of the first and paternal names. SafeSubstring is used so that short
                     // names still work.

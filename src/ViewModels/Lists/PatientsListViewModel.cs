@@ -17,7 +17,7 @@ namespace welbeTra.Core.ViewModels.Lists
 	public class PatientsListViewModel : BaseViewModel
 	{
 		private readonly INotificationHubService _notificationHubService;
-		private readonly Units.Patients.Services.Abstractions.IPatientCacheService _patientCacheService;
+		private readonly welbeTra.Core.Units.Patients.Services.Abstractions.IPatientCacheService _patientCacheService;
 
 		private int _currentOffset;
 		private int _currentLimit = 60;
@@ -46,7 +46,7 @@ namespace welbeTra.Core.ViewModels.Lists
 		private readonly SemaphoreSlim _blocker = new SemaphoreSlim(1);
 
 		public PatientsListViewModel(
-			Units.Patients.Services.Abstractions.IPatientCacheService patientCacheService, 
+			welbeTra.Core.Units.Patients.Services.Abstractions.IPatientCacheService patientCacheService, 
 			INotificationHubService notificationHubService)
 		{
 			_patientCacheService = patientCacheService;
@@ -67,7 +67,7 @@ namespace welbeTra.Core.ViewModels.Lists
 		/// added or updated, and non-matching ones are removed by Id. With no search text, every
 		/// pushed patient is added and nothing is removed.
 		/// </summary>
-		private void PatientsChanged(object sender, System.Collections.Generic.IEnumerable<Units.Patients.Entities.PatientEntity> patients)
+		private void PatientsChanged(object sender, System.Collections.Generic.IEnumerable<welbeTra.Core.Units.Patients.Entities.PatientEntity> patients)
 		{
 			if (patients == null || !patients.Any())
 				return;

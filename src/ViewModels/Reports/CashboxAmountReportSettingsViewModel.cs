@@ -130,8 +130,8 @@ namespace welbeTra.Core.ViewModels.Reports
                             // is false, which CheckReportInfo only allows if XlsSelected is true.
                             var doctorReportData = new GetCashboxesReportData
                             {
-                                FileType = PdfSelected ? Units.Reports.Enums.FileTypeEnum.Pdf
-                                                        : Units.Reports.Enums.FileTypeEnum.Xls,
+                                FileType = PdfSelected ? welbeTra.Core.Units.Reports.Enums.FileTypeEnum.Pdf
+                                                        : welbeTra.Core.Units.Reports.Enums.FileTypeEnum.Xls,
                             };
                             serverResult = await GetReportFromServer(doctorReportData);
                         }
@@ -152,7 +152,7 @@ namespace welbeTra.Core.ViewModels.Reports
                             var openPreview = ShowDialogResult;
                             if (openPreview)
                             {
-                                _saveFileService.SaveFile(serverResult.Result, Units.Reports.Enums.FileTypeEnum.Pdf, fileName);
+                                _saveFileService.SaveFile(serverResult.Result, welbeTra.Core.Units.Reports.Enums.FileTypeEnum.Pdf, fileName);
                             }
                             else
                             {
@@ -167,7 +167,7 @@ namespace welbeTra.Core.ViewModels.Reports
                         else
                         {
                             //XLS file
-                            _saveFileService.SaveFile(serverResult.Result, Units.Reports.Enums.FileTypeEnum.Xls, fileName);
+                            _saveFileService.SaveFile(serverResult.Result, welbeTra.Core.Units.Reports.Enums.FileTypeEnum.Xls, fileName);
                         }
                     }
                 });
@@ -245,8 +245,8 @@ namespace welbeTra.Core.ViewModels.Reports
                                 // already validated, trimmed addresses.
                                 var cashboxReportData = new GetCashboxesReportToMailData
                                 {
-                                    FileType = PdfSelected ? Units.Reports.Enums.FileTypeEnum.Pdf
-                                                        : Units.Reports.Enums.FileTypeEnum.Xls,
+                                    FileType = PdfSelected ? welbeTra.Core.Units.Reports.Enums.FileTypeEnum.Pdf
+                                                        : welbeTra.Core.Units.Reports.Enums.FileTypeEnum.Xls,
                                     Mails = mailsResult.Result
                                 };
                                 await GetReportToMail(cashboxReportData);

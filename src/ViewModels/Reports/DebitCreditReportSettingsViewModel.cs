@@ -96,9 +96,9 @@ namespace welbeTra.Core.ViewModels.Reports
         /// instances are made for each view model.
         /// </summary>
         private List<DebitCreditReportType> _reportTypes = new List<DebitCreditReportType>() {
-            new DebitCreditReportType() {Type = Units.Reports.Enums.DebitCreditReportTypeEnum.Company,  Name = Translator.GetText("ByCompanyString"), },
-            new DebitCreditReportType() {Type = Units.Reports.Enums.DebitCreditReportTypeEnum.DepartmentsSimple, Name = Translator.GetText("ByDepartmentsString"), },
-            new DebitCreditReportType() {Type = Units.Reports.Enums.DebitCreditReportTypeEnum.DepartmentsFull, Name = Translator.GetText("ByDepartmentsDetailedString"), } };
+            new DebitCreditReportType() {Type = welbeTra.Core.Units.Reports.Enums.DebitCreditReportTypeEnum.Company,  Name = Translator.GetText("ByCompanyString"), },
+            new DebitCreditReportType() {Type = welbeTra.Core.Units.Reports.Enums.DebitCreditReportTypeEnum.DepartmentsSimple, Name = Translator.GetText("ByDepartmentsString"), },
+            new DebitCreditReportType() {Type = welbeTra.Core.Units.Reports.Enums.DebitCreditReportTypeEnum.DepartmentsFull, Name = Translator.GetText("ByDepartmentsDetailedString"), } };
 
         public List<DebitCreditReportType> ReportTypes
         {
@@ -507,7 +507,7 @@ namespace welbeTra.Core.ViewModels.Reports
         private async Task<bool> CheckReportInfo()
         {
             // The company report needs no departments. Both department reports need at least one.
-            if (SelectedReportType.Type != Units.Reports.Enums.DebitCreditReportTypeEnum.Company &&
+            if (SelectedReportType.Type != welbeTra.Core.Units.Reports.Enums.DebitCreditReportTypeEnum.Company &&
                 (SelectedDepartments == null || !SelectedDepartments.Any()))
             {
                 await AsyncAlertFromResources("SelectDepartmentString");

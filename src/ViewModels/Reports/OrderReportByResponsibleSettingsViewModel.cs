@@ -80,9 +80,9 @@ namespace welbeTra.Core.ViewModels.Reports
         private string _email;
         private List<PaymentType> _paymentTypesItemsSource = new List<PaymentType>
         {
-            new PaymentType { Name = Translator.GetText(@"CashButtonText"), Type = Units.Payments.Models.PaymentType.Cash },
-            new PaymentType { Name = Translator.GetText(@"CardButtonText"), Type = Units.Payments.Models.PaymentType.Card },
-            new PaymentType { Name = Translator.GetText(@"BankButtonText"), Type = Units.Payments.Models.PaymentType.Bank },
+            new PaymentType { Name = Translator.GetText(@"CashButtonText"), Type = welbeTra.Core.Units.Payments.Models.PaymentType.Cash },
+            new PaymentType { Name = Translator.GetText(@"CardButtonText"), Type = welbeTra.Core.Units.Payments.Models.PaymentType.Card },
+            new PaymentType { Name = Translator.GetText(@"BankButtonText"), Type = welbeTra.Core.Units.Payments.Models.PaymentType.Bank },
         };
         private PaymentType _selectedPaymentType;
         private MvxAsyncCommand _executeCommand;

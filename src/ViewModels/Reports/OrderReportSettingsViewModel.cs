@@ -76,17 +76,17 @@ namespace welbeTra.Core.ViewModels.Reports
             new PaymentType
             {
                 Name = Translator.GetText("CashButtonText"),
-                Type = Units.Payments.Models.PaymentType.Cash
+                Type = welbeTra.Core.Units.Payments.Models.PaymentType.Cash
             },
             new PaymentType
             {
                 Name = Translator.GetText("CardButtonText"),
-                Type = Units.Payments.Models.PaymentType.Card
+                Type = welbeTra.Core.Units.Payments.Models.PaymentType.Card
             },
             new PaymentType
             {
                 Name = Translator.GetText("BankButtonText"),
-                Type = Units.Payments.Models.PaymentType.Bank
+                Type = welbeTra.Core.Units.Payments.Models.PaymentType.Bank
             }
         };
 
