@@ -25,8 +25,8 @@ namespace welbeTra.Core.PlatformAbstractions
 			bool cancellable = true);
 		Task<bool> ConfirmAsync(string message,
 			string title = null,
-			string okButtonText = null,
-			string cancellButtontext = null,
+			string okText = null,
+			string cancelText = null,
 			bool cancellable = true);
 		void Alert(string message,
 			Action<bool> okAction = null,
@@ -34,7 +34,7 @@ namespace welbeTra.Core.PlatformAbstractions
 			string okButtonText = "OK");
 		Task<bool> AlertAsync(string message,
 			string title = null,
-			string okButtonText = "OK");
+			string okText = "OK");
 		void Input(string message,
 			Action<string> okAction,
 			string placeholder = null,

@@ -7,6 +7,7 @@ namespace welbeTra.Core.Common.Enums
     {
         Verbose,
         Warning,
-        Error
+        Error,
+        Info
     }
 }

@@ -40,7 +40,7 @@ namespace welbeTra.Core.Common.Helpers
         /// Any value other than Male or Female gives an empty string, so the reverse lookup yields
         /// Unknown again.
         /// </summary>
-        public static string GetCurrentGenderString(Gender gender)
+        public static string GetCurrentGenderString(this Gender gender)
         {
             if (gender == Gender.Male)
                 return Translator.GetText("MaleString");

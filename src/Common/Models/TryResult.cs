@@ -36,7 +36,7 @@ namespace welbeTra.Core.Common.Models
     
     public static class TryApiResult
     {
-        public static TryApiResult<TResult> Create<TResult>(bool operationSucceeded, TResult result, string errorKey)
+        public static TryApiResult<TResult> Create<TResult>(bool operationSucceeded, TResult result, string errorKey = null)
         {
             return new TryApiResult<TResult>(operationSucceeded, result, errorKey);
         }

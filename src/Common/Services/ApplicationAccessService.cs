@@ -32,9 +32,9 @@ namespace welbeTra.Core.Common.Services
         public bool HasTimelessToken => !string.IsNullOrEmpty(_timelessTokenService.TimelessToken);
 
         /// <summary>
-        /// Cabinet.None means no access profile has been set, for example before activation.
+        /// Cabinet.Default means no access profile has been set, for example before activation.
         /// </summary>
-        public bool HasCabinet => _permissionService.Cabinet != Units.Permissions.Enums.Cabinet.None;
+        public bool HasCabinet => _permissionService.Cabinet != Units.Permissions.Enums.Cabinet.Default;
 
         public bool HasCredentials => _credentialsAccessService.Credentials != null;
 

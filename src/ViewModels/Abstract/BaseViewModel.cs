@@ -14,7 +14,6 @@ using welbeTra.Core.Common.Abstractions;
 using welbeTra.Core.Common.Services;
 using welbeTra.Core.PlatformAbstractions;
 using welbeTra.Core.Resources;
-using welbeTra.Core.Units.Common.Abstractions;
 using welbeTra.Core.Units.Menu.Abstractions;
 using welbeTra.Core.Units.Menu.Models;
 
@@ -98,9 +97,9 @@ namespace welbeTra.Core.ViewModels.Abstract
             return Translator.GetText(resource);
         }
 
-        protected Task AsyncAlertFromResources(string messageKey, string titleKey = "")
+        protected Task AsyncAlertFromResources(string stringKey, string titleKey = "")
         {
-            return UserInteractionService.AlertAsync(GetText(messageKey), GetText(titleKey), "OK");
+            return UserInteractionService.AlertAsync(GetText(stringKey), GetText(titleKey), "OK");
         }
 
         /// <summary>

@@ -84,13 +84,13 @@ namespace welbeTra.Core.ViewModels.General
         }
 
         /// <summary>
-        /// Only the Ended state is matched, and it takes no action.
+        /// Only the Completed state is matched, and it takes no action.
         /// </summary>
         private void CallStateChanged(object sender, CallStateEnum callState)
         {
             switch(callState)
             {
-                case CallStateEnum.Ended:
+                case CallStateEnum.Completed:
                     break;
             }
         }

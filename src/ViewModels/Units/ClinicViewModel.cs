@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using welbeTra.Core.Common.Abstractions;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Helpers;
 using welbeTra.Core.Resources;
@@ -195,7 +196,7 @@ namespace welbeTra.Core.ViewModels.Units
             } 
             catch(Exception ex) 
             {
-                Logger.Error(ex.Message, ex);
+                Mvx.Resolve<ILoggerService>().LogException(ex);
             }
         }
         private bool NeedUpdate()

@@ -853,7 +853,7 @@ namespace welbeTra.Core.ViewModels.Units
 
         public override ICommand CloseCommand
         {
-            get { return _closeCommand ?? (_closeCommand = new MvxCommand(async () => { await CloseAsync(); })); }
+            get { return _closeCommand ?? (_closeCommand = new MvxCommand(async () => { await NavigationService.Close(this); })); }
         }
 
         /// <summary>

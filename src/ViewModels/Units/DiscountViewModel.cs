@@ -142,7 +142,7 @@ namespace welbeTra.Core.ViewModels.Units
 
                 Name = _discount.Name;
                     
-                if (_discount.Type != DiscountTypeEnum.Undefined) 
+                if (_discount.Type != DiscountTypeEnum.Default) 
                     SelectedDiscountType = DiscountTypeHelper.GetCurrentDiscount(_discount.Type);
                     
                 // DateStart's setter also writes DisplayDateStart, whose setter writes

@@ -20,7 +20,7 @@ namespace welbeTra.Core.Units.Patients.Helpers
         /// Every gender other than Female falls through to the male wording. An unknown tie type
         /// gives an empty string.
         /// </summary>
-        public static string GetPatientRelationShipName(Gender gender, PatientRelationshipsEnum type, bool isRelative)
+        public static string GetPatientRelationShipName(this Gender gender, PatientRelationshipsEnum type, bool isRelative)
         {
             if(gender == Gender.Female)
             {

@@ -5,6 +5,7 @@ namespace welbeTra.Core.Common.Network.WS.Services
     using System.Threading.Tasks;
     using WebSocketSharp;
     using Abstractions;
+    using Extensions;
     using Core.Common.Abstractions;
     using Core.Common.Enums;
     using Core.Common.Network.Rest.Abstractions;
@@ -176,7 +177,7 @@ namespace welbeTra.Core.Common.Network.WS.Services
                     _webSocket.SetCookie(new WebSocketSharp.Net.Cookie(SettingUriData.SecureHeader,
                         _tokenService.JWToken.Token));
 
-                    var connectSucceeded = await _webSocket.ConnectAsync();
+                    var connectSucceeded = await _webSocket.ConnectTaskAsync();
                     if (!connectSucceeded)
                     {
                         _networkAccessibilityService.ChangeNetworkStatus(SocketStatus.Disconnected);
@@ -212,7 +213,7 @@ namespace welbeTra.Core.Common.Network.WS.Services
                 if (IsOpened)
                 {
                     _networkAccessibilityService.ChangeNetworkStatus(SocketStatus.Disconnecting);
-                    await _webSocket.CloseAsync()
+                    await _webSocket.CloseTaskAsync()
                         .ConfigureAwait(false);
                     _networkAccessibilityService.ChangeNetworkStatus(SocketStatus.Disconnected);
                 }

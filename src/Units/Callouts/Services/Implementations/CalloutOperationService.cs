@@ -254,8 +254,8 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
 
             await _syncDataContextService
                             .CalloutOrderEntitySyncService
-                            .InsertOrUpdate(createAndUpdatedOrders.Select(x => x.Id)
-                                            .ToEntities(callout.Id));
+                            .InsertOrUpdate(CalloutOrderMapper.ToEntities(createAndUpdatedOrders.Select(x => x.Id),
+                                            callout.Id));
 
             // The patient-address links are rewritten for every patient in the orders: the rows
             // for this address are dropped, then inserted again.

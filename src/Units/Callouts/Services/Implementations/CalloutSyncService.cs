@@ -97,7 +97,7 @@ WHERE callOrders.CalloutId IS NULL";
 
             await
                 _syncDataContextService.CalloutOrderEntitySyncService
-                    .InsertOrUpdate(syncedCallouts.SelectMany(x => x.OrderIds.ToEntities(x.Id)).ToList());
+                    .InsertOrUpdate(syncedCallouts.SelectMany(x => CalloutOrderMapper.ToEntities(x.OrderIds, x.Id)).ToList());
 
             // Services
             await

@@ -73,7 +73,7 @@ namespace welbeTra.Core.Units.Doctors.Services.Implementation
             // The notification carries the view re-read from the local store rather than the
             // submitted data.
             var fullDoctor = await _doctorCacheService.GetDoctorView(doctorData.Id);
-            notificationHubService.DoctorsChanged(fullDoctor);
+            notificationHubService.DoctorsChanged(new[] { fullDoctor });
 
             return TryResult.Create(true, string.Empty);
         }

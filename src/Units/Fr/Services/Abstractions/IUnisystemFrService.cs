@@ -34,11 +34,11 @@ namespace welbeTra.Core.Units.Fr.Services.Abstractions
 		/// <summary>
 		/// Печатает чек заказа на ФР.
 		/// </summary>
-		/// <param name="orderServices"> Список услуг.</param>
+		/// <param name="services"> Список услуг.</param>
 		/// <param name="paymentType"> Тип платежа.</param>
 		/// <param name="taxType"> Налоговый признак.</param>
 		/// <returns>Результат печати чека заказа.</returns>
-		TryFrResult<FrResult> PrintOrderOnFr(IEnumerable<OrderServicePOCO> orderServices, PaymentType paymentType, TaxTypeEnum taxType);
+		TryFrResult<FrResult> PrintOrderOnFr(IEnumerable<OrderServicePOCO> services, PaymentType paymentType, TaxTypeEnum taxType);
 
 		/// <summary>
 		/// Внесение или выдача денег из кассы фискального регистратора

@@ -6,14 +6,14 @@ namespace welbeTra.Core.Units.Fr.Services.Implementations
 	public class FrResponseHandlerService : IFrResponseHandlerService
 	{
 		/// <summary>
-		/// Only Success counts as passing; every other code, including values not named in the
+		/// Only Ok counts as passing; every other code, including values not named in the
 		/// enum, returns false.
 		/// </summary>
 		public bool CheckResponse(FrErrorCode response)
 		{
 			switch (response)
 			{
-				case FrErrorCode.Success:
+				case FrErrorCode.Ok:
 					return true;
 				default:
 					return false;

@@ -291,7 +291,7 @@ LEFT JOIN CalloutOrders calloutOrder ON (calloutOrder.OrderId = ordere.Id)
         {
             var orders = await _dataContextService.OrdersRepository.GetAll(x => 
                 x.Barcode == barcode);
-            if (orders != null && orders.Any() && orders.FirstOrDefault(x => x.Status >= OrderStatus.Confirmed) != null) 
+            if (orders != null && orders.Any() && orders.FirstOrDefault(x => x.Status >= Models.OrderStatuses.ProceededOrder) != null) 
             {
                 return false;
             }

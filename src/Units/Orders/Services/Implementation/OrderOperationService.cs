@@ -127,7 +127,7 @@ namespace welbeTra.Core.Units.Orders.Services.Implementation
             var ch = _internalNotificationHubService;
             // The view is read after all local writes, so subscribers see the saved state.
             var orderView = await _orderCacheService.GetOrderView(order.Id);
-            ch.OrdersChanged(orderView);
+            ch.OrdersChanged(new[] { orderView });
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace welbeTra.Core.Units.Orders.Services.Implementation
 
             var ch = _internalNotificationHubService;
             var orderView = await _orderCacheService.GetOrderView(order.Id);
-            ch.OrdersChanged(orderView);
+            ch.OrdersChanged(new[] { orderView });
         }
 
         
@@ -310,7 +310,7 @@ namespace welbeTra.Core.Units.Orders.Services.Implementation
 
             var ch = _internalNotificationHubService;
             var orderView = await _orderCacheService.GetOrderView(orderEntity.Id);
-            ch.OrdersChanged(orderView);
+            ch.OrdersChanged(new[] { orderView });
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace welbeTra.Core.Units.Orders.Services.Implementation
             var ch = _internalNotificationHubService;
             var orderView = await _orderCacheService.GetOrderView(order.Id);
 
-            ch.OrdersChanged(orderView);
+            ch.OrdersChanged(new[] { orderView });
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace welbeTra.Core.Units.Orders.Services.Implementation
             var ch = _internalNotificationHubService;
 
             var orderView = await _orderCacheService.GetOrderView(order.Id);
-            ch.OrdersChanged(orderView);
+            ch.OrdersChanged(new[] { orderView });
         }
 
         /// <summary>

@@ -158,7 +158,7 @@ namespace welbeTra.Core.Units.Users.Services.Implementation
             // The text clause is parenthesised so that the ANDed filters below apply to the whole
             // OR group, not just to its last term.
             condition = $"({condition})";
-            if (role != RoleEnum.None)
+            if (role != RoleEnum.Default)
             {
                 // Role and IsActive are written in as integer literals, not placeholders, so they
                 // add nothing to args. Only the department filter adds an argument, after the

@@ -117,7 +117,7 @@ namespace welbeTra.Core.Units.Users.Services.Implementation
                 .ConfigureAwait(false);
 
             //Se lanza mensaje para indicar que hubo un cambio en la entidad de Usuario
-            _internalNotificationHubService.UsersChanged(await _userCacheService.GetUserView(Id));
+            _internalNotificationHubService.UsersChanged(new[] { await _userCacheService.GetUserView(Id) });
 
             // Success carries an empty string as its value. Failures carry the API error key
             // instead, and no local record is written when the API call fails.
@@ -179,7 +179,7 @@ namespace welbeTra.Core.Units.Users.Services.Implementation
                 .ConfigureAwait(false);
 
             //Se lanza mensaje para indicar que hubo un cambio en la entidad de Usuario
-            _internalNotificationHubService.UsersChanged(await _userCacheService.GetUserView(userData.Id));
+            _internalNotificationHubService.UsersChanged(new[] { await _userCacheService.GetUserView(userData.Id) });
 
             // If the API succeeds but a local write throws, the exception escapes after the remote
             // change is already made. The local store can then be partly updated, for example the
