@@ -13,6 +13,9 @@ using welbeTra.Core.Common.Database.Abstractions;
 using welbeTra.Core.PlatformAbstractions;
 using welbeTra.Core.Resources;
 using welbeTra.Core.Settings;
+using welbeTra.Core.Units.Fr.Services.Abstractions;
+using welbeTra.Core.Units.Sip.Services.Abstractions;
+using welbeTra.Devices;
 
 namespace welbeTra.Host
 {
@@ -24,6 +27,7 @@ namespace welbeTra.Host
         {
             DataFolder = Directory.CreateDirectory(dataFolder).FullName;
             _output = output;
+            Settings = new SettingsFileService(DataFolder);
             Interaction = new ConsoleInteractionService(input, output);
             Files = new FolderSaveFileService(DataFolder, output);
             Platform = new ConsolePlatformService(DataFolder, Start, () => Closed = true);
@@ -38,10 +42,14 @@ namespace welbeTra.Host
         }
 
         public string DataFolder { get; }
+        public SettingsFileService Settings { get; }
         public ConsoleInteractionService Interaction { get; }
         public FolderSaveFileService Files { get; }
         public NetworkStateService Network { get; } = new NetworkStateService();
         public ConsolePlatformService Platform { get; }
+        public SipClientStandIn Phone { get; } = new SipClientStandIn();
+        /// <summary>The register keeps its cash and shift across restarts, as a device would.</summary>
+        public FiscalRegisterStandIn FiscalRegister { get; private set; }
         public MvxNavigationService Navigation { get; private set; }
         public bool Closed { get; private set; }
 
@@ -58,12 +66,15 @@ namespace welbeTra.Host
             Mvx.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
             Mvx.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader());
             Mvx.RegisterSingleton<IMvxTextProvider>(new TranslatorTextProvider());
-            Mvx.RegisterSingleton<ISettingsBaseService>(new SettingsFileService(DataFolder));
+            Mvx.RegisterSingleton<ISettingsBaseService>(Settings);
             Mvx.RegisterSingleton<IDatabaseConnectionService>(new DatabaseFileService(DataFolder));
             Mvx.RegisterSingleton<INetworkManagerService>(Network);
             Mvx.RegisterSingleton<ISaveFileService>(Files);
             Mvx.RegisterSingleton<IUserInteractionService>(Interaction);
             Mvx.RegisterSingleton<IPlatformService>(Platform);
+            Mvx.RegisterSingleton<IUnisystemFrService>(FiscalRegister ??= new FiscalRegisterStandIn(Settings));
+            Mvx.RegisterSingleton<IComPortService>(new ComPortStandIn());
+            Mvx.RegisterSingleton<ISipClientService>(Phone);
 
             new App().Initialize();
             // The stored language is the platform's to apply at start.
