@@ -13,14 +13,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Data.Sqlite;
 using welbeTra.Core.Common.Database.Abstractions;
-using welbeTra.Core.Common.Database.Models;
 using welbeTra.Core.Settings;
 
 namespace welbeTra.Core.Common.Database.Services
 {
     /// <summary>
     /// The local SQLite database file the platform names. One connection is opened on first use and
-    /// calls take turns on it, so concurrent callers never run at the same time. Every entity table
+    /// calls take turns on it, so concurrent callers never run at the same time. Every [Table] class
     /// is created then; tables and columns follow the [Table], [Key] and [NotMapped] attributes.
     /// </summary>
     internal class SqliteConnectionService : ISqliteConnectionService
@@ -32,8 +31,8 @@ namespace welbeTra.Core.Common.Database.Services
 
         private static readonly ConcurrentDictionary<Type, TableMap> Maps = new ConcurrentDictionary<Type, TableMap>();
 
-        private static readonly Lazy<List<TableMap>> EntityMaps = new Lazy<List<TableMap>>(() => typeof(Entity).Assembly.GetTypes()
-            .Where(t => t.IsClass && !t.IsAbstract && t.IsSubclassOf(typeof(Entity)))
+        private static readonly Lazy<List<TableMap>> EntityMaps = new Lazy<List<TableMap>>(() => typeof(SqliteConnectionService).Assembly.GetTypes()
+            .Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttribute<TableAttribute>() != null)
             .Select(Map)
             .Where(m => m.Columns.Length > 0)
             .ToList());
