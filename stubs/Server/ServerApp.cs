@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -50,6 +51,8 @@ namespace welbeTra.Stubs.Server
             var store = Store.Load(dataFile ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
             var hub = new Hub();
             builder.Services.AddSingleton(store).AddSingleton(hub).AddSingleton(new Commands(store, hub));
+            // Open sockets never end by themselves, so a stop doesn't wait long for them.
+            builder.Services.Configure<HostOptions>(o => o.ShutdownTimeout = TimeSpan.FromSeconds(1));
             var app = builder.Build();
             app.UseWebSockets();
 
