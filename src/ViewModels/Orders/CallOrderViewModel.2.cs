@@ -3,7 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
+using MvvmCross.Platform;
+using welbeTra.Core.Common.Enums;
+using welbeTra.Core.Common.Models;
 using welbeTra.Core.ViewModels.Abstract;
+using welbeTra.Core.Units.Discounts.DbViews;
+using welbeTra.Core.Units.Orders.Services.Abstractions;
 using welbeTra.Core.Units.Cities.Models;
 using welbeTra.Core.Units.Departments.Collections;
 using welbeTra.Core.Units.Departments.Models;
@@ -33,7 +38,7 @@ namespace welbeTra.Core.ViewModels.Orders
 			// Length and price are recomputed before reselecting because both depend on the tab
 			// count and the tabs' services.
 			SetSelectedCalloutLength();
-			CalculateFinalPrice();
+			RecalculateCalloutSum();
 
 			// After removal, the tab now at the old index is selected; removing the last tab
 			// selects the new last one, e.g. removing index 2 of 3 selects index 1. An empty list
@@ -64,9 +69,7 @@ namespace welbeTra.Core.ViewModels.Orders
 				{
 					SearchText = string.Empty;
                     SelectedCalloutServices?.Clear();
-					await InitDepartmentsFromDb();
-
-					await SetUserProfile();
+					await InitializeServices();
 				}));
 			}
 		}
@@ -84,14 +87,15 @@ namespace welbeTra.Core.ViewModels.Orders
 
 		async Task CreateNewTab()
 		{
-			// A new tab is added only when CheckIfNeedSaveInLocalDb returns true.
-			if (await CheckIfNeedSaveInLocalDb())
+			// A new tab is added only when a department is selected, since the tab's services and
+			// discounts come from it.
+			if (SelectedDepartment != null)
 			{
-				var order = await _orderCacheService.CreateTemplateForCallsOrder();
+				var order = await CreateTemplateForCallsOrder();
 				ItemsSource.Add(order);
 
-				// The new template may arrive without department, city or manager; missing values
-				// are taken from the current selection, which must be non-null here.
+				// The new template may arrive without department; the missing value is taken from
+				// the current selection, which must be non-null here.
 				var lastCompletionPoco = ItemsSource.LastOrDefault();
 
 				if (lastCompletionPoco != null)
@@ -100,23 +104,26 @@ namespace welbeTra.Core.ViewModels.Orders
 					{
 						lastCompletionPoco.DepartmentId = SelectedDepartment.Id;
 					}
-
-					if (lastCompletionPoco.CityId == null)
-					{
-						lastCompletionPoco.CityId = SelectedCity.Id;
-					}
-
-					if (lastCompletionPoco.ManagerId == null)
-					{
-                        lastCompletionPoco.ManagerId = SelectedDepartment.ResponsibleUserId;
-					}
 				}
 
 				SelectedTab = order;
 
 				SetSelectedCalloutLength();
-				CalculateFinalPrice();
+				RecalculateCalloutSum();
 			}
+		}
+
+		/// <summary>
+		/// A blank order of the selected department that the current user may edit, with the
+		/// discounts of the callout to choose from.
+		/// </summary>
+		async Task<OrderCompletionPOCO> CreateTemplateForCallsOrder()
+		{
+			var order = new OrderCompletionPOCO(new ViewModelOperationParameter { Operation = Operation.Create });
+			await order.Initialize(SelectedDepartment?.Id ?? _departmentId);
+			order.EditOrderPermission = new EditOrderPermission { OrderStatus = order.Status, UserRole = _permissionService.Role };
+			order.DiscountsItemsSource = new MvxObservableCollection<OrderDiscountView>(_discounts ?? new List<OrderDiscountView>());
+			return order;
 		}
 
 		void SetSelectedCalloutLength()
@@ -176,7 +183,7 @@ namespace welbeTra.Core.ViewModels.Orders
                 && query.Length >= 3
                 && !query.StartsWith("#"))
             {
-				await FindLastCalloutHistory();
+				ExecuteSearchCommand(query);
             }
         }
 
@@ -194,29 +201,7 @@ namespace welbeTra.Core.ViewModels.Orders
                     .FirstOrDefault(x => x.Id == _selectedDepartment?.Id);
 
 				SetProperty(ref _selectedDepartment, value);
-				CheckChangeDepartments(value, prevDepartment);
-			}
-		}
-
-		async void CheckChangeDepartments(DepartmentPOCO department, DepartmentPOCO prevDepartment)
-		{
-			// No prompt when the first tab's manager already equals the old department's
-			// responsible user, when the old department had none, or when the new department is
-			// null.
-			if (prevDepartment?.ResponsibleUserId == ItemsSource.FirstOrDefault()?.ManagerId ||
-				prevDepartment?.ResponsibleUserId == null       ||
-				department == null)
-				return;
-
-			if (prevDepartment.Id != department.Id)
-			{
-				// Only a confirmed answer reassigns, and then every tab gets the new department's
-				// responsible user, not just the selected one.
-				if (await AsyncAlert(Resources.GetString("ReplaceToDepartmentResponsibleString"), null, Resources.GetString("Yes_String"), Resources.GetString("No_String")))
-				{
-					foreach (var set in ItemsSource)
-						set.ManagerId = department.ResponsibleUserId;
-				}
+				HandleSelectedDepartment(value, prevDepartment);
 			}
 		}
 
@@ -360,11 +345,11 @@ namespace welbeTra.Core.ViewModels.Orders
 
 							if (SelectedCity == null)
 							{
-								cityPoco = Cities?.FirstOrDefault();
+								cityPoco = CityItemsSource?.FirstOrDefault();
 							}
 
 							// This template is selected but not added to ItemsSource.
-							SelectedTab = await _orderCacheService.CreateTemplateForCallsOrder();
+							SelectedTab = await CreateTemplateForCallsOrder();
 			                SelectedCity = cityPoco;
 							SelectedDepartment = DepartmentItemsSource.FirstOrDefault(x => x.Id == _departmentId) ?? DepartmentItemsSource.FirstOrDefault();
 						}
@@ -383,9 +368,8 @@ namespace welbeTra.Core.ViewModels.Orders
 			{
 				return _saveCalloutCommand ?? (_saveCalloutCommand = new MvxAsyncCommand(async () =>
 				{
-					SelectedTab.NotSavedOrderChanges = true;
-
-					await SaveAction(ItemsSource);
+					// The same checks and save as SaveOrderCalloutCommand.
+					SaveOrderCalloutCommand.Execute(null);
 				}));
 			}
 		}
@@ -396,14 +380,13 @@ namespace welbeTra.Core.ViewModels.Orders
 			{
 				return _deleteCalloutCommand ?? (_deleteCalloutCommand = new MvxAsyncCommand(async () =>
 				{
-                    if (!string.IsNullOrWhiteSpace(SelectedTab.OrderId))
+                    // An order that was never saved has no id and only leaves the tabs; a saved one
+                    // is deleted on the server and locally.
+                    if (!string.IsNullOrWhiteSpace(SelectedTab.Id))
                     {
-                        await DeleteOrderFromServer(SelectedTab.OrderId);
+                        await Mvx.Resolve<IOrderOperationService>().DeleteOrder(SelectedTab.Id);
                     }
 
-                    // The local copy is removed even when the order has no server id and was never
-                    // sent.
-                    await _orderCacheService.RemoveOrderById(SelectedTab.OrderId);
                     DeleteOrderFromTab(SelectedTab);
 				}));
 			}
@@ -415,26 +398,11 @@ namespace welbeTra.Core.ViewModels.Orders
 			{
 				return _servicePickUpDoubleClickCommand ?? (_servicePickUpDoubleClickCommand = new MvxAsyncCommand<DepartmentOrderServiceMaterialView>(async (item) =>
 				{
-					// AddDistinctly is used so picking the same service again does not add a
-					// duplicate line.
-					SelectedTab.OrderServiceItemsSource.AddDistinctly(
-						new OrderServicePOCO
-						{
-							Amount = item.Price,
-							DateTime = IsInternetConnected ? CurrentDatetime : DateTime.Now,
-							ServiceId = item.Id,
-							OrderService = new OrderServiceEntity
-							{
-								ServiceId = item.Id
-							}
-						});
+					// Picking the same service again does not add a duplicate line. The tab is saved
+					// with the callout; the total is recalculated afterwards.
+					await SelectedTab.AddServiceToOrder(item);
 
-					// The tab is marked changed before SaveAction so the save covers it; the total
-					// is recalculated afterwards.
-					SelectedTab.NotSavedOrderChanges = true;
-					await SaveAction(ItemsSource);
-
-                    CalculateFinalPrice();
+                    RecalculateCalloutSum();
 				}));
 			}
 		}

@@ -49,6 +49,12 @@ namespace welbeTra.Core.ViewModels.Orders
 
             await ServerCommandWrapperService.ServerCommandWrapperParallel(async () =>
             {
+                // A new search restarts paging, as the fresh load in InitializeServices does.
+                _currentOffset = 0;
+                var services = await _departmentServiceInfoCacheService.SearchAvaliableServicesForDepartmentOrder(query, SelectedDepartment?.Id, _currentLimit, _currentOffset);
+                _currentOffset += _currentLimit;
+                ServicesItemsSource = new MvxObservableCollection<DepartmentOrderServiceMaterialView>(services);
+                _canLoadMore = services.Count >= _currentLimit;
             });
 
             IsLoading = false;
@@ -56,22 +62,6 @@ namespace welbeTra.Core.ViewModels.Orders
             _blocker.Release();
         }
 
-        public override async Task Initialize()
-        {
-            await InitializeAddresses();
-            await InitData();
-            await InitializeCalloutServices();
-            await InitializeDiscounts();
-            InitializeServices();
-
-            InitSchedules(SavedSelectedDate);
-
-            // A new tab is created only for new orders, after all data has loaded.
-            if (_operation == Operation.Create)
-            {
-                await CreateNewTab();
-            }
-        }
         private async void HandleSelectedDepartment(DepartmentPOCO department, DepartmentPOCO prevDepartment)
         {
             if (prevDepartment != null)
@@ -109,9 +99,9 @@ namespace welbeTra.Core.ViewModels.Orders
             {
                 // Each item gets its own collection built from the same discount list.
                 item.DiscountsItemsSource = new MvxObservableCollection<OrderDiscountView>(_discounts);
-                // The default discount is preselected; the selection is null when no discount is
-                // marked as default.
-                item.SelectedDiscount = item.DiscountsItemsSource.FirstOrDefault(d => d.IsDefault);
+                // The tab's own discount is preselected; the selection is null when the tab has
+                // none or it is not offered any more.
+                item.SelectedDiscount = item.DiscountsItemsSource.FirstOrDefault(d => d.Id == item.DiscountId);
             }
         }
 
@@ -130,7 +120,7 @@ namespace welbeTra.Core.ViewModels.Orders
                 if (selectedCalloutServices != null && selectedCalloutServices.Any())
                 {
                     SelectedCalloutServices = new MvxObservableCollection<DepartmentCalloutServiceMaterialView>(
-                        CalloutServicesItemsSource.Where(cs => selectedCalloutServices.Any(scs => scs.ServiceId == cs.ServiceId)));
+                        CalloutServicesItemsSource.Where(cs => selectedCalloutServices.Any(scs => scs.ServiceId == cs.Service.ServiceId)));
                 }
             }
         }
@@ -162,9 +152,9 @@ namespace welbeTra.Core.ViewModels.Orders
             if (addresses != null && addresses.Any())
                 PatientAddresses.HandleRange(addresses);
 
-            // A default address is selected only when a location was passed in; otherwise nothing
+            // The passed-in location is selected only when one was passed in; otherwise nothing
             // is selected.
-            SelectedAddress = PatientAddresses.FirstOrDefault(p => initialAddress != null && p.IsDefault);
+            SelectedAddress = PatientAddresses.FirstOrDefault(p => initialAddress != null && p.Id == initialAddress.Id);
         }
 
         async Task SearchCity()

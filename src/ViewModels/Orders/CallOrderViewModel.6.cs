@@ -35,13 +35,17 @@ namespace welbeTra.Core.ViewModels.Orders
         /// <summary>
         /// Loads the company and responsible user for both modes, then splits: Create starts from
         /// the passed-in date and the current profile; any other operation rebuilds the screen from
-        /// the stored callout.
+        /// the stored callout. Both then load the callout services, discounts and service list, and
+        /// a new callout gets its first tab.
         /// </summary>
-        public async Task Initialize()
+        public override async Task Initialize()
         {
             _company = await _companyCacheService.GetCompany(_profileService.Profile.CompanyId);
             CreationDateTime = DateTime.Now;
             ResponsibleUser = await _userCacheService.GetUserView(_responsibleUserId);
+            // The passed-in location and the calling patient's addresses come first, so a saved
+            // callout address loaded below is selected over them.
+            await InitializeAddresses();
 
             if (_operation == Operation.Create)
             {
@@ -67,7 +71,7 @@ namespace welbeTra.Core.ViewModels.Orders
                 _savedSelectedDate = order.SheduledDateTime;
                 RaisePropertyChanged(nameof(SavedSelectedDate));
                 Status = order.Status;
-                InitSchedules(SavedSelectedDate);
+                SetWorkScheduleTimes(SavedSelectedDate);
 
                 // These ids must be taken from the callout before InitDepartments and InitCities
                 // run, since both follow the saved values instead of the defaults.
@@ -117,6 +121,19 @@ namespace welbeTra.Core.ViewModels.Orders
                     SetSelectedCalloutLength();
                 else
                     SelectedCalloutLength = order.CalloutExecutionTime;
+            }
+
+            await InitData();
+            await InitializeCalloutServices();
+            await InitializeDiscounts();
+            await InitializeServices();
+
+            SetWorkScheduleTimes(SavedSelectedDate);
+
+            // A new tab is created only for new orders, after all data has loaded.
+            if (_operation == Operation.Create)
+            {
+                await CreateNewTab();
             }
         }
 

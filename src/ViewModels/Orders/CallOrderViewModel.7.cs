@@ -65,15 +65,6 @@ namespace welbeTra.Core.ViewModels.Orders
 					}
 				}
 
-				if (order.PreanalyticsInfoItemsSource != null)
-				{
-					foreach (var info in order.PreanalyticsInfoItemsSource)
-					{
-						if (string.IsNullOrEmpty(info.Id))
-							info.Id = Guid.NewGuid().ToString();
-					}
-				}
-
 				if (order.PreanalyticsQuestionsItemsSource != null)
 				{
 					foreach (var question in order.PreanalyticsQuestionsItemsSource)

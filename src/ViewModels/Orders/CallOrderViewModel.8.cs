@@ -1,25 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using welbeTra.Core.Abstract;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Common.Extensions;
 using welbeTra.Core.Common.Helpers;
 using welbeTra.Core.Common.Models;
-using welbeTra.Core.Units.Calls.Enums;
-using welbeTra.Core.Units.Calls.Services.Abstract;
+using welbeTra.Core.Units.Callouts.Enums;
 using welbeTra.Core.Units.Orders.Enums;
 using welbeTra.Core.Units.Orders.Models;
-using welbeTra.Core.Units.Orders.Services.Abstract;
-using welbeTra.Core.Units.Patients.Services.Abstract;
-using welbeTra.Core.Units.Scheduling.Services.Abstract;
-using welbeTra.Core.Units.Services.Abstract;
 using welbeTra.Core.Units.Services.DbViews;
-using welbeTra.Core.Units.Settings.Services.Abstract;
-using welbeTra.Core.Units.Storage.Managers.Abstract;
-using welbeTra.Core.Units.Users.Services.Abstract;
 using welbeTra.Core.ViewModels.Abstract;
-using welbeTra.Core.ViewModels.User;
 using MvvmCross.Core.ViewModels;
 
 namespace welbeTra.Core.ViewModels.Orders
@@ -107,51 +97,11 @@ namespace welbeTra.Core.ViewModels.Orders
                 }
             }
 
-            // WhatIfAsync must finish before sync starts so the new orders are included. The sync
-            // call is not awaited, so its failures do not surface here and the busy state ends
-            // before it completes.
+            // The callout is sent with its orders and saved locally; the screen closes on success.
             await ServerCommandWrapperService.ServerCommandWrapperWithBusy(async () =>
             {
-                // The result of this operation doesn't seem to be critical
-                await _orderOperationsService.WhatIfAsync(ItemsSource.Select(x => x._orderCompletion));
-
-                _synchronizationService.SynchronizeDataAsync();
+                await CreateCallout();
             });
-        });
-
-        /// <summary>
-        /// Adding services is limited to new callouts; existing ones return silently.
-        /// </summary>
-        public MvxCommand AddServiceCommand => new MvxCommand(() =>
-        {
-            if (_operation != Operation.Create)
-            {
-                return;
-            }
-
-            try
-            {
-                // The cast yields null if Groups is another type. That case is treated the same as
-                // having no groups.
-                var groups = _fullCalloutService.Value?.Groups as IEnumerable<DepartmentOrderServiceGroupCart>;
-
-                if (groups is null)
-                {
-                    return;
-                }
-
-                string result = string.Empty;
-                // The groups are passed as a serialized string, since the navigation parameter
-                // here is a string.
-                _serializerService.Serialize(groups, out result);
-                NavigationService.NavigateToSynchronous<AddServicesToCalloutViewModel, string>(result);
-            }
-            catch (Exception exp)
-            {
-                // Serialization or navigation errors are logged and swallowed, so the command
-                // never throws to the UI.
-                Logger.TryExecute(exp);
-            }
         });
 
         /// <summary>
@@ -175,7 +125,7 @@ namespace welbeTra.Core.ViewModels.Orders
 
             // This relies on the enum order: any status ranked after Pending is treated as started
             // or finished.
-            if (Status > CalloutStatus.Pending)
+            if (Status > CalloutStatusEnum.Scheduled)
             {
                 // Cannot delete IB in progress or complete
                 await AsyncAlertFromResources("CannotDeleteCompletedOrInProgressCallout");

@@ -1,8 +1,6 @@
 using welbeTra.Core.Common.Collections;
-using welbeTra.Core.Common.Commands;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Common.Extensions;
-using welbeTra.Core.Common.Interfaces;
 using welbeTra.Core.Common.Models;
 using welbeTra.Core.Common.Models.Messages;
 using welbeTra.Core.Common.Models.ViewModelParameters;
@@ -16,36 +14,32 @@ using welbeTra.Core.Units.Callouts.Enums;
 using welbeTra.Core.Units.Callouts.Models;
 using welbeTra.Core.Units.Callouts.Services.Abstractions;
 using welbeTra.Core.Units.Cities.Collections;
+using welbeTra.Core.Units.Cities.Comparers;
 using welbeTra.Core.Units.Cities.Models;
 using welbeTra.Core.Units.Cities.Services.Abstractions;
 using welbeTra.Core.Units.Companies.Entities;
 using welbeTra.Core.Units.Companies.Services.Abstractions;
 using welbeTra.Core.Units.Departments.Collections;
+using welbeTra.Core.Units.Departments.Comparers;
 using welbeTra.Core.Units.Departments.DbViews;
-using welbeTra.Core.Units.Departments.Extensions;
 using welbeTra.Core.Units.Departments.Models;
 using welbeTra.Core.Units.Departments.Services.Abstractions;
 using welbeTra.Core.Units.Discounts.DbViews;
 using welbeTra.Core.Units.Discounts.Services.Abstractions;
-using welbeTra.Core.Units.Locations.Entities;
 using welbeTra.Core.Units.Orders.Enums;
 using welbeTra.Core.Units.Orders.Models;
 using welbeTra.Core.Units.Orders.Services.Abstractions;
-using welbeTra.Core.Units.Patients.DbViews;
 using welbeTra.Core.Units.Permissions.Abstractions;
 using welbeTra.Core.Units.Profile.Abstractions;
-using welbeTra.Core.Units.Reports.DbViews;
 using welbeTra.Core.Units.Services.DbViews;
 using welbeTra.Core.Units.Services.Services.Abstractions;
 using welbeTra.Core.Units.Users.DbViews;
 using welbeTra.Core.Units.Users.Entities;
 using welbeTra.Core.Units.Users.Models;
 using welbeTra.Core.Units.Users.Services.Abstractions;
-using welbeTra.Core.Units.WorkSchedules.Entities;
 using welbeTra.Core.Units.WorkSchedules.Services.Abstractions;
 using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Core.ViewModels.Orders.ViewModelUnits;
-using welbeTra.Core.ViewModels.Orders.ViewModelUnits.Tabs;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -53,7 +47,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Acr.UserDialogs;
 using MvvmCross.Core.Navigation;
 using MvvmCross.Core.ViewModels;
 
@@ -197,44 +190,43 @@ namespace welbeTra.Core.ViewModels.Orders
             Subscriptions.Add(Messenger.Subscribe<RemoveOrderServiceMessage>(msg => RemoveServiceFromOrder(msg.OrderService)));
             Subscriptions.Add(Messenger.Subscribe<DeleteOrderFromTabMessage>(msg => DeleteOrderFromTab(msg.Order)));
             Subscriptions.Add(Messenger.Subscribe<RecalculateCalloutSumMessage>(msg => RecalculateCalloutSum()));
-            Subscriptions.Add(Messenger.Subscribe<PatientChangedMessage>(msg => PatientChanged(msg.OldPatientId, msg.NewPatientId)));
+            Subscriptions.Add(Messenger.Subscribe<PatientChangedMessage>(msg => SetAddresses(msg.OldPatientId, msg.NewPatientId)));
             Subscriptions.Add(Messenger.Subscribe<RefundCalloutOrderMessage>(msg => RefundOrderSubscription(msg.OrderId)));
             Subscriptions.Add(Messenger.Subscribe<RepeatCalloutOrderMessage>(msg => RepeatCalloutOrder(msg.Sender)));
         }
 
         /// <summary>
         /// Turns a past order into a fresh copy. New ids for the order and each service keep the
-        /// saved copy from overwriting the order it came from. Execution and result dates are
-        /// cleared so the copy does not look already done. A sender that is not an
-        /// OrderCompletionView is ignored.
+        /// saved copy from overwriting the order it came from. The copy is read again from the
+        /// local cache, so the tab it came from stays as it is; refund marks are cleared so the
+        /// copy does not look already refunded. A sender that is not an order tab is ignored.
         /// </summary>
         private async void RepeatCalloutOrder(object objSender)
         {
-            var order = objSender as OrderCompletionView;
-            if(order == null) return;
+            var source = objSender as OrderCompletionPOCO;
+            if(source == null) return;
+            var order = new OrderCompletionPOCO(new ViewModelOperationParameter { Id = source.Id, Operation = Operation.Update });
+            await order.Initialize(_departmentId);
             order.Id = Guid.NewGuid().ToString();
-            order.Status = OrderStatusEnum.Created;
-            foreach (var orderService in order.OrderServices)
+            order.Status = OrderStatuses.NewOrder;
+            foreach (var orderService in order.OrderServiceItemsSource)
             {
                 orderService.Id = Guid.NewGuid().ToString();
-                orderService.CreationDateTime = DateTime.UtcNow;
-                orderService.ExecutionDate= null;
-                orderService.ResultCreationDate= null;
-                orderService.ResultReleaseDate = null;
+                orderService.OrderId = order.Id;
+                orderService.IsRefunded = false;
+                orderService.OrderRefundId = null;
             }
-            // The copy opens as a new tab and is selected. IsRepetition marks it as a repeat
+            // Tubes and questions get new ids on save.
+            order.PreanalyticsTubesItemsSource.ForEach(x => x.Id = null);
+            foreach (var question in order.PreanalyticsQuestionsItemsSource) question.Id = null;
+            // The copy opens as a new tab and is selected. OrderType Repeat marks it as a repeat
             // rather than an order loaded from the callout.
-            var orderModel = new OrderCompletionPOCO
-            {
-                SessionNumber = 0,
-                Model = order,
-                IsRepetition = true
-            };
-            _itemsSource.Add(orderModel);
-            SelectedTab = orderModel;
-            _calloutOrderCacheService.Save(order, true);
-            RepeatDialogIsShown = true;
-            RepeatedOrder = order;
+            order.OrderType = OrderTypes.Repeat;
+            order.EditOrderPermission = new EditOrderPermission { OrderStatus = order.Status, UserRole = _permissionService.Role, IsOrderRepeat = true };
+            _itemsSource.Add(order);
+            SelectedTab = order;
+            SetSelectedCalloutLength();
+            RecalculateCalloutSum();
         }
 
         /// <summary>
@@ -244,47 +236,20 @@ namespace welbeTra.Core.ViewModels.Orders
         private async void RefundOrderSubscription(string orderId)
         {
             if(string.IsNullOrWhiteSpace(orderId)) return;
-            if (Status == CalloutStatusEnum.Refunded)
+            if (Refunded)
             {
-                await GetOrdersForCalloutView();
+                foreach (var tab in ItemsSource)
+                    await tab.Initialize(_departmentId);
                 return;
             }
-            var completeResult = await UserDialogs.Instance.ConfirmAsync(new ConfirmConfig()
-            {
-                Message = "Вы уверены что хотите вернуть заказ?",
-                CancelText = GetText("Cancel"),
-                OkText = GetText("OK"),
-                
-            });
+            var completeResult = await UserInteractionService.ConfirmAsync(
+                "Вы уверены что хотите вернуть заказ?",
+                okText: GetText("OK"),
+                cancelText: GetText("Cancel"));
             // Declining the dialog leaves every service and order untouched.
             if(!completeResult) return;
-            // The order's services are read before the callout services are removed, because the
-            // refund order is built from them below.
-            var results = await _calloutServiceCacheService.GetByOrderAsync(orderId);
-            var services = await _calloutOperationService.GetCalloutServicesById(Id) ?? new List<CalloutServiceEntity>();
-            // Each callout service is first saved as deleted in the cache, then removed through
-            // the operation service. Both steps run for every service. An empty list makes this a
-            // no-op.
-            foreach (var calloutServiceEntity in services)
-            {
-                calloutServiceEntity.IsDeleted = true;
-                await _calloutServiceCacheService.SaveAsync(calloutServiceEntity, false);
-            }
-            await _calloutOperationService.DeleteCalloutServices(Id);
-            var order = CreateOrderEntityFromServices(results.Select(x => x.Service).ToList());
-            // A null order means nothing could be built from the services, so no refund is saved
-            // or announced.
-            if(order == null) return;
-            order.Status = OrderStatusEnum.Refund;
-            _orderCacheService.Save(order, true);
-            // Only the id and the Refund status are sent to listeners. Receivers must not expect
-            // the other fields of the order.
-            var orderView = new OrderCompletionView
-            {
-                Id = order.Id,
-                Status = OrderStatusEnum.Refund
-            };
-            Messenger.Publish(new RefundedCalloutOrderMessage(this, orderView));
+            // The refund screen checks the order and builds the refund document.
+            CheckForOrderRefund(orderId);
         }
 
         
@@ -298,25 +263,6 @@ namespace welbeTra.Core.ViewModels.Orders
         private void RemoveServiceFromOrder(OrderServicePOCO service)
         {
             SelectedTab?.RemoveOrderService(service);
-        }
-
-        /// <summary>
-        /// Reacts only when the patient being replaced is the one this callout was loaded with.
-        /// Changes to other patients are ignored.
-        /// </summary>
-        private async void PatientChanged(string oldPatientId, string newPatientId)
-        {
-
-            if (oldPatientId != _initialPatientId) return;
-            // Cleared before the empty-id check, so removing the patient also removes their
-            // addresses from the list.
-            PatientAddresses.Clear();
-            if (string.IsNullOrWhiteSpace(newPatientId)) return;
-            var patient = _departmentCacheService.GetPatientById(newPatientId);
-            await GetPatientAddressesAsync(patient.Addresses);
-            // Selects the patient's default address. If none is marked default, the selection
-            // becomes null, which also clears the building fields.
-            SelectedAddress = PatientAddresses.FirstOrDefault(x => x.IsDefault);
         }
 
         /// <summary>
@@ -345,130 +291,9 @@ namespace welbeTra.Core.ViewModels.Orders
             _locationParameter = calloutParameter.LocationParameter;
             _initialDateTime = calloutParameter.InitialDate;
 
-            _initialDateTime = calloutParameter.InitialDate;
+            _initialPatientId = calloutParameter.InitialPatientId;
         }
 
-
-        /// <summary>
-        /// Order matters. The profile must load before the company, because the company is looked
-        /// up by the profile's CompanyId.
-        /// </summary>
-        public override async Task Initialize()
-        {
-            await base.Initialize();
-            ResponsibleUser = _profileService.GetProfile();
-            _company = _companyCacheService.GetCompanyById(ResponsibleUser.CompanyId);
-            await InitializeCalloutServices();
-
-            UserDialogs.Instance.ShowLoading();
-            IsLoading = true;
-            // This runs before cities are loaded. While SelectedCity is still null it returns at
-            // once. Users are loaded later, when a date is set.
-            InitResponsibleUsers();
-             await WhenAll(new[]
-             {
-                 InitCities(),
-                 GetServices(),
-                 InitDepartments(),
-
-             });
-            IsLoading = false;
-            UserDialogs.Instance.HideLoading();
-
-            // Only Read and Refund load a saved callout. Other operations start from the values
-            // passed to Prepare.
-            switch (_operation)
-            {
-                case Operation.Read:
-                case Operation.Refund:
-                    CalloutOrderEntity calloutOrder;
-                    IEnumerable<CalloutServiceEntity> services = null;
-                    IEnumerable<WorkScheduleEntity> schedules;
-                    Task schedulesTask;
-                    UserDialogs.Instance.ShowLoading();
-                    // The callout, its services and the schedules load concurrently. Each
-                    // continuation stores its own result, so a null callout falls back to
-                    // Assembling status, the current time and the passed initial date.
-                    await WhenAll(new[]
-                    {
-                        _calloutOrderCacheService.GetByIdAsync(_id ?? string.Empty).ContinueWith(task =>
-                        {
-                            calloutOrder = task.Result;
-                            _departmentId = calloutOrder?.DepartmentId;
-                            _cityId = calloutOrder?.CityId;
-                            _responsibleUserId = calloutOrder?.ResponsibleUserId;
-                            Status = calloutOrder?.Status ?? CalloutStatusEnum.Assembling;
-                            _creationDateTime = calloutOrder?.CreationDateTime ?? DateTime.Now;
-                            _initialPatientId = calloutOrder?.PatientId;
-                            _creatorId = calloutOrder?.CreatorId;
-                            _calloutAddressId = calloutOrder?.CalloutAddressId;
-                            _initialDateTime = calloutOrder?.CalloutDateTime ?? _initialDateTime;
-                            // This writes the backing field, not the property, so
-                            // _responsibleUserId is not overwritten here. If no user matches, the
-                            // first user in the list is used.
-                            _selectedResponsibleUser = UserItemsSource.FirstOrDefault(x => x.Id == _responsibleUserId, UserItemsSource.FirstOrDefault());
-                            SelectedCity = CityItemsSource.CreationItems.FirstOrDefault(x => x.Id == calloutOrder?.CityId);
-                            // Setting SelectedDate cascades. It sets DisplayDate and
-                            // SavedSelectedDate, which re-checks schedules, and it reloads
-                            // responsible users. Start and end are then pinned to the same moment.
-                            SelectedDate = _initialDateTime;
-                            DisplayDate = _initialDateTime;
-                            _startDate = DisplayDate;
-                            _endDate = DisplayDate;
-                            SavedSelectedDate = SelectedDate;
-                            Refunded = calloutOrder?.Status == CalloutStatusEnum.Refunded;
-                        }),
-                        _calloutServiceCacheService.GetByCalloutIdAsync(_id ?? string.Empty).ContinueWith(task =>
-                        {
-                            services = task.Result;
-                        }),
-                        (schedulesTask = _scheduleOperationService.GetCurrentByUserIdAndDate(_responsibleUserId, _initialDateTime).ContinueWith(task =>
-                        {
-                            schedules = task.Result;
-                        }))
-                    });
-
-                    await schedulesTask;
-                    await GetPatientAddressesAsync();
-                    await InitSavedCalloutAddresses(_calloutAddressId);
-
-                    // Catalogue services are matched to saved callout services by ServiceId. Saved
-                    // ids not in ServicesItemsSource are dropped. A match with no count gets 0.
-                    if (services != null)
-                    {
-                        var serviceIds = services.Select(x => x.ServiceId).ToList();
-                        var servs = ServicesItemsSource.Where(x => serviceIds.Contains(x.Id)).ToList();
-                        foreach (var serv in servs)
-                        {
-                            serv.OrderCount = services.FirstOrDefault(x => x.ServiceId == serv.Id)?.ServiceCount ?? 0;
-                        }
-                        SelectedCalloutServices = new MvxObservableCollection<DepartmentCalloutServiceMaterialView>(
-                            servs.Select(x => new DepartmentCalloutServiceMaterialView()
-                            {
-                                Price = (decimal)x.Price,
-                                Service = x,
-                                AvailabilityChecked = true,
-                                ExecutionDate = _initialDateTime,
-                                OrderCount = x.OrderCount,
-                                EntityId = _id
-                            })
-                        );
-                    }
-                    InitServiceNames();
-                    UserDialogs.Instance.HideLoading();
-
-                    break;
-            }
-
-            // Subscribed last, so patient changes raised while loading do not reach
-            // PatientChanged.
-            _orderCacheService.PatientChanged += PatientChanged;
-        }
-
-        private async Task InitializeCalloutServices()
-        {
-            CalloutServices = (await _calloutOperationService.GetCalloutServicesById(Id)).Select(x=>new CalloutServicePOCO(x)).ToList();
-        }
 
         public MvxObservableCollection<DepartmentCalloutServiceMaterialView> SelectedCalloutServices
         {
@@ -499,112 +324,36 @@ namespace welbeTra.Core.ViewModels.Orders
         }
 
         /// <summary>
-        /// Sets the status from the responsible user's schedule for the given day. No schedule
-        /// means Absence. A reservation that overlaps the selected range keeps the current status.
-        /// Otherwise the status becomes Assembling. A null date changes nothing.
-        /// </summary>
-        private async void InitSchedules(DateTime? value)
-        {
-            if (!value.HasValue) return;
-            var schedules =
-                await _scheduleOperationService.GetCurrentByUserIdAndDate(_responsibleUserId, value.Value);
-            if (schedules == null)
-            {
-                Status = CalloutStatusEnum.Absence;
-                return;
-            }
-            if (value.HasValue && schedules.Any(x => x.IsReserved(((DateTime)SelectedDate).Date, StartDate.Value, EndDate.Value)))
-            {
-                return;
-            }
-            Status = CalloutStatusEnum.Assembling;
-        }
-
-
-        private async Task InitializeDiscounts()
-        {
-            _discounts = await _discountCacheService.GetOrderDiscounts();
-        }
-
-
-
-        /// <summary>
-        /// A new collection replaces the old one. Department addresses are added first, then
-        /// patient addresses, and AddressComparer decides how matching entries are treated.
-        /// </summary>
-        private async Task InitializeAddresses()
-        {
-            var backendDepartment = _departmentCacheService.GetDepartmentById(_departmentId);
-            var backendPatient = _departmentCacheService.GetPatientById(_initialPatientId);
-            _patientAddresses = new RangedCollection<AddressPOCO, AddressView>(AddressComparer.Instance, returnAsync: true);
-            if (backendDepartment != null)
-                await GetPatientAddressesAsync(backendDepartment.Addresses);
-            if (backendPatient != null)
-                await GetPatientAddressesAsync(backendPatient.Addresses);
-        }
-
-        /// <summary>
-        /// Opens the callout editor for the current address. The callout id is used when present,
-        /// otherwise the saved address id. Services are cloned so edits in that screen do not
-        /// change this list.
+        /// Opens the map address picker for the selected city and region. The building fields,
+        /// date, length and nurse are edited on this screen. A cancelled picker keeps the current
+        /// address.
         /// </summary>
         public IMvxAsyncCommand ChooseAddress =>
             _chooseAddress ?? (_chooseAddress = new MvxAsyncCommand(async () =>
             {
-                if (!ValidateAddress())
-                {
-                    UserDialogs.Instance.Toast("Один из адресов пустой");
-                    return;
-                }
-                var resultId = await NavigationService.ShowViewModel<OpenCalloutOrderCreationViewModel, OpenCalloutViewModelParameter>(new OpenCalloutViewModelParameter()
-                {
-                    SelectedCalloutAddress = SelectedAddress,
-                    BuildingName = BuildingName,
-                    BuildingNumber = BuildingNumber,
-                    CalloutId = (!string.IsNullOrWhiteSpace(Id))?Id:_calloutAddressId,
-                    CalloutDate = SelectedDate,
-                    AddressComment = AddressComment,
-                    Operation = Operation.Create,
-                    ResponsibleUser = SelectedResponsibleUser,
-                    CalloutLength = SelectedCalloutLength,
-                    CalloutServices = SelectedCalloutServices.Select(x=>x.Clone()).ToList()
-                });
-                // A null result means the editor closed without saving, and the current address
-                // stays.
-                if (resultId == null) return;
-                _calloutAddressId = resultId;
-                SelectedAddress = await _addressCacheService.GetByIdAsync(resultId);
-                if(SelectedCalloutServices != null && SelectedCalloutServices.Count>0)
-                UserDialogs.Instance.ShowLoading();
-                IsLoading = true;
-                await InitServices();
-                IsLoading = false;
-                UserDialogs.Instance.HideLoading();
+                await SearchCity();
             }));
 
         private async Task InitData()
         {
             CalloutServicesItemsSource = SelectedCalloutServices;
             await InitSavedCalloutAddresses(_calloutAddressId);
-            var backendDepartment = _departmentCacheService.GetDepartmentById(_departmentId);
-            var backendPatient = _departmentCacheService.GetPatientById(_initialPatientId);
-            _patientAddresses = new RangedCollection<AddressPOCO, AddressView>(AddressComparer.Instance, returnAsync: true);
-            if (backendDepartment != null)
-                await GetPatientAddressesAsync(backendDepartment.Addresses);
-            if (backendPatient != null)
-                await GetPatientAddressesAsync(backendPatient.Addresses);
-            if (CityItemsSource?.CreationItems?.Count>0)
-                SelectedCity = CityItemsSource.CreationItems.FirstOrDefault(x => x.Id == _cityId);
+            if (CityItemsSource?.Count>0)
+                SelectedCity = CityItemsSource.FirstOrDefault(x => x.Id == _cityId);
         }
 
 
         /// <summary>
-        /// A blank id leaves SelectedAddress as it is.
+        /// A blank id leaves SelectedAddress as it is. The saved address joins the list, so it can
+        /// be selected there.
         /// </summary>
         private async Task InitSavedCalloutAddresses(string addressId)
         {
             if(string.IsNullOrWhiteSpace(addressId)) return;
-            SelectedAddress = await _addressCacheService.GetByIdAsync(addressId);
+            var address = await _addressCacheService.GetAddressForCallout(addressId);
+            if (address != null)
+                PatientAddresses.HandleRange(new List<AddressView> { address });
+            SelectedAddress = PatientAddresses.FirstOrDefault(x => x.Id == addressId);
         }
 
         /// <summary>
@@ -613,13 +362,13 @@ namespace welbeTra.Core.ViewModels.Orders
         /// </summary>
         private async Task InitDepartments()
         {
-            var result = _departmentCacheService.GetAllByOrder(x => x.IsCallDepartment, "");
-            DepartmentItemsSource = new DepartmentCollection(result.Select(x=>new DepartmentPOCO(x)));
-            if(DepartmentItemsSource.CreationItems.Count <= 0)
+            var result = await _departmentCacheService.GetCalloutDepartmentViewsByIds(_profileService.Profile?.DepartmentIds ?? new List<string>());
+            DepartmentItemsSource = new DepartmentCollection(result, DepartmentComparer.Instance);
+            if(DepartmentItemsSource.Count <= 0)
                 await InitCities();
             else
             {
-                SelectedDepartment = DepartmentItemsSource.CreationItems.FirstOrDefault(x => x.Id == _departmentId);
+                SelectedDepartment = DepartmentItemsSource.FirstOrDefault(x => x.Id == _departmentId);
             }
 
         }
@@ -632,49 +381,33 @@ namespace welbeTra.Core.ViewModels.Orders
 
         private async Task InitCities()
         {
-                // Relies on SelectedDepartment having been set.
-                var resultCity = _cityCacheService.GetCitiesByDepartment(SelectedDepartment.Id, SelectedDepartment.IsAdminDepartment);
-                CityItemsSource = new CityCollection(resultCity.Select(x => new CityPOCO(x)));
+                // Without a department the list stays empty.
+                var resultCity = await _cityCacheService.GetCitiesForDepartment(SelectedDepartment?.Id);
+                CityItemsSource = new CityCollection(resultCity, CityComparer.Instance);
                 // With no cities the responsible users are loaded anyway. With no city selected,
                 // that load returns at once.
-                if (CityItemsSource.CreationItems.Count <= 0)
+                if (CityItemsSource.Count <= 0)
                     InitResponsibleUsers();
                 else
                 {
-                    SelectedCity = CityItemsSource.CreationItems.FirstOrDefault(x => x.Id == _cityId);
+                    SelectedCity = CityItemsSource.FirstOrDefault(x => x.Id == _cityId);
                 }
         }
 
         /// <summary>
-        /// Lists the city's users who have a schedule on the selected date, or today in UTC when no
-        /// date is set. Users without a schedule are left out.
+        /// Lists the city's mobile nurses who have a schedule on the selected date, or today in UTC
+        /// when no date is set. Nurses without a schedule are left out.
         /// </summary>
         private async void InitResponsibleUsers()
         {
             if (SelectedCity == null) return;
-            using (await LoadingOverlay())
+            await ServerCommandWrapperService.ServerCommandWrapperWithBusy(async () =>
             {
 
-                var resultUsers = _userCacheService.GetUsersByCityId(SelectedCity.Id);
+                var resultUsers = (await _scheduleOperationService.GetNurcesForSelectedDay(SelectedCity.Id, SelectedDate ?? DateTime.UtcNow)).Result;
                 if (resultUsers != null && resultUsers.Count > 0)
                 {
-                    var users = new List<UserScheduleVeiw>();
-                    foreach (var user in resultUsers)
-                    {
-                        var schedules =
-                            await _scheduleOperationService.GetCurrentByUserIdAndDate(user.Id, SelectedDate ?? DateTime.UtcNow);
-                        if(schedules == null) continue;
-                        users.Add(new UserScheduleVeiw()
-                        {
-                            Id = user.Id,
-                            Name = user.Name,
-                            Surname = user.Surname,
-                            Patronymic = user.Patronymic,
-                            UserSchedules = schedules.ToList(),
-                            Reserved = schedules.Any(x=>x.IsReserved((SelectedDate ?? DateTime.UtcNow).Date, StartDate??DateTime.MinValue, EndDate??DateTime.MaxValue))
-                        });
-                    }
-                    UserItemsSource = users;
+                    UserItemsSource = resultUsers;
                     // A user already chosen wins. Next comes the user with _responsibleUserId,
                     // then the first in the list.
                     SelectedResponsibleUser = _selectedResponsibleUser ??
@@ -687,7 +420,7 @@ namespace welbeTra.Core.ViewModels.Orders
                 {
                     UserItemsSource = new List<UserScheduleVeiw>();
                 }
-            }
+            });
                 
         }
 
@@ -769,7 +502,7 @@ namespace welbeTra.Core.ViewModels.Orders
             // and does not read SavedSelectedDate.
             set
             {
-                InitSchedules(value);
+                SetWorkScheduleTimes(value);
                 SetProperty(ref _savedSelectedDate, value);
             }
         }
@@ -781,28 +514,11 @@ namespace welbeTra.Core.ViewModels.Orders
         }
 
         /// <summary>
-        /// Same editor as ChooseAddress, but no services are passed, so only the date, length, user
-        /// and address are edited there.
+        /// Opens or closes the calendar of the date field; the date, length and nurse are edited on
+        /// this screen.
         /// </summary>
         public ICommand EditSelectedDateCommand =>
-            _editSelectedDateCommand ?? (_editSelectedDateCommand = new MvxCommand(async () =>
-            {
-                var resultId = await NavigationService.ShowViewModel<OpenCalloutOrderCreationViewModel, OpenCalloutViewModelParameter>(new OpenCalloutViewModelParameter()
-                {
-                    SelectedCalloutAddress = SelectedAddress,
-                    BuildingName = BuildingName,
-                    BuildingNumber = BuildingNumber,
-                    CalloutId = (!string.IsNullOrWhiteSpace(Id))?Id:_calloutAddressId,
-                    CalloutDate = SelectedDate,
-                    AddressComment = AddressComment,
-                    Operation = Operation.Create,
-                    ResponsibleUser = SelectedResponsibleUser,
-                    CalloutLength = SelectedCalloutLength
-                });
-                if (resultId == null) return;
-                _calloutAddressId = resultId;
-                SelectedAddress = await _addressCacheService.GetByIdAsync(resultId);
-            }));
+            _editSelectedDateCommand ?? (_editSelectedDateCommand = new MvxCommand(OnDateClick));
 
         public AddressPOCO SelectedAddress
         {
@@ -836,12 +552,6 @@ namespace welbeTra.Core.ViewModels.Orders
             get => _patientAddresses;
             set => SetProperty(ref _patientAddresses, value);
         }
-        
-        private async void InitializeServices()
-        {
-            var result = _departmentCacheService.GetServicesWithInfo(_departmentId);
-            await Task.CompletedTask;
-        }
 
         public UserView ResponsibleUser
         {
@@ -852,8 +562,8 @@ namespace welbeTra.Core.ViewModels.Orders
         /// Does nothing while CanLoadMore is false, so the last page is not requested again.
         /// </summary>
         public MvxCommand LoadMore => _loadMore ?? (_loadMore = new MvxCommand(async () => {
-            if (CanLoadMore)
-                await GetMore();
+            if (_canLoadMore)
+                OnLoadMoreServices();
         }));
 
         public bool IsMoreLoading
