@@ -1,7 +1,5 @@
-using MvvmCross.Core.ViewModels;
 using System.Collections.Generic;
-using System.Linq;
-using welbeTra.Core.Common.Extensions;
+using welbeTra.Core.Common.Collections;
 using welbeTra.Core.Units.Clinics.DbView;
 using welbeTra.Core.Units.Clinics.Models;
 
@@ -10,102 +8,19 @@ namespace welbeTra.Core.Units.Clinics.Collections
     /// <summary>
     /// Clinic list kept sorted by the given comparer; changes run on the main thread under one lock.
     /// </summary>
-    public class ClinicCollection : MvxObservableCollection<ClinicPOCO>
+    public class ClinicCollection : SortedCollection<ClinicPOCO, ClinicView>
     {
-        readonly object _locker = new object();
-        private readonly IComparer<ClinicPOCO> _comparare;
-
-        public ClinicCollection(IEnumerable<ClinicView> collection, IComparer<ClinicPOCO> comparable)
+        public ClinicCollection(IEnumerable<ClinicView> collection, IComparer<ClinicPOCO> comparable) : base(comparable)
         {
-            _comparare = comparable;
             HandleRange(collection);
         }
 
-        /// <summary>
-        /// Merges rows into the list: new ones are inserted in sort order, changed ones moved to their
-        /// new place.
-        /// </summary>
-        public void HandleRange(IEnumerable<ClinicView> list)
-        {
-            InvokeOnMainThread(() =>
-            {
-                lock (_locker)
-                {
-                    if (TryToInsertAll(list))
-                        return;
+        protected override ClinicPOCO Create(ClinicView view) => new ClinicPOCO(view);
 
-                    foreach (var item in list)
-                    {
-                        var p = this.FirstOrDefault(x => x.Equals(item));
+        protected override bool Matches(ClinicPOCO poco, ClinicView view) => poco.Equals(view);
 
-                        if (p == null)
-                        {
-                            var poco = new ClinicPOCO(item);
-                            var index = this.BinarySearch(poco, _comparare);
-                            // A row whose sort key is already present is not added.
-                            if (index < 0 && ~index <= Count)
-                                Insert(~index, poco);
-                        }
-                        else if (p.NeedUpdate(item))
-                            FindAndInsertItem(p, item);
-                    }
-                }
-            });
-        }
+        protected override bool NeedUpdate(ClinicPOCO poco, ClinicView view) => poco.NeedUpdate(view);
 
-        /// <summary>
-        /// Unknown ids are ignored.
-        /// </summary>
-        public void Remove(IEnumerable<string> ids)
-        {
-            InvokeOnMainThread(() =>
-            {
-                lock (_locker)
-                {
-                    foreach (var id in ids)
-                    {
-                        var item = this.FirstOrDefault(x => x.Id == id);
-                        if (item != null)
-                            Remove(item);
-                    }
-                }
-            });
-        }
-
-        /// <summary>
-        /// On an empty list with more than one row, one sort and bulk add replaces per item insertion.
-        /// </summary>
-        bool TryToInsertAll(IEnumerable<ClinicView> list)
-        {
-            if (Count == 0 && list.Count() > 1)
-            {
-                SortAndInsertPOCO(list.Select(x => new ClinicPOCO(x)).ToList());
-                return true;
-            }
-
-            return false;
-        }
-
-        /// <summary>
-        /// Appends in sorted order; correct only when the list was empty beforehand.
-        /// </summary>
-        void SortAndInsertPOCO(List<ClinicPOCO> list)
-        {
-            list.Sort(_comparare);
-            AddRange(list);
-        }
-
-        /// <summary>
-        /// Replaces the old item with a fresh one from the row, placed by its new sort key.
-        /// </summary>
-        void FindAndInsertItem(ClinicPOCO foundItem, ClinicView view)
-        {
-            RemoveAt(IndexOf(foundItem));
-
-            var poco = new ClinicPOCO(view);
-            var newIndex = this.BinarySearch(poco, _comparare);
-            if (newIndex < 0)
-                Insert(~newIndex, poco);
-        }
+        protected override string IdOf(ClinicPOCO poco) => poco.Id;
     }
 }

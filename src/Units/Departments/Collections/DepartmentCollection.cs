@@ -1,7 +1,6 @@
-using MvvmCross.Core.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
-using welbeTra.Core.Common.Extensions;
+using welbeTra.Core.Common.Collections;
 using welbeTra.Core.Units.Departments.DbViews;
 using welbeTra.Core.Units.Departments.Models;
 
@@ -10,109 +9,25 @@ namespace welbeTra.Core.Units.Departments.Collections
     /// <summary>
     /// Department list kept sorted by the comparer; changes run on the main thread under one lock.
     /// </summary>
-    public class DepartmentCollection : MvxObservableCollection<DepartmentPOCO>
+    public class DepartmentCollection : SortedCollection<DepartmentPOCO, DepartmentView>
     {
-        readonly object _locker = new object();
-        private readonly IComparer<DepartmentPOCO> _comparare;
-
-        public DepartmentCollection(IEnumerable<DepartmentPOCO> collection, IComparer<DepartmentPOCO> comparable)
+        public DepartmentCollection(IEnumerable<DepartmentPOCO> collection, IComparer<DepartmentPOCO> comparable) : base(comparable)
         {
-            _comparare = comparable;
             // Initial items are sorted once and appended, not inserted one by one.
             SortAndInsertPOCO(collection.ToList());
         }
 
-        public DepartmentCollection(IEnumerable<DepartmentView> collection, IComparer<DepartmentPOCO> comparable)
+        public DepartmentCollection(IEnumerable<DepartmentView> collection, IComparer<DepartmentPOCO> comparable) : base(comparable)
         {
-            _comparare = comparable;
             HandleRange(collection);
         }
 
-        /// <summary>
-        /// Merges rows into the list: new ones are inserted in sort order, changed ones moved to their
-        /// new place.
-        /// </summary>
-        public void HandleRange(IEnumerable<DepartmentView> list)
-        {
-            InvokeOnMainThread(() =>
-            {
-                lock (_locker)
-                {
-                    if (TryToInsertAll(list))
-                        return;
+        protected override DepartmentPOCO Create(DepartmentView view) => new DepartmentPOCO(view);
 
-                    foreach (var item in list)
-                    {
-                        var p = this.FirstOrDefault(x => x.Equals(item));
+        protected override bool Matches(DepartmentPOCO poco, DepartmentView view) => poco.Equals(view);
 
-                        if (p == null)
-                        {
-                            var poco = new DepartmentPOCO(item);
-                            var index = this.BinarySearch(poco, _comparare);
-                            // A row whose sort key is already present is not added.
-                            if (index < 0 && ~index <= Count)
-                                Insert(~index, poco);
-                        }
-                        else if (p.NeedUpdate(item))
-                            FindAndInsertItem(p, item);
-                    }
-                }
-            });
-        }
+        protected override bool NeedUpdate(DepartmentPOCO poco, DepartmentView view) => poco.NeedUpdate(view);
 
-        /// <summary>
-        /// Unknown ids are ignored.
-        /// </summary>
-        public void Remove(IEnumerable<string> ids)
-        {
-            InvokeOnMainThread(() =>
-            {
-                lock (_locker)
-                {
-                    foreach (var id in ids)
-                    {
-                        var item = this.FirstOrDefault(x => x.Id == id);
-                        if (item != null)
-                            Remove(item);
-                    }
-                }
-            });
-        }
-
-        /// <summary>
-        /// On an empty list with more than one row, one sort and bulk add replaces per item insertion.
-        /// </summary>
-        bool TryToInsertAll(IEnumerable<DepartmentView> list)
-        {
-            if (Count == 0 && list.Count() > 1)
-            {
-                SortAndInsertPOCO(list.Select(x => new DepartmentPOCO(x)).ToList());
-                return true;
-            }
-
-            return false;
-        }
-
-        /// <summary>
-        /// Appends in sorted order; correct only when the list was empty beforehand.
-        /// </summary>
-        void SortAndInsertPOCO(List<DepartmentPOCO> list)
-        {
-            list.Sort(_comparare);
-            AddRange(list);
-        }
-
-        /// <summary>
-        /// Replaces the old item with a fresh one from the row, placed by its new sort key.
-        /// </summary>
-        void FindAndInsertItem(DepartmentPOCO foundItem, DepartmentView view)
-        {
-            RemoveAt(IndexOf(foundItem));
-
-            var poco = new DepartmentPOCO(view);
-            var newIndex = this.BinarySearch(poco, _comparare);
-            if (newIndex < 0)
-                Insert(~newIndex, poco);
-        }
+        protected override string IdOf(DepartmentPOCO poco) => poco.Id;
     }
 }

@@ -1,7 +1,5 @@
-using MvvmCross.Core.ViewModels;
 using System.Collections.Generic;
-using System.Linq;
-using welbeTra.Core.Common.Extensions;
+using welbeTra.Core.Common.Collections;
 using welbeTra.Core.Units.Materials.DbViews;
 using welbeTra.Core.Units.Materials.Models;
 
@@ -10,132 +8,24 @@ namespace welbeTra.Core.Units.Materials.Collections
 	/// <summary>
 	/// Material list kept sorted by the given comparer; changes run on the main thread under one lock.
 	/// </summary>
-	public class MaterialCollection : MvxObservableCollection<MaterialPOCO>
+	public class MaterialCollection : SortedCollection<MaterialPOCO, MaterialView>
 	{
-		readonly object _locker = new object();
-		private readonly IComparer<MaterialPOCO> _comparare;
-
 		/// <summary>
-		/// Starts empty; HandleRange on an empty list has nothing to insert.
+		/// Starts empty.
 		/// </summary>
-		public MaterialCollection(IComparer<MaterialPOCO> comparable) : this(new List<MaterialView>(), comparable) { }
+		public MaterialCollection(IComparer<MaterialPOCO> comparable) : base(comparable) { }
 
-		public MaterialCollection(IEnumerable<MaterialView> collection, IComparer<MaterialPOCO> comparable)
+		public MaterialCollection(IEnumerable<MaterialView> collection, IComparer<MaterialPOCO> comparable) : base(comparable)
 		{
-			_comparare = comparable;
 			HandleRange(collection);
 		}
 
-		/// <summary>
-		/// Merges rows into the list: new ones are inserted in sort order, changed ones moved to their
-		/// new place.
-		/// </summary>
-		public void HandleRange(IEnumerable<MaterialView> list)
-		{
-			InvokeOnMainThread(() =>
-			{
-				lock (_locker)
-				{
-					if (TryToInsertAll(list))
-						return;
+		protected override MaterialPOCO Create(MaterialView view) => new MaterialPOCO(view);
 
-					foreach (var item in list)
-					{
-						var p = this.FirstOrDefault(x => x.Equals(item));
+		protected override bool Matches(MaterialPOCO poco, MaterialView view) => poco.Equals(view);
 
-						if (p == null)
-						{
-							var poco = new MaterialPOCO(item);
-							var index = this.BinarySearch(poco, _comparare);
-							// A row whose sort key is already present is not added.
-							if (index < 0 && ~index <= Count)
-								Insert(~index, poco);
-						}
-						else if (p.NeedUpdate(item))
-							FindAndInsertItem(p, item);
-					}
-				}
-			});
-		}
+		protected override bool NeedUpdate(MaterialPOCO poco, MaterialView view) => poco.NeedUpdate(view);
 
-		/// <summary>
-		/// Unknown ids are ignored.
-		/// </summary>
-		public void Remove(IEnumerable<string> ids)
-		{
-			InvokeOnMainThread(() =>
-			{
-				lock (_locker)
-				{
-					foreach (var id in ids)
-					{
-						var item = this.FirstOrDefault(x => x.Id == id);
-						if (item != null)
-							Remove(item);
-					}
-				}
-			});
-		}
-
-		/// <summary>
-		/// Hides the base Clear so clearing also runs on the main thread under the lock.
-		/// </summary>
-		public new void Clear()
-		{
-			InvokeOnMainThread(() =>
-			{
-				lock (_locker)
-				{
-					base.Clear();
-				}
-			});
-		}
-
-		/// <summary>
-		/// Inserts in sort order without locking or switching thread; an item comparing equal to an
-		/// existing one is not added.
-		/// </summary>
-		public void InsertItem(MaterialPOCO item)
-		{
-			var newIndex = this.BinarySearch(item, _comparare);
-			if (newIndex < 0)
-				Insert(~newIndex, item);
-		}
-
-		/// <summary>
-		/// On an empty list with more than one row, one sort and bulk add replaces per item insertion.
-		/// </summary>
-		bool TryToInsertAll(IEnumerable<MaterialView> list)
-		{
-			if (Count == 0 && list.Count() > 1)
-			{
-				SortAndInsertPOCO(list.Select(x => new MaterialPOCO(x)).ToList());
-				return true;
-			}
-
-			return false;
-		}
-
-		/// <summary>
-		/// Appends in sorted order; correct only when the list was empty beforehand.
-		/// </summary>
-		void SortAndInsertPOCO(List<MaterialPOCO> list)
-		{
-			list.Sort(_comparare);
-			AddRange(list);
-		}
-
-		/// <summary>
-		/// Replaces the old item with a fresh one from the row, placed by its new sort key.
-		/// </summary>
-		void FindAndInsertItem(MaterialPOCO foundItem, MaterialView view)
-		{
-			RemoveAt(IndexOf(foundItem));
-
-			var poco = new MaterialPOCO(view);
-			var newIndex = this.BinarySearch(poco, _comparare);
-			if (newIndex < 0)
-				Insert(~newIndex, poco);
-		}
+		protected override string IdOf(MaterialPOCO poco) => poco.Id;
 	}
 }
