@@ -69,7 +69,9 @@ namespace welbeTra.Host
         public void SaveFile(byte[] data, FileTypeEnum fileType, string defaultFileName)
         {
             var folder = Directory.CreateDirectory(Path.Combine(dataFolder, "files")).FullName;
-            var name = Path.HasExtension(defaultFileName) ? defaultFileName : $"{defaultFileName}.{fileType.ToString().ToLowerInvariant()}";
+            // Report names carry dates ("01.02.2024"), so only the type's own extension counts as one.
+            var extension = "." + fileType.ToString().ToLowerInvariant();
+            var name = defaultFileName.EndsWith(extension, StringComparison.OrdinalIgnoreCase) ? defaultFileName : defaultFileName + extension;
             File.WriteAllBytes(LastSaved = Path.Combine(folder, name), data);
             output.WriteLine($"[file saved] {LastSaved} ({data.Length} bytes)");
         }

@@ -47,7 +47,8 @@ namespace welbeTra.Stubs.Server
 
         /// <summary>
         /// Title, column heads and rows of a report. Orders count once sent to the lab (proceeded, completed or
-        /// awaiting a barcode fix); refunded services and excluded service codes leave the sums.
+        /// awaiting a barcode fix); refunded services and excluded service codes leave the sums. The nurse report goes
+        /// by the order's responsible nurse, the category report by expense (credit) transfers.
         /// </summary>
         public static (string Title, string[] Head, List<object[]> Rows) Select(string command, JObject d, Store store)
         {
@@ -124,7 +125,7 @@ namespace welbeTra.Stubs.Server
                 case "get_simple_nurse_report":
                 case "get_nurse_report":
                 {
-                    var nurses = orders.Where(o => (int?)store.Get("users", (string)o["creator_id"])?["role"] is 6 or 7).GroupBy(o => (string)o["creator_id"]).ToList();
+                    var nurses = orders.Where(o => (int?)store.Get("users", (string)o["responsible_user_id"])?["role"] is 6 or 7).GroupBy(o => (string)o["responsible_user_id"]).ToList();
                     if (command == "get_nurse_report")
                         return ("Nurses", Head(orderHead, "Nurse"), nurses.SelectMany(g => g.Select(o => OrderRow(o, Person("users", g.Key)))).ToList());
                     return ("Nurses (totals)", new[] { "Nurse", "Orders", "Amount" }, nurses.Select(g => new object[] { Person("users", g.Key), g.Count(), g.Sum(Sum) }).ToList());
@@ -150,7 +151,8 @@ namespace welbeTra.Stubs.Server
                             transfers.Where(t => (string)t["cashbox_sender"] == b).Sum(t => (double?)t["amount"] ?? 0)
                         }).ToList());
                 case "get_money_transfers_category_report":
-                    return ("Money transfers by article", new[] { "Article", "Count", "Amount" }, transfers.GroupBy(t => (string)t["money_article"])
+                    return ("Expenses by article", new[] { "Article", "Count", "Amount" }, transfers.Where(t => Store.Enum(t["money_transfer_type"], "Debit", "Credit", "Transfer") == 1)
+                        .GroupBy(t => (string)t["money_article"])
                         .Select(g => new object[] { Name("transfer_articles", g.Key), g.Count(), g.Sum(t => (double?)t["amount"] ?? 0) }).ToList());
                 default:
                     throw new Commands.Failure(404, "unknown_command");

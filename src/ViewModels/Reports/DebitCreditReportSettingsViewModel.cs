@@ -270,11 +270,11 @@ namespace welbeTra.Core.ViewModels.Reports
                             .GetReportToFile(currentPeriodFrom, currentPeriodTo, SelectedReportType.Type,
                                 SelectedDepartments?.Select(x => x.Id).ToList(), fileType);
                         
-                        // On failure, the server's error message is shown and nothing is saved or
-                        // written.
+                        // On failure the no-data message is shown, as on the mail path (the file
+                        // path carries no error message), and nothing is saved or written.
                         if (!serverResult.OperationSucceeded)
                         {
-                            await AsyncAlertFromResources(string.Format("{0}", serverResult.Result.ErrorMessage));
+                            await AsyncAlertFromResources("NoDataForCurrentPeriodString");
                             return;
                         }
 
