@@ -10,6 +10,7 @@ using MvvmCross.Plugins.Messenger;
 using welbeTra.Core;
 using welbeTra.Core.Common.Abstractions;
 using welbeTra.Core.Common.Database.Abstractions;
+using welbeTra.Core.Common.Network.WS.Abstractions;
 using welbeTra.Core.PlatformAbstractions;
 using welbeTra.Core.Resources;
 using welbeTra.Core.Settings;
@@ -46,7 +47,7 @@ namespace welbeTra.Host
         public SettingsFileService Settings { get; }
         public ConsoleInteractionService Interaction { get; }
         public FolderSaveFileService Files { get; }
-        public NetworkStateService Network { get; } = new NetworkStateService();
+        public NetworkStateService Network { get; private set; } = new NetworkStateService();
         public ConsolePlatformService Platform { get; }
         public SipClientStandIn Phone { get; } = new SipClientStandIn();
         /// <summary>The register keeps its cash and shift across restarts, as a device would.</summary>
@@ -61,6 +62,13 @@ namespace welbeTra.Host
         /// </summary>
         public void Start()
         {
+            if (Navigation != null)
+            {
+                // A restart ends the running app: its live link is closed and let go.
+                var socket = Mvx.Resolve<ISocketAdapterService>();
+                socket.CloseAsync().ContinueWith(_ => (socket as IDisposable)?.Dispose());
+                Network = new NetworkStateService();
+            }
             Mvx.ClearAll();
             Navigation = new MvxNavigationService();
             // A closed screen's view is destroyed, and the view calls its view model's OnDestroy.
