@@ -10,7 +10,7 @@ namespace welbeTra.Host
 {
     public class ScreenConsole(Launcher launcher, TextWriter output)
     {
-        public const string Help = "show | list P | set P value | pick P ListP i | run C [arg] | row ListP i C [arg] | call M [args] | back | wait ms | quit   (arg: text, or @ListP[i] for a row)";
+        public const string Help = "show | list P | set P value | pick P ListP i | run C [arg] | row ListP i C [arg] | call M [args] | back | wait ms | quit   (P may be a path such as MenuItemsSource[2].SubItems; arg: text, or @ListP[i] for a row)";
 
         private object Screen => launcher.Current;
 
@@ -30,11 +30,12 @@ namespace welbeTra.Host
                     case "show": Show(); break;
                     case "help": output.WriteLine(Help); break;
                     case "list": List(Value(Screen, rest)); break;
-                    case "set": { var (p, v) = Split(rest); SetValue(Screen, p, v); break; }
+                    case "set": { var (p, v) = Split(rest); var (o, n) = Owner(p); SetValue(o, n, v); break; }
                     case "pick":
                     {
                         var a = rest.Split(' ');
-                        SetObject(Screen, a[0], Item(Value(Screen, a[1]), int.Parse(a[2])));
+                        var (o, n) = Owner(a[0]);
+                        SetObject(o, n, Item(Value(Screen, a[1]), int.Parse(a[2])));
                         break;
                     }
                     case "run": { var (c, arg) = Split(rest); await Run(Screen, c, arg); break; }
@@ -80,10 +81,18 @@ namespace welbeTra.Host
         {
             var command = (ICommand)Value(target, name) ?? throw new InvalidOperationException($"{name} is null");
             var parameter = Argument(command.GetType().GetGenericArguments().FirstOrDefault() ?? typeof(string), arg);
-            if (command is MvxAsyncCommandBase asyncCommand)
-                await asyncCommand.ExecuteAsync(parameter);
-            else
+            if (command is not MvxAsyncCommandBase asyncCommand)
+            {
                 command.Execute(parameter);
+                return;
+            }
+            var screen = Screen;
+            var running = asyncCommand.ExecuteAsync(parameter);
+            // A command waiting on a screen it opened (for its result) hands the prompt to that screen.
+            while (!running.IsCompleted && (Screen == screen || !launcher.Navigation.Stack.Contains(screen)))
+                await Task.WhenAny(running, Task.Delay(20));
+            if (running.IsCompleted)
+                await running;
         }
 
         private async Task Call(object target, string name, string args)
@@ -124,8 +133,28 @@ namespace welbeTra.Host
             return System.Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// The object holding the last property of a path, and that property's name.
+        /// </summary>
+        private (object, string) Owner(string path)
+        {
+            var dot = path.LastIndexOf('.');
+            return dot < 0 ? (Screen, path) : (Value(Screen, path[..dot]), path[(dot + 1)..]);
+        }
+
+        /// <summary>
+        /// A property, or a path into nested rows such as MenuItemsSource[2].SubItems.
+        /// </summary>
         private static object Value(object target, string name)
-            => (target?.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).GetValue(target);
+        {
+            foreach (var part in name.Split('.'))
+            {
+                var open = part.IndexOf('[');
+                target = (target?.GetType().GetProperty(open < 0 ? part : part[..open]) ?? throw new InvalidOperationException($"no property {name}")).GetValue(target);
+                if (open >= 0) target = Item(target, int.Parse(part[(open + 1)..^1]));
+            }
+            return target;
+        }
 
         private static object Item(object list, int index) => ((IEnumerable)list).Cast<object>().ElementAt(index);
 

@@ -58,7 +58,10 @@ namespace welbeTra.Devices
         /// </summary>
         public double Cash { get; private set; }
 
-        public DateTime? ShiftStart { get; private set; }
+        /// <summary>
+        /// When the open shift began; a test may move it back to play a shift left open since yesterday.
+        /// </summary>
+        public DateTime? ShiftStart { get; set; }
 
         public bool ShiftOpen => ShiftStart.HasValue;
 

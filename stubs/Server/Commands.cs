@@ -616,7 +616,8 @@ namespace welbeTra.Stubs.Server
 
         /// <summary>
         /// add_order_refund/add_callout_order_refund: stores the refund and marks the refunded services of its
-        /// order, whose refund type becomes Full when nothing is left.
+        /// order, whose refund type becomes Full when nothing is left. Only the refund is pushed: its handler
+        /// marks the services and works out the refund type on each desk (the order comes with the next sync).
         /// </summary>
         private JObject Refund(Call c, JObject data)
         {
@@ -636,7 +637,7 @@ namespace welbeTra.Stubs.Server
             if (((double?)refund["amount"] ?? 0) == 0)
                 refund["amount"] = services.Where(s => refunded.Contains((string)s["id"])).Sum(s => (double?)s["amount"] ?? 0);
             refund = Save("order_refunds", refund);
-            Save("orders", order);
+            _store.Put("orders", order);
             PushEarning((string)order["department_id"]);
             return Stamp(refund);
         }

@@ -178,10 +178,10 @@ namespace welbeTra.Core.ViewModels.Financial
                             // failed query never replaces the stored state.
                             SaveFinancialState();
                             
-                            // After page 0 has loaded, the next LoadMore asks for page 1. This
-                            // counter is not reset here, so a second applied filter continues from
-                            // where the previous counter stood.
-                            _currentPage += 1;
+                            // After page 0 has loaded, the next LoadMore asks for page 1, and
+                            // paging starts again for the new filter.
+                            _currentPage = 1;
+                            _canLoadMore = true;
                         }
                     });
                 });
@@ -296,8 +296,7 @@ namespace welbeTra.Core.ViewModels.Financial
 
                             _currentPage += 1;
 
-                            // A page with zero items ends paging for the life of this view model.
-                            // Nothing here sets it back to true.
+                            // A page with zero items ends paging until the next applied filter.
                             if (result.Result == 0) _canLoadMore = false;
                         }
                     });
