@@ -10,7 +10,7 @@ namespace welbeTra.Host
 {
     public class ScreenConsole(Launcher launcher, TextWriter output)
     {
-        public const string Help = "show | list P | set P value | pick P ListP i | run C [arg] | row ListP i C [arg] | call M [args] | back | wait ms | quit   (P may be a path such as MenuItemsSource[2].SubItems; arg: text, or @ListP[i] for a row)";
+        public const string Help = "show | list P | set P value | pick P ListP i | choose P ListP i j.. | run C [arg] | row ListP i C [arg] | call M [args] | back | wait ms | quit   (P may be a path such as MenuItemsSource[2].SubItems; arg: text, or @ListP[i] for a row)";
 
         private object Screen => launcher.Current;
 
@@ -36,6 +36,19 @@ namespace welbeTra.Host
                         var a = rest.Split(' ');
                         var (o, n) = Owner(a[0]);
                         SetObject(o, n, Item(Value(Screen, a[1]), int.Parse(a[2])));
+                        break;
+                    }
+                    case "choose":
+                    {
+                        // A list box with several rows picked sets its selection list.
+                        var a = rest.Split(' ');
+                        var (o, n) = Owner(a[0]);
+                        var property = o.GetType().GetProperty(n) ?? throw new InvalidOperationException($"no property {n}");
+                        var type = property.PropertyType;
+                        var chosen = (IList)Activator.CreateInstance(type.IsInterface ? typeof(List<>).MakeGenericType(type.GetGenericArguments()) : type);
+                        foreach (var index in a.Skip(2))
+                            chosen.Add(Item(Value(Screen, a[1]), int.Parse(index)));
+                        property.SetValue(o, chosen);
                         break;
                     }
                     case "run": { var (c, arg) = Split(rest); await Run(Screen, c, arg); break; }
