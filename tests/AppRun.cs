@@ -66,6 +66,17 @@ namespace welbeTra.Core.Tests
             return condition();
         }
 
+        /// <summary>
+        /// Stops the server stand-in, runs whileDown, then starts a fresh one (seed store) on the same port.
+        /// </summary>
+        public async Task RestartServerAsync(Func<Task> whileDown)
+        {
+            var port = new Uri(Server.BaseUri).Port;
+            await Server.StopAsync();
+            await whileDown();
+            Server = await ServerApp.StartAsync(port);
+        }
+
         public async ValueTask DisposeAsync()
         {
             await Server.StopAsync();

@@ -35,7 +35,8 @@ namespace welbeTra.Core.Handlers
                 // Zone rows for this user are deleted before inserting, so only the zone from this
                 // payload remains.
                 await syncDataContextService.ServiceZoneEntitySyncService.Delete(new List<string>() { user.Id }).ConfigureAwait(false);
-                await syncDataContextService.ServiceZoneEntitySyncService.InsertOrUpdate(new List<ServiceZoneEntity>() { ServiceZoneMapper.ToEntity(user.ServiceZone, user.Id) }).ConfigureAwait(false);
+                if (user.ServiceZone != null)
+                    await syncDataContextService.ServiceZoneEntitySyncService.InsertOrUpdate(new List<ServiceZoneEntity>() { ServiceZoneMapper.ToEntity(user.ServiceZone, user.Id) }).ConfigureAwait(false);
 
                 // With no profile in the payload, the stored profile is left as it was rather than
                 // cleared.

@@ -14,6 +14,7 @@ namespace welbeTra.Core.Units.Orders.Entities
         /// Primary key.
         /// </summary>
         /// <value><see cref="OrderTubeEntity.Id"/></value>
+        [System.ComponentModel.DataAnnotations.Key]
         public string Id { get; set; }
 
         /// <summary>
