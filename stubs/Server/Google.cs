@@ -49,14 +49,17 @@ namespace welbeTra.Stubs.Server
         }
 
         /// <summary>
-        /// Place Autocomplete: places whose description holds every word of input; types=(cities) keeps cities only.
+        /// Place Autocomplete: places whose description holds every word of input (a name of the country in any
+        /// language, settings "country_names", holds for every place); types=(cities) keeps cities only.
         /// </summary>
         public static JObject Autocomplete(Store store, string input, string language, string types)
         {
             var words = (input ?? "").ToLowerInvariant().Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)
                 return new JObject { ["predictions"] = new JArray(), ["status"] = "INVALID_REQUEST" };
-            var found = Places(store, language).Where(p => (types != "(cities)" || p.IsCity) && words.All(w => p.Description.ToLowerInvariant().Contains(w)))
+            var countryNames = Store.Strings(store.Settings["country_names"]).Select(n => n.ToLowerInvariant()).ToList();
+            var found = Places(store, language).Where(p => (types != "(cities)" || p.IsCity)
+                    && words.All(w => p.Description.ToLowerInvariant().Contains(w) || countryNames.Contains(w)))
                 .Take(5).Select(p =>
                 {
                     var offset = 0;

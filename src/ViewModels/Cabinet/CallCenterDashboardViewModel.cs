@@ -31,6 +31,7 @@ using welbeTra.Core.Units.Orders.Models;
 using welbeTra.Core.Units.Orders.Services.Abstractions;
 using welbeTra.Core.Units.Patients.Entities;
 using welbeTra.Core.Units.Profile.Abstractions;
+using welbeTra.Core.Units.Sip.Services.Abstractions;
 using welbeTra.Core.Units.Users.DbViews;
 using welbeTra.Core.Units.WorkSchedules.Enums;
 using welbeTra.Core.Units.WorkSchedules.Models;
@@ -80,6 +81,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 		private bool _isLoading;
 		private bool _searchInHistory;
 		private readonly IOrdersSearchService _ordersSearchService;
+		private readonly ISipClientService _sipClientService;
 
 		public CallCenterDashboardViewModel(ISynchronizeService synchronizeService, IUserCacheService userCacheService,
 			IDepartmentCacheService departmentCacheService, ICompanyCacheService companyCacheService,
@@ -89,7 +91,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 			IGoogleAddressAutoCompleteService addressAutoCompleteService, IGoogleGeocodeService googleGeocodeService,
 			IWorkScheduleOperationService workScheduleOperationService, ICalloutCacheService calloutCacheService,
 			IOrderCacheService orderCacheService, ICalloutOperationService calloutOperationService,
-			IOrdersSearchService ordersSearchService)
+			IOrdersSearchService ordersSearchService, ISipClientService sipClientService)
 			: base(notificationHubService, platformService, networkAccessibilityService)
 		{
 			_synchronizeService = synchronizeService;
@@ -113,6 +115,11 @@ namespace welbeTra.Core.ViewModels.Cabinet
 			_notificationHubService.OnOrdersChanged += OrdersChanged;
 			_notificationHubService.OnOrdersDeleted += OrderDeleted;
 			_notificationHubService.OnCalloutDeleted += CalloutDeleted;
+			_sipClientService = sipClientService;
+			_sipClientService.IncomingCall += SipIncomingCall;
+			_sipClientService.CallAnswer += SipCallAnswered;
+			_sipClientService.CallEnded += SipCallEnded;
+			_sipClientService.Subscribe();
 		}
 
 		private void CalloutDeleted(object sender, string e)
@@ -1426,6 +1433,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 		public IMvxAsyncCommand RejectCallCommand => _rejectCallCommand ?? (_rejectCallCommand =
 			                                             new MvxAsyncCommand(async () =>
 			                                             {
+				                                             _sipClientService.RejectCall();
 			                                             }));
 
 		private MvxAsyncCommand _answerCallCommand;
@@ -1433,6 +1441,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 		public IMvxAsyncCommand AnswerCallCommand => _answerCallCommand ?? (_answerCallCommand =
 			                                             new MvxAsyncCommand(async () =>
 			                                             {
+				                                             _sipClientService.AnswerCall();
 			                                             }));
 
 		private bool _isIncomingCall;
@@ -1486,6 +1495,10 @@ namespace welbeTra.Core.ViewModels.Cabinet
 			_notificationHubService.OnOrdersDeleted -= OrderDeleted;
 			_notificationHubService.OnWorkScheduleChanged -= ScheduleChanged;
 			_departmentObserverService.Unsubscribe();
+			_sipClientService.IncomingCall -= SipIncomingCall;
+			_sipClientService.CallAnswer -= SipCallAnswered;
+			_sipClientService.CallEnded -= SipCallEnded;
+			_sipClientService.Unsubscribe();
 		}
 	}
 }

@@ -59,15 +59,15 @@ namespace welbeTra.Core.ViewModels.General
         }
 
         /// <summary>
-        /// Built lazily and cached, so every binding shares one command instance; the action does
-        /// nothing.
+        /// Built lazily and cached, so every binding shares one command instance; it dials the
+        /// caller number shown.
         /// </summary>
         public IMvxCommand CallCommand
         {
             get
             {
 				return _callCommand ?? (_callCommand = new MvxCommand (() => {
-					
+					_sipClientService.Call(CallerId);
 				}));
               
             }
@@ -78,7 +78,10 @@ namespace welbeTra.Core.ViewModels.General
             get
             {
 				return _endCallCommand ?? (_endCallCommand = new MvxCommand (() => {
-					
+					// A call still ringing out is cancelled, one in progress is hung up; the
+					// client ignores whichever does not apply.
+					_sipClientService.CancelCall();
+					_sipClientService.HangupCall();
 				}));
             }
         }
