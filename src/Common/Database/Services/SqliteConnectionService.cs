@@ -151,7 +151,8 @@ namespace welbeTra.Core.Common.Database.Services
         /// <summary>
         /// Adds what the code's own SQL relies on beyond SQLite's built-ins: the UTF8CI collation,
         /// a LIKE that ignores case in any alphabet (the built-in one only does it for ASCII),
-        /// RAWNUMBER, the digits of a phone number, and FullName. Then creates the missing entity tables.
+        /// RAWNUMBER, the digits of a phone number, and FullName, a person's name parts joined.
+        /// Then creates the missing entity tables.
         /// </summary>
         private SqliteConnection Open()
         {
@@ -214,9 +215,9 @@ namespace welbeTra.Core.Common.Database.Services
             using (var command = Command(connection, sql, args))
             using (var reader = command.ExecuteReader())
             {
-                // A name repeated by "SELECT *" over a join is read from its first column, the selected table's.
-                var names = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToArray();
-                var properties = names.Select((name, i) => Array.FindIndex(names, n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) == i ? map.Find(name) : null).ToArray();
+                // A name repeated by a joined table (SELECT * ... JOIN) keeps the first table's value.
+                var names = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
+                var properties = names.Select((name, i) => names.FindIndex(x => string.Equals(x, name, StringComparison.OrdinalIgnoreCase)) == i ? map.Find(name) : null).ToArray();
                 var result = new List<T>();
                 while (reader.Read())
                 {
