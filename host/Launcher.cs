@@ -15,6 +15,7 @@ using welbeTra.Core.Resources;
 using welbeTra.Core.Settings;
 using welbeTra.Core.Units.Fr.Services.Abstractions;
 using welbeTra.Core.Units.Sip.Services.Abstractions;
+using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Devices;
 
 namespace welbeTra.Host
@@ -62,6 +63,15 @@ namespace welbeTra.Host
         {
             Mvx.ClearAll();
             Navigation = new MvxNavigationService();
+            // A closed screen's view is destroyed, which ends its view model's subscriptions.
+            var shown = Array.Empty<IMvxViewModel>();
+            Navigation.StackChanged += (s, e) =>
+            {
+                var now = Navigation.Stack.ToArray();
+                foreach (var closed in shown.Except(now).OfType<BaseViewModel>())
+                    closed.OnDestroy();
+                shown = now;
+            };
             Mvx.RegisterSingleton<IMvxNavigationService>(Navigation);
             Mvx.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
             Mvx.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader());

@@ -10,7 +10,7 @@ namespace welbeTra.Host
 {
     public class ScreenConsole(Launcher launcher, TextWriter output)
     {
-        public const string Help = "show | list P | set P value | pick P ListP i | run C [arg] | row ListP i C [arg] | call M [args] | back | wait ms | quit   (arg: text, or @ListP[i] for a row)";
+        public const string Help = "show | list P | set P value | pick P ListP i | run C [arg] | row ListP i C [arg] | call M [args] | back | wait ms | quit   (P: a property or a path A.B; arg: text, or @ListP[i] for a row)";
 
         private object Screen => launcher.Current;
 
@@ -81,7 +81,7 @@ namespace welbeTra.Host
             var command = (ICommand)Value(target, name) ?? throw new InvalidOperationException($"{name} is null");
             var parameter = Argument(command.GetType().GetGenericArguments().FirstOrDefault() ?? typeof(string), arg);
             if (command is MvxAsyncCommandBase asyncCommand)
-                await asyncCommand.ExecuteAsync(parameter);
+                await UntilDoneOrShown(() => asyncCommand.ExecuteAsync(parameter));
             else
                 command.Execute(parameter);
         }
@@ -90,8 +90,34 @@ namespace welbeTra.Host
         {
             var values = string.IsNullOrEmpty(args) ? Array.Empty<string>() : args.Split(' ');
             var method = target.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == values.Length);
-            var result = method.Invoke(target, method.GetParameters().Select((p, i) => Argument(p.ParameterType, values[i])).ToArray());
-            if (result is Task task) await task;
+            await UntilDoneOrShown(() => method.Invoke(target, method.GetParameters().Select((p, i) => Argument(p.ParameterType, values[i])).ToArray()) as Task ?? Task.CompletedTask);
+        }
+
+        /// <summary>
+        /// Waits for the work, or only until it shows a new screen: work that waits for a screen's result
+        /// leaves the user on that screen.
+        /// </summary>
+        private async Task UntilDoneOrShown(Func<Task> start)
+        {
+            var shown = new TaskCompletionSource();
+            var before = launcher.Navigation.Stack;
+            EventHandler changed = (s, e) =>
+            {
+                if (launcher.Current is { } top && !before.Contains(top))
+                    shown.TrySetResult();
+            };
+            launcher.Navigation.StackChanged += changed;
+            try
+            {
+                var running = start();
+                await Task.WhenAny(running, shown.Task);
+                if (running.IsCompleted)
+                    await running;
+            }
+            finally
+            {
+                launcher.Navigation.StackChanged -= changed;
+            }
         }
 
         private object Argument(Type type, string text)
@@ -107,12 +133,16 @@ namespace welbeTra.Host
 
         private static void SetValue(object target, string name, string text)
         {
+            (target, name) = Owner(target, name);
             var property = target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}");
             property.SetValue(target, Convert(property.PropertyType, text));
         }
 
         private static void SetObject(object target, string name, object value)
-            => (target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).SetValue(target, value);
+        {
+            (target, name) = Owner(target, name);
+            (target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).SetValue(target, value);
+        }
 
         private static object Convert(Type type, string text)
         {
@@ -125,7 +155,19 @@ namespace welbeTra.Host
         }
 
         private static object Value(object target, string name)
-            => (target?.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).GetValue(target);
+        {
+            (target, name) = Owner(target, name);
+            return (target?.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).GetValue(target);
+        }
+
+        /// <summary>
+        /// "A.B.C" names property C of the screen's A.B (what a view binds to a nested path).
+        /// </summary>
+        private static (object, string) Owner(object target, string path)
+        {
+            var dot = path.LastIndexOf('.');
+            return dot < 0 ? (target, path) : (Value(target, path[..dot]), path[(dot + 1)..]);
+        }
 
         private static object Item(object list, int index) => ((IEnumerable)list).Cast<object>().ElementAt(index);
 

@@ -275,7 +275,16 @@ namespace welbeTra.Stubs.Server
             On("save_order", c => new JObject { ["last_updated"] = SaveOrder(c, c.D, null)["updated"] });
             On("proceed_order", c =>
             {
-                CheckBarcode(c.D, (long?)c.D["barcode"] ?? 0);
+                try
+                {
+                    CheckBarcode(c.D, (long?)c.D["barcode"] ?? 0);
+                }
+                catch (Failure)
+                {
+                    // The order is kept for a barcode fix (update_order_barcode).
+                    SaveOrder(c, c.D, BarcodeFix);
+                    throw;
+                }
                 var order = SaveOrder(c, c.D, Proceeded);
                 PushEarning((string)order["department_id"]);
                 return new JObject { ["time"] = order["updated"] };
@@ -327,17 +336,19 @@ namespace welbeTra.Stubs.Server
             On("preanalytics", c =>
             {
                 var codes = Store.Strings(c.D["service_codes"]);
-                var serviceIds = _store.Where("services", s => codes.Contains((string)s["code"])).Select(s => (string)s["id"]).ToList();
+                var services = _store.Where("services", s => codes.Contains((string)s["code"]));
+                var serviceIds = services.Select(s => (string)s["id"]).ToList();
                 var tubes = _store.Where("department_service_info", i => serviceIds.Contains((string)i["service_id"])
                                                                         && (string)i["department_id"] == (string)c.D["department_id"] && (bool?)i["deleted"] != true)
                     .SelectMany(i => Store.Strings(i["material_ids"])).GroupBy(id => id)
                     .Select(g => (Material: _store.Get("materials", g.Key), Count: g.Count())).Where(t => t.Material != null)
                     .Select(t => new JObject
                     {
-                        ["id"] = t.Material["id"], ["ext_id"] = int.TryParse((string)t.Material["ext_id"], out var ext) ? ext : 0,
+                        ["ext_id"] = int.TryParse((string)t.Material["ext_id"], out var ext) ? ext : 0,
                         ["name"] = t.Material["name"], ["color"] = t.Material["color"], ["quantity"] = t.Count
                     });
-                return new JObject { ["questions"] = new JArray(), ["tubes"] = new JArray(tubes) };
+                var questions = services.SelectMany(s => (s["preanalytic_questions"] as JArray ?? new JArray()).Select(q => q.DeepClone()));
+                return new JObject { ["questions"] = new JArray(questions), ["tubes"] = new JArray(tubes) };
             });
             On("get_order_result", c =>
             {
@@ -467,7 +478,11 @@ namespace welbeTra.Stubs.Server
             On("get_work_schedules", c =>
             {
                 DateTime from = Store.Date(c.D["from"])?.Date ?? DateTime.MinValue, to = Store.Date(c.D["to"])?.Date ?? DateTime.MaxValue;
-                return new JObject { ["work_schedules"] = Schedules(Store.Strings(c.D["user_ids"]), day => day >= from && day <= to) };
+                var schedules = Schedules(Store.Strings(c.D["user_ids"]), day => day >= from && day <= to);
+                // Only users who work in the period are listed.
+                foreach (var idle in schedules.Properties().Where(p => !p.Value.HasValues).ToList())
+                    idle.Remove();
+                return new JObject { ["work_schedules"] = schedules };
             });
             On("save_work_schedules", c =>
             {

@@ -49,14 +49,17 @@ namespace welbeTra.Stubs.Server
         }
 
         /// <summary>
-        /// Place Autocomplete: places whose description holds every word of input; types=(cities) keeps cities only.
+        /// Place Autocomplete: places whose description holds every word of input but the country's names; types=(cities)
+        /// keeps cities only.
         /// </summary>
         public static JObject Autocomplete(Store store, string input, string language, string types)
         {
             var words = (input ?? "").ToLowerInvariant().Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)
                 return new JObject { ["predictions"] = new JArray(), ["status"] = "INVALID_REQUEST" };
-            var found = Places(store, language).Where(p => (types != "(cities)" || p.IsCity) && words.All(w => p.Description.ToLowerInvariant().Contains(w)))
+            // The country may be named in any language (the client writes "Украина").
+            var country = Store.Strings(store.Settings["country_names"]).Select(n => n.ToLowerInvariant()).ToList();
+            var found = Places(store, language).Where(p => (types != "(cities)" || p.IsCity) && words.All(w => country.Contains(w) || p.Description.ToLowerInvariant().Contains(w)))
                 .Take(5).Select(p =>
                 {
                     var offset = 0;

@@ -209,6 +209,7 @@ namespace welbeTra.Core.ViewModels.Orders
             await order.Initialize(_departmentId);
             order.Id = Guid.NewGuid().ToString();
             order.Status = OrderStatuses.NewOrder;
+            order.RefundType = OrderRefundType.Default;
             foreach (var orderService in order.OrderServiceItemsSource)
             {
                 orderService.Id = Guid.NewGuid().ToString();

@@ -13,6 +13,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Data.Sqlite;
 using welbeTra.Core.Common.Database.Abstractions;
+using welbeTra.Core.Helpers;
 using welbeTra.Core.Settings;
 
 namespace welbeTra.Core.Common.Database.Services
@@ -149,8 +150,9 @@ namespace welbeTra.Core.Common.Database.Services
 
         /// <summary>
         /// Adds what the code's own SQL relies on beyond SQLite's built-ins: the UTF8CI collation,
-        /// a LIKE that ignores case in any alphabet (the built-in one only does it for ASCII) and
-        /// RAWNUMBER, the digits of a phone number. Then creates the missing entity tables.
+        /// a LIKE that ignores case in any alphabet (the built-in one only does it for ASCII),
+        /// RAWNUMBER, the digits of a phone number, and FullName, a person's name parts joined.
+        /// Then creates the missing entity tables.
         /// </summary>
         private SqliteConnection Open()
         {
@@ -160,6 +162,7 @@ namespace welbeTra.Core.Common.Database.Services
             connection.CreateCollation("UTF8CI", (x, y) => CultureInfo.InvariantCulture.CompareInfo.Compare(x, y, CompareOptions.IgnoreCase));
             connection.CreateFunction<string, string, bool?>("like", Like, true);
             connection.CreateFunction<string, string>("RAWNUMBER", x => x == null ? null : new string(x.Where(char.IsDigit).ToArray()), true);
+            connection.CreateFunction<string, string, string, string>("FullName", FullNameHelper.GetFullName, true);
 
             foreach (var map in EntityMaps.Value)
             {
@@ -212,7 +215,9 @@ namespace welbeTra.Core.Common.Database.Services
             using (var command = Command(connection, sql, args))
             using (var reader = command.ExecuteReader())
             {
-                var properties = Enumerable.Range(0, reader.FieldCount).Select(i => map.Find(reader.GetName(i))).ToArray();
+                // A name repeated by a joined table (SELECT * ... JOIN) keeps the first table's value.
+                var names = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
+                var properties = names.Select((name, i) => names.FindIndex(x => string.Equals(x, name, StringComparison.OrdinalIgnoreCase)) == i ? map.Find(name) : null).ToArray();
                 var result = new List<T>();
                 while (reader.Read())
                 {

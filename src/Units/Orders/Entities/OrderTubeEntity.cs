@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
 namespace welbeTra.Core.Units.Orders.Entities
@@ -14,6 +15,7 @@ namespace welbeTra.Core.Units.Orders.Entities
         /// Primary key.
         /// </summary>
         /// <value><see cref="OrderTubeEntity.Id"/></value>
+        [Key]
         public string Id { get; set; }
 
         /// <summary>

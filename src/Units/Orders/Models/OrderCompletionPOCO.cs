@@ -4,9 +4,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
+using MvvmCross.Plugins.Messenger;
 using welbeTra.Core.Common.Database.DbView;
 using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Common.Models;
+using welbeTra.Core.Common.Models.Messages;
 using welbeTra.Core.Helpers;
 using welbeTra.Core.Units.Discounts.DbViews;
 using welbeTra.Core.Units.Discounts.Models;
@@ -88,15 +90,19 @@ namespace welbeTra.Core.Units.Orders.Models
 
         private PatientFioView _selectedPatient;
         /// <summary>
-        /// Also sets PatientId, which the callout save links to the address.
+        /// Also sets PatientId, which the callout save links to the address. A different patient is
+        /// announced, so the callout lists the new patient's addresses.
         /// </summary>
         public PatientFioView SelectedPatient
         {
             get => _selectedPatient;
             set
             {
+                var oldPatientId = PatientId;
                 SetProperty(ref _selectedPatient, value);
                 PatientId = value?.Id;
+                if (oldPatientId != PatientId)
+                    Mvx.Resolve<IMvxMessenger>().Publish(new PatientChangedMessage(this, oldPatientId, PatientId));
             }
         }
 
@@ -105,6 +111,54 @@ namespace welbeTra.Core.Units.Orders.Models
         {
             get => _selectedDoctor;
             set => SetProperty(ref _selectedDoctor, value);
+        }
+
+        #endregion
+
+        #region Patient and doctor search
+
+        private string _patientAutocompleteText;
+        /// <summary>
+        /// Three or more characters list the matching patients of the local cache.
+        /// </summary>
+        public string PatientAutocompleteText
+        {
+            get => _patientAutocompleteText;
+            set
+            {
+                SetProperty(ref _patientAutocompleteText, value);
+                if (value?.Length >= 3)
+                    SearchPatients(value);
+            }
+        }
+
+        private MvxObservableCollection<PatientFioView> _patientsAutocomplete;
+        public MvxObservableCollection<PatientFioView> PatientsAutocomplete
+        {
+            get => _patientsAutocomplete;
+            set => SetProperty(ref _patientsAutocomplete, value);
+        }
+
+        private string _doctorAutocompleteText;
+        /// <summary>
+        /// Three or more characters list the matching doctors of the local cache.
+        /// </summary>
+        public string DoctorAutocompleteText
+        {
+            get => _doctorAutocompleteText;
+            set
+            {
+                SetProperty(ref _doctorAutocompleteText, value);
+                if (value?.Length >= 3)
+                    SearchDoctors(value);
+            }
+        }
+
+        private MvxObservableCollection<DoctorFioView> _doctorsAutocomplete;
+        public MvxObservableCollection<DoctorFioView> DoctorsAutocomplete
+        {
+            get => _doctorsAutocomplete;
+            set => SetProperty(ref _doctorsAutocomplete, value);
         }
 
         #endregion
@@ -230,6 +284,27 @@ namespace welbeTra.Core.Units.Orders.Models
 
         #endregion
 
+        #region Commands
+
+        /// <summary>
+        /// Asks the callout to add a fresh copy of this order as a new tab.
+        /// </summary>
+        public IMvxAsyncCommand RepeatOrderCommand => _repeatOrderCommand ??
+            (_repeatOrderCommand = new MvxAsyncCommand(async () =>
+                Mvx.Resolve<IMvxMessenger>().Publish(new RepeatCalloutOrderMessage(this))));
+
+        /// <summary>
+        /// Asks the callout to refund this order.
+        /// </summary>
+        public IMvxAsyncCommand RefundOrderCommand => _refundOrderCommand ??
+            (_refundOrderCommand = new MvxAsyncCommand(async () =>
+                Mvx.Resolve<IMvxMessenger>().Publish(new RefundCalloutOrderMessage(this, Id))));
+
+        private MvxAsyncCommand _repeatOrderCommand;
+        private MvxAsyncCommand _refundOrderCommand;
+
+        #endregion
+
         #region Methods
 
         /// <summary>
@@ -273,6 +348,8 @@ namespace welbeTra.Core.Units.Orders.Models
             DiscountAmount = order.DiscountAmount;
             TotalWorkingDays = order.WorkingDays;
 
+            // The stored patient is no change of patient.
+            PatientId = order.PatientId;
             if (!string.IsNullOrEmpty(order.PatientId))
                 SelectedPatient = await Mvx.Resolve<IPatientCacheService>().GetPatientForOrder(order.PatientId);
             PatientId = order.PatientId;
@@ -294,12 +371,15 @@ namespace welbeTra.Core.Units.Orders.Models
         }
 
         /// <summary>
-        /// Saves the order as a draft: a new order gets its id and becomes SavedOrder.
+        /// Saves the order as a draft: a new order gets its id and becomes SavedOrder. The desk lists
+        /// orders by execution time, so a draft is listed on the day it was saved.
         /// </summary>
         public async Task SaveOrder()
         {
             if (string.IsNullOrEmpty(Id))
                 Id = Guid.NewGuid().ToString();
+
+            ExecutionDateTime = DateConvertor.GetCurrentTimeInUtc;
 
             if (Status == OrderStatuses.NewOrder)
                 Status = OrderStatuses.SavedOrder;
@@ -366,6 +446,18 @@ namespace welbeTra.Core.Units.Orders.Models
             await Mvx.Resolve<IDiscountCounterService>()
                 .CalculateOrderServicesDiscount(await GetOrderDiscount(), OrderServiceItemsSource.ToList(), DepartmentId);
             CalculateTotals();
+        }
+
+        private async void SearchPatients(string query)
+        {
+            var patients = await Mvx.Resolve<IPatientCacheService>().SearchPatientsForAutoComplete(query);
+            PatientsAutocomplete = new MvxObservableCollection<PatientFioView>(patients);
+        }
+
+        private async void SearchDoctors(string query)
+        {
+            var doctors = await Mvx.Resolve<IDoctorCacheService>().SearchDoctorsForAutoComplete(query);
+            DoctorsAutocomplete = new MvxObservableCollection<DoctorFioView>(doctors);
         }
 
         private void CalculateTotals()

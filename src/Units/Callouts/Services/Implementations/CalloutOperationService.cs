@@ -175,22 +175,23 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
             }
 
             // The local rows are only removed once the server confirmed the deletion. On failure
-            // the error key is returned and nothing local changes.
+            // the error key is returned and nothing local changes. The order links are read
+            // before they are deleted.
+            var calloutOrders = await _calloutOrderCacheService.GetCalloutOrders(id);
+
             await _syncDataContextService.CalloutEntitySyncService.Delete(new List<string>() { id });
 
             await _syncDataContextService.CalloutOrderEntitySyncService.Delete(new List<string>() { id });
 
             await _syncDataContextService.CalloutServiceEntitySyncService.Delete(new List<string>() { id });
 
-            var calloutOrders = await _calloutOrderCacheService.GetCalloutOrders(id);
-
             await _syncDataContextService
                 .OrderEntitySyncService
-                .Delete(calloutOrders.Select(x => x.Id).ToList());
+                .Delete(calloutOrders.Select(x => x.OrderId).ToList());
 
             await _syncDataContextService
                 .OrderServiceEntitySyncService
-                .Delete(calloutOrders.Select(x => x.Id).ToList());
+                .Delete(calloutOrders.Select(x => x.OrderId).ToList());
 
             // Listeners get just the id, since the callout no longer exists locally to be loaded.
             _notificationHubService.CalloutDeleted(id);
