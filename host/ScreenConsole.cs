@@ -99,21 +99,41 @@ namespace welbeTra.Host
                 command.Execute(parameter);
                 return;
             }
-            var screen = Screen;
-            var running = asyncCommand.ExecuteAsync(parameter);
-            // A command waiting on a screen it opened (for its result) hands the prompt to that screen.
-            while (!running.IsCompleted && (Screen == screen || !launcher.Navigation.Stack.Contains(screen)))
-                await Task.WhenAny(running, Task.Delay(20));
-            if (running.IsCompleted)
-                await running;
+            await UntilDoneOrShown(() => asyncCommand.ExecuteAsync(parameter));
         }
 
         private async Task Call(object target, string name, string args)
         {
             var values = string.IsNullOrEmpty(args) ? Array.Empty<string>() : args.Split(' ');
             var method = target.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == values.Length);
-            var result = method.Invoke(target, method.GetParameters().Select((p, i) => Argument(p.ParameterType, values[i])).ToArray());
-            if (result is Task task) await task;
+            await UntilDoneOrShown(() => method.Invoke(target, method.GetParameters().Select((p, i) => Argument(p.ParameterType, values[i])).ToArray()) as Task ?? Task.CompletedTask);
+        }
+
+        /// <summary>
+        /// Waits for the work, or only until it shows a new screen: work that waits for a screen's result
+        /// leaves the user on that screen.
+        /// </summary>
+        private async Task UntilDoneOrShown(Func<Task> start)
+        {
+            var shown = new TaskCompletionSource();
+            var before = launcher.Navigation.Stack;
+            EventHandler changed = (s, e) =>
+            {
+                if (launcher.Current is { } top && !before.Contains(top))
+                    shown.TrySetResult();
+            };
+            launcher.Navigation.StackChanged += changed;
+            try
+            {
+                var running = start();
+                await Task.WhenAny(running, shown.Task);
+                if (running.IsCompleted)
+                    await running;
+            }
+            finally
+            {
+                launcher.Navigation.StackChanged -= changed;
+            }
         }
 
         private object Argument(Type type, string text)
@@ -129,12 +149,16 @@ namespace welbeTra.Host
 
         private static void SetValue(object target, string name, string text)
         {
+            (target, name) = Owner(target, name);
             var property = target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}");
             property.SetValue(target, Convert(property.PropertyType, text));
         }
 
         private static void SetObject(object target, string name, object value)
-            => (target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).SetValue(target, value);
+        {
+            (target, name) = Owner(target, name);
+            (target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}")).SetValue(target, value);
+        }
 
         private static object Convert(Type type, string text)
         {
