@@ -30,19 +30,18 @@ namespace welbeTra.Host
                     case "show": Show(); break;
                     case "help": output.WriteLine(Help); break;
                     case "list": List(Value(Screen, rest)); break;
-                    case "set": { var (p, v) = Split(rest); var (o, n) = Owner(p); SetValue(o, n, v); break; }
+                    case "set": { var (p, v) = Split(rest); SetValue(Screen, p, v); break; }
                     case "pick":
                     {
                         var a = rest.Split(' ');
-                        var (o, n) = Owner(a[0]);
-                        SetObject(o, n, Item(Value(Screen, a[1]), int.Parse(a[2])));
+                        SetObject(Screen, a[0], Item(Value(Screen, a[1]), int.Parse(a[2])));
                         break;
                     }
                     case "choose":
                     {
                         // A list box with several rows picked sets its selection list.
                         var a = rest.Split(' ');
-                        var (o, n) = Owner(a[0]);
+                        var (o, n) = Owner(Screen, a[0]);
                         var property = o.GetType().GetProperty(n) ?? throw new InvalidOperationException($"no property {n}");
                         var type = property.PropertyType;
                         var chosen = (IList)Activator.CreateInstance(type.IsInterface ? typeof(List<>).MakeGenericType(type.GetGenericArguments()) : type);
@@ -115,7 +114,7 @@ namespace welbeTra.Host
         /// </summary>
         private async Task UntilDoneOrShown(Func<Task> start)
         {
-            var shown = new TaskCompletionSource();
+            var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
             var before = launcher.Navigation.Stack;
             EventHandler changed = (s, e) =>
             {
@@ -126,7 +125,9 @@ namespace welbeTra.Host
             try
             {
                 var running = start();
-                await Task.WhenAny(running, shown.Task);
+                // Work that only shows the screen ends right after; work waiting for its result goes on.
+                if (await Task.WhenAny(running, shown.Task) != running)
+                    await Task.WhenAny(running, Task.Delay(100));
                 if (running.IsCompleted)
                     await running;
             }
@@ -173,10 +174,10 @@ namespace welbeTra.Host
         /// <summary>
         /// The object holding the last property of a path, and that property's name.
         /// </summary>
-        private (object, string) Owner(string path)
+        private static (object, string) Owner(object target, string path)
         {
             var dot = path.LastIndexOf('.');
-            return dot < 0 ? (Screen, path) : (Value(Screen, path[..dot]), path[(dot + 1)..]);
+            return dot < 0 ? (target, path) : (Value(target, path[..dot]), path[(dot + 1)..]);
         }
 
         /// <summary>

@@ -192,7 +192,7 @@ namespace welbeTra.Core.Tests
             await run.Type("set UserMoneyAmount 400", "run PayCommand");
             await Task.WhenAll(proceed, cash);
 
-            Assert.Same(room, run.Current);
+            Assert.True(await AppRun.Until(() => run.Current == room));
             Assert.True(await AppRun.Until(() => room.ItemsSource.Count == 1 && room.FinancialInfoView?.OrdersCount == 1));
             Assert.Equal((370.0, 370.0, 0.0), (room.FinancialInfoView.TotalOrdersAmount, room.FinancialInfoView.CashPaySum, room.FinancialInfoView.CardPaySum));
             // Only with "my orders" off does the other nurse's order join the list.
@@ -390,7 +390,7 @@ namespace welbeTra.Core.Tests
             await run.Type("back", "run OpenCalloutFromMapCommand call-1");
             Assert.IsType<CallOrderViewModel>(run.Current);
             await run.Type("back", "run OpenCalloutFromMapCommand");
-            Assert.Contains(Translator.GetText("CalloutNotSelectedString"), run.Alerts);
+            Assert.True(await AppRun.Until(() => run.Alerts.Contains(Translator.GetText("CalloutNotSelectedString"))));
 
             // Without a city the list also holds the department's orders that have no callout.
             await run.Type("set SelectedCity null");
