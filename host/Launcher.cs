@@ -15,6 +15,7 @@ using welbeTra.Core.Resources;
 using welbeTra.Core.Settings;
 using welbeTra.Core.Units.Fr.Services.Abstractions;
 using welbeTra.Core.Units.Sip.Services.Abstractions;
+using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Devices;
 
 namespace welbeTra.Host
@@ -62,6 +63,15 @@ namespace welbeTra.Host
         {
             Mvx.ClearAll();
             Navigation = new MvxNavigationService();
+            // A closed screen's view is destroyed, and the view calls its view model's OnDestroy.
+            var shown = new List<IMvxViewModel>();
+            Navigation.StackChanged += (sender, e) =>
+            {
+                var stack = ((MvxNavigationService)sender).Stack;
+                List<IMvxViewModel> closed;
+                lock (shown) { closed = shown.Except(stack).ToList(); shown.Clear(); shown.AddRange(stack); }
+                closed.OfType<BaseViewModel>().ToList().ForEach(viewModel => viewModel.OnDestroy());
+            };
             Mvx.RegisterSingleton<IMvxNavigationService>(Navigation);
             Mvx.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
             Mvx.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader());

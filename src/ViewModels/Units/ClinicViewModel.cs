@@ -14,6 +14,7 @@ using welbeTra.Core.Units.Cities.Entities;
 using welbeTra.Core.Units.Cities.Models;
 using welbeTra.Core.Units.Cities.Services.Abstractions;
 using welbeTra.Core.Units.Clinics.Entities;
+using welbeTra.Core.Units.Clinics.Mappers;
 using welbeTra.Core.Units.Clinics.Models;
 using welbeTra.Core.Units.Clinics.Services.Abstractions;
 using welbeTra.Core.Units.Permissions.Abstractions;
@@ -285,6 +286,7 @@ namespace welbeTra.Core.ViewModels.Units
                     // This flag is set only inside the wrapped callback, so it stays false if the
                     // wrapper never runs the callback or stops it before this line.
                     saveResult = true;
+                    _clinic = clinic.ToEntity();
                 }
             );
             
@@ -326,7 +328,8 @@ namespace welbeTra.Core.ViewModels.Units
                             var result = await SaveChanges();
                             if(result)
                             {
-                                await NavigationService.Close(this);
+                                // The saved clinic goes back to the caller (the doctor screen links it).
+                                await NavigationService.Close(this, new ViewModelResult(_clinic));
                             }
                         }
                     }));

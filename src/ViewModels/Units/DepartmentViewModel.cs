@@ -804,6 +804,9 @@ namespace welbeTra.Core.ViewModels.Units
 
                                 if (!saveSucceed)
                                     return;
+
+                                // Saved now: a later save edits this department instead of adding another.
+                                _operation = Operation.Update;
                             }
                             
                             var apiResult =

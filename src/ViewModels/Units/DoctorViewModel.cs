@@ -500,7 +500,8 @@ namespace welbeTra.Core.ViewModels.Units
                 return _addNewClinicCommand ?? (_addNewClinicCommand = new MvxAsyncCommand(async () =>
                 {
                     //Navigate to edit clinic screen
-                    var vmResult = await NavigationService.Navigate<ClinicViewModel, ViewModelResult>();
+                    var vmResult = await NavigationService.Navigate<ClinicViewModel, ViewModelParameter, ViewModelResult>(
+                        new ViewModelParameter(new ViewModelOperationParameter() { Operation = Operation.Create }));
                     var createdClinic = vmResult?.Deserialize<ClinicEntity>();
                     if (createdClinic != null)
                     {

@@ -75,8 +75,16 @@ namespace welbeTra.Core.Units.Patients.Services.Implementations
             try
             {
                 if (relationshipEntities?.Count > 0)
+                {
+                    // Another writer's delete may have run before this insert (a local save and the
+                    // server's push of the same patient), so the owners' rows are replaced here and
+                    // the same ties are never stored twice.
+                    var owners = relationshipEntities.Select(x => x.PatientId).Distinct().ToList();
+                    await _context.RelationshipRepository
+                        .DeleteAsync(x => owners.Contains(x.PatientId));
                     await _context.RelationshipRepository
                         .InsertAllAsync(relationshipEntities);
+                }
             }
             finally
             {
