@@ -68,6 +68,7 @@ namespace welbeTra.Core.Tests
             Assert.Contains(list.ItemsSource, p => p.Id == id);
 
             // Edit: one relative removed, a comment added; closing asks and saves.
+            await PushSettled();
             await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(p => p.Id == id));
             patient = Assert.IsType<PatientViewModel>(run.Current);
             Assert.Equal(2, patient.RelatedPatients.Count);
@@ -122,10 +123,11 @@ namespace welbeTra.Core.Tests
             Assert.Equal(("0507654321", "city-brovary"), ((string)saved["phone"], (string)saved["city_id"]));
             Assert.Equal(new[] { "clinic-2", (string)newClinic["id"] }.OrderBy(x => x), saved["clinic_ids"].Select(c => (string)c).OrderBy(x => x));
             var clinics = Mvx.Resolve<IClinicCacheService>();
-            Assert.Equal(2, (await clinics.GetClinicsForDoctor(id)).Count);
+            Assert.True(await Eventually(async () => (await clinics.GetClinicsForDoctor(id)).Count == 2));
             Assert.Contains(list.ItemsSource, d => d.Id == id);
 
             // Edit: one clinic unlinked, the other renamed through its own editor.
+            await PushSettled();
             await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(d => d.Id == id));
             doctor = Assert.IsType<DoctorViewModel>(run.Current);
             Assert.Equal("city-brovary", doctor.SelectedCity.Id);
@@ -140,7 +142,206 @@ namespace welbeTra.Core.Tests
             Assert.Same(list, run.Current);
             Assert.Equal((string)newClinic["id"], (string)run.Server.Store.Get("doctors", id)["clinic_ids"].Single());
             Assert.Equal("Podil family clinic", (string)run.Server.Store.Get("clinics", (string)newClinic["id"])["name"]);
-            Assert.Equal("Podil family clinic", (await clinics.GetClinicsForDoctor(id)).Single().Name);
+            Assert.True(await Eventually(async () => (await clinics.GetClinicsForDoctor(id)).SingleOrDefault()?.Name == "Podil family clinic"));
+            Assert.Empty(run.Alerts);
+        }
+
+        [Fact]
+        public async Task C5_C6_a_clinic_is_created_from_the_clinics_list_then_edited()
+        {
+            await using var run = await AppRun.LoggedInAsync("ADMIN-1111", "admin");
+            var list = await Open<ClinicsListViewModel>(run, "Clinics");
+            Assert.Equal(2, list.ItemsSource.Count);
+            await run.Type("set SearchText Brovary", "run SearchCommand");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 1 && list.ItemsSource[0].Id == "clinic-2"));
+
+            await run.Type("run AddNewClinicCommand", "run SaveCommand", "set Name Brovary lab clinic", "run SaveCommand", "pick SelectedRegion Regions 0");
+            var clinic = Assert.IsType<ClinicViewModel>(run.Current);
+            Assert.True(await AppRun.Until(() => clinic.Cities != null));
+            run.Launcher.Platform.Clipboard = "(044) 555-01-02";
+            await run.Type("run SaveCommand", $"pick SelectedCity Cities {clinic.Cities.IndexOf(clinic.Cities.Single(c => c.Id == "city-brovary"))}",
+                "set Address Brovary, Nezalezhnosti 3", "run InsertCommand", "run SaveCommand");
+            Said(run, "EmptyNameErrorText", "RegionNotSelectedText", "CityNotSelectedText");
+            Assert.Same(list, run.Current);
+            var id = (string)run.Server.Store.Where("clinics", c => (string)c["name"] == "Brovary lab clinic").Single()["id"];
+            Assert.Equal(("0445550102", "city-brovary"), ((string)run.Server.Store.Get("clinics", id)["phone"], (string)run.Server.Store.Get("clinics", id)["city_id"]));
+            Assert.Equal("Brovary, Nezalezhnosti 3", (await Mvx.Resolve<IClinicCacheService>().GetClinic(id)).Address);
+            Assert.Contains(list.ItemsSource, c => c.Id == id);
+
+            await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(c => c.Id == id));
+            clinic = Assert.IsType<ClinicViewModel>(run.Current);
+            Assert.Equal("city-brovary", clinic.SelectedCity.Id);
+            await run.Type("set Name Brovary lab clinic 2", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            Assert.Equal("Brovary lab clinic 2", (string)run.Server.Store.Get("clinics", id)["name"]);
+            Assert.Equal("Brovary lab clinic 2", (await Mvx.Resolve<IClinicCacheService>().GetClinic(id)).Name);
+            Assert.Equal("Brovary lab clinic 2", list.ItemsSource.Single(c => c.Id == id).Name);
+        }
+
+        [Fact]
+        public async Task C7_C8_a_test_room_gets_its_lab_login_while_new_and_is_saved_once_then_edited()
+        {
+            await using var run = await AppRun.LoggedInAsync("ADMIN-1111", "admin");
+            var list = await Open<DepartmentsListViewModel>(run, "Departments");
+            Assert.True(list.CanAddItem);
+            Assert.Equal(4, list.ItemsSource.Count);
+            await run.Type($"pick SelectedDepartmentType DepartmentTypes {list.DepartmentTypes.FindIndex(t => t.Type == Units.Departments.Enums.DepartmentTypeEnum.Station)}");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 2));
+
+            await run.Type("run AddNewDepartmentCommand");
+            var department = Assert.IsType<DepartmentViewModel>(run.Current);
+            await run.Type("run SaveCommand", "pick SelectedCompany Companies 0", "run SaveCommand", "set Name Room Podil", "run SaveCommand",
+                $"pick SelectedDepartmentType DepartmentTypes {department.DepartmentTypes.FindIndex(t => t.Type == Units.Departments.Enums.DepartmentTypeEnum.Station)}");
+            Assert.True(await AppRun.Until(() => department.DepartmentCityData.Regions != null));
+            await run.Type("run SaveCommand");
+            department.DepartmentCityData.SelectedRegion = department.DepartmentCityData.Regions.Single(r => r.Id == "region-kyiv");
+            Assert.True(await AppRun.Until(() => department.DepartmentCityData.Cities != null));
+            await run.Type("run SaveCommand");
+            department.DepartmentCityData.SelectedCity = department.DepartmentCityData.Cities.Single(c => c.Id == "city-kyiv");
+            run.Launcher.Platform.Clipboard = "044 555 66 77";
+            await run.Type("run InsertCommand", "set Email podil@", "run SaveCommand", "set Email podil@lab.example", "run SaveCommand",
+                "pick SelectedIntegrationType IntegrationTypes 0", "run SaveCommand", "pick SelectedPrinovexLocation PrinovexLocations 0", "run SaveCommand",
+                "pick SelectedTaxType TaxTypes 0", "run SaveCommand", "set CardPayAllowed true",
+                "run ChangeIntegrationCredentialsCommand", "set Login podil", "run ChangeIntegrationCredentialsCommand", "set Password secret",
+                "set ConfirmPassword secrte", "run ChangeIntegrationCredentialsCommand");
+            Said(run, "ChooseCompanyString", "EmptyDepartmentNameErrorText", "ChooseDepartmentType", "RegionNotSelectedText", "CityNotSelectedText",
+                "InvalidEmailText", "ChooseIntegrationType", "EmptyPrinovexLocation", "NotSelectedTaxType", "NoPaymentTypesSelected",
+                "EmptyLoginErrorText", "EmptyPasswordErrorText", "ConfirmPasswordErrorText");
+
+            // The credentials need the department on the server, so it is saved first; the next save edits it.
+            await run.Type("set ConfirmPassword secret", "run ChangeIntegrationCredentialsCommand");
+            var saved = run.Server.Store.Where("departments", d => (string)d["name"] == "Room Podil").Single();
+            Assert.Equal(((string)saved["ext_id"], "podil"), (department.ExternalId, (string)saved["integration_login"]));
+            await run.Type("set Comment second floor", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            saved = run.Server.Store.Where("departments", d => (string)d["name"] == "Room Podil").Single();
+            var id = (string)saved["id"];
+            Assert.Equal(("second floor", "0445556677", "city-kyiv"), ((string)saved["comment"], (string)saved["phone"], (string)saved["city_ids"].Single()));
+            Assert.Equal("second floor", (await Mvx.Resolve<IDepartmentCacheService>().GetDepartment(id)).Comment);
+            Assert.True(await Eventually(async () => (await Mvx.Resolve<ICityCacheService>().GetCitiesForDepartment(id)).SingleOrDefault()?.Id == "city-kyiv"));
+            Assert.Contains(list.ItemsSource, d => d.Id == id);
+
+            await PushSettled();
+            await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(d => d.Id == id));
+            department = Assert.IsType<DepartmentViewModel>(run.Current);
+            Assert.Equal("city-kyiv", department.DepartmentCityData.SelectedCity.Id);
+            await run.Type("set BankPayAllowed true", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            Assert.True((bool)run.Server.Store.Get("departments", id)["bank_pay_allowed"]);
+            Assert.Equal("city-kyiv", (string)run.Server.Store.Get("departments", id)["city_ids"].Single());
+            Assert.True((await Mvx.Resolve<IDepartmentCacheService>().GetDepartment(id)).BankPayAllowed);
+            Assert.Empty(run.Alerts);
+        }
+
+        [Fact]
+        public async Task C9_C10_C11_a_region_with_two_cities_is_saved_and_listed_back_then_a_city_and_the_region_are_edited()
+        {
+            await using var run = await AppRun.LoggedInAsync("ADMIN-1111", "admin");
+            var list = await Open<RegionsListViewModel>(run, "Regions");
+            Assert.Equal(new[] { "region-kyiv", "region-lviv" }, list.ItemsSource.Select(r => r.Id));
+            Assert.Equal(3, list.ItemsSource[0].Cities.Count);
+
+            await run.Type("run AddNewRegionCommand", "run SaveCommand", "set Name Odesa region", "run SaveCommand");
+            var region = Assert.IsType<RegionViewModel>(run.Current);
+            // The point and zoom are picked on the map screen.
+            var map = region.ShowMapCommand.ExecuteAsync();
+            await Shown<ChoosePointViewModel>(run);
+            await run.Type("set LocationLat 46.48", "run SaveCommand", "set LocationLng 30.72", "run SaveCommand", "set Zoom 9", "run SaveCommand");
+            await map;
+            Said(run, "EmptyNameErrorText", "ChooseLocationErrorText", "ChooseLocationErrorText", "ChooseZoom");
+            Assert.Equal((46.48, 30.72, 9), (region.Lat, region.Lon, region.Zoom));
+
+            // A city needs a saved region: the first one asks and saves it.
+            run.Answers.Enqueue("y");
+            await run.Type("run AddNewCityCommand", "run SaveCommand", "set Name Odesa", "run SaveCommand");
+            var city = Assert.IsType<CityViewModel>(run.Current);
+            map = city.ShowMapCommand.ExecuteAsync();
+            await Shown<ChoosePointViewModel>(run);
+            await run.Type("set LocationLat 46.47", "set LocationLng 30.73", "set Zoom 11", "run SaveCommand");
+            await map;
+            await run.Type("run SaveCommand", "run AddNewCityCommand", "set Name Izmail", "set Lat 45.35", "set Lon 28.84", "set Zoom 12", "run SaveCommand");
+            Said(run, "EmptyNameErrorText", "ChooseLocationErrorText");
+            Assert.True(await AppRun.Until(() => region.CitiesForRegion.Count == 2));
+            await run.Type("run SaveCommand");
+            Assert.Same(list, run.Current);
+
+            var id = (string)run.Server.Store.Where("regions", r => (string)r["name_ua"] == "Odesa region").Single()["id"];
+            Assert.Equal(new[] { "Izmail", "Odesa" }, run.Server.Store.Where("cities", c => (string)c["region_id"] == id).Select(c => (string)c["name_ua"]).OrderBy(x => x));
+            Assert.Equal((46.48, 9), ((await Mvx.Resolve<IRegionCacheService>().GetRegion(id)).Lat, (await Mvx.Resolve<IRegionCacheService>().GetRegion(id)).Zoom));
+            Assert.Equal(new[] { "Izmail", "Odesa" }, (await Mvx.Resolve<ICityCacheService>().GetCitiesForRegion(id)).Select(c => c.NameUa));
+            var listed = list.ItemsSource.Single(r => r.Id == id);
+            Assert.Equal(new[] { "Izmail", "Odesa" }, listed.Cities.Select(c => c.NameUa).OrderBy(x => x));
+
+            // A city is edited from the list, then the region is renamed.
+            await list.EditCityCommand.ExecuteAsync(listed.Cities.Single(c => c.NameUa == "Izmail"));
+            await run.Type("set Name Izmail city", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            Assert.Equal("Izmail city", (await Mvx.Resolve<ICityCacheService>().GetCitiesForRegion(id)).First().NameUa);
+            Assert.Contains(listed.Cities, c => c.NameUa == "Izmail city");
+            await list.SelectionChangedCommand.ExecuteAsync(listed);
+            await run.Type("set Name Odesa oblast", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            Assert.Equal("Odesa oblast", (string)run.Server.Store.Get("regions", id)["name_ua"]);
+            Assert.Equal("Odesa oblast", list.ItemsSource.Single(r => r.Id == id).NameUa);
+            Assert.Equal(2, run.Server.Store.Where("cities", c => (string)c["region_id"] == id).Count);
+        }
+
+        [Fact]
+        public async Task C12_C13_a_mobile_nurse_is_created_with_zone_and_address_then_her_address_is_replaced()
+        {
+            await using var run = await AppRun.LoggedInAsync("ADMIN-1111", "admin");
+            var list = await Open<UsersListViewModel>(run, "Users");
+            Assert.Equal(8, list.ItemsSource.Count);
+            await run.Type($"pick SelectedRole Roles {list.Roles.FindIndex(r => r.Role == RoleEnum.MobileNurse)}");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 1 && list.ItemsSource[0].Id == "user-mobile-nurse"));
+
+            await run.Type("run AddNewUserCommand", "run SaveCommand", "set Login nurse2", "run SaveCommand", "set Password n1", "set ConfirmPassword n2",
+                "run SaveCommand", "set ConfirmPassword n1", "run SaveCommand");
+            var user = Assert.IsType<UserViewModel>(run.Current);
+            var data = user.UserCompanyDepartmentData;
+            user.SelectedRole = user.Roles.Single(r => r.Role == RoleEnum.MobileNurse);
+            Assert.True(await AppRun.Until(() => data.SelectedCompany != null && data.Departments != null));
+            await run.Type("run SaveCommand", "set LastName Moroz", "run SaveCommand", "set Name Iryna", "run SaveCommand", "pick CurrentGender Genders 1",
+                "set Email moroz@", "run SaveCommand", "set Email moroz@lab.example", "run SaveCommand");
+            data.SelectedDepartment = data.Departments.Single(d => d.Id == "dep-callout");
+            Assert.True(await AppRun.Until(() => data.ResponsibleCities != null));
+            await run.Type("run SaveCommand", "pick CurrentNurceCategory NurceCategories 1", "run SaveCommand");
+            var zone = user.ChooseServiceZone.ExecuteAsync();
+            await Shown<ChooseServiceZoneViewModel>(run);
+            await run.Type("set LocationLat 50.45", "set LocationLng 30.52", "set Zoom 3", "set Address Kyiv centre", "run SaveCommand");
+            await zone;
+            await run.Type("run SaveCommand", "run AddUserAddressCommand");
+            await ChooseAddress(run, user, "Kyiv, Khreshchatyk 5");
+            await run.Type("run AddUserAddressCommand", "run SaveCommand");
+            Said(run, "EmptyLoginErrorText", "EmptyPasswordErrorText", "ConfirmPasswordErrorText", "ChooseRoleAlertText", "EmptyLastNameErrorText",
+                "EmptyNameErrorText", "ChooseGenderErrorText", "InvalidEmailText", "ChooseDepartmentErrorText", "ChooseNurceCategoryErrorText",
+                "ChooseServiceZoneErrorText", "AddAdressesErrorText", "ChooseAddressErrorText", "ChooseResponsibleCityErrorText");
+            data.SelectedResponsibleCity = data.ResponsibleCities.Single(c => c.Id == "city-kyiv");
+            run.Launcher.Platform.Clipboard = "067 111 22 33";
+            await run.Type("run InsertCommand", "run SaveCommand");
+            Assert.Same(list, run.Current);
+
+            var saved = run.Server.Store.Where("users", u => (string)u["login"] == "nurse2").Single();
+            var id = (string)saved["id"];
+            Assert.Equal(("n1", 7, "city-kyiv", "dep-callout"), ((string)saved["password"], (int)saved["role"], (string)saved["responsible_city_id"], (string)saved["department_ids"].Single()));
+            Assert.Equal(("Kyiv centre", 3), ((string)saved["service_zone"]["description"], (int)saved["service_zone"]["distance"]));
+            Assert.Equal("0671112233", (string)saved["profile"]["phone"]);
+            var cache = Mvx.Resolve<IUserCacheService>();
+            Assert.Equal("Moroz", (await cache.GetUserProfile(id)).LastName);
+            Assert.True(await Eventually(async () => (await cache.GetUserAddresses(id)).SingleOrDefault()?.Description == "Kyiv, Khreshchatyk 5"));
+            Assert.Contains(list.ItemsSource, u => u.Id == id);
+
+            // Edit: a new address in, the old one out; the password is left as it was.
+            await PushSettled();
+            await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(u => u.Id == id));
+            user = Assert.IsType<UserViewModel>(run.Current);
+            Assert.Equal("city-kyiv", user.UserCompanyDepartmentData.SelectedResponsibleCity.Id);
+            await ChooseAddress(run, user, "Kyiv, Volodymyrska 20");
+            await run.Type("run AddUserAddressCommand", "row UserAddresses 0 RemoveUserAddressCommand", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            saved = run.Server.Store.Get("users", id);
+            Assert.Equal(("n1", "Kyiv, Volodymyrska 20"), ((string)saved["password"], (string)saved["addresses"].Single()["description"]));
+            Assert.True(await Eventually(async () => (await cache.GetUserAddresses(id)).SingleOrDefault()?.Description == "Kyiv, Volodymyrska 20"));
             Assert.Empty(run.Alerts);
         }
 
@@ -157,6 +358,17 @@ namespace welbeTra.Core.Tests
         }
 
         /// <summary>
+        /// Picks a user's address point on the map screen.
+        /// </summary>
+        private static async Task ChooseAddress(AppRun run, UserViewModel user, string address)
+        {
+            var choosing = user.ChooseAddress.ExecuteAsync();
+            await Shown<ChoosePointViewModel>(run);
+            await run.Type("set LocationLat 50.44", "set LocationLng 30.51", "set Zoom 1", $"set Address {address}", "run SaveCommand");
+            await choosing;
+        }
+
+        /// <summary>
         /// The screen a command still running has opened (it waits there for the screen's result).
         /// </summary>
         private static async Task<T> Shown<T>(AppRun run)
@@ -164,6 +376,12 @@ namespace welbeTra.Core.Tests
             await AppRun.Until(() => run.Current is T);
             return Assert.IsType<T>(run.Current);
         }
+
+        /// <summary>
+        /// The server's push of a record just saved rewrites its link rows in the cache too; by the time a person
+        /// reopens the record that is done.
+        /// </summary>
+        private static Task PushSettled() => Task.Delay(300);
 
         /// <summary>
         /// A cache check that holds once background writes (the server's pushes) have settled.

@@ -213,6 +213,10 @@ namespace welbeTra.Core.Common.Database.Services
             using (var reader = command.ExecuteReader())
             {
                 var properties = Enumerable.Range(0, reader.FieldCount).Select(i => map.Find(reader.GetName(i))).ToArray();
+                // SELECT * over a join names a column twice (Id); the first table's is the one meant.
+                for (var i = 0; i < properties.Length; i++)
+                    if (Array.IndexOf(properties, properties[i]) < i)
+                        properties[i] = null;
                 var result = new List<T>();
                 while (reader.Read())
                 {

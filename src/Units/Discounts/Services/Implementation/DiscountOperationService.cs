@@ -55,7 +55,7 @@ namespace welbeTra.Core.Units.Discounts.Services.Implementation
 			}
 			if (discountData.DiscountServicesIds?.Count > 0)
 			{
-				await _syncDataContextService.DiscountServiceEntitySyncService.InsertDiscountServices(discountData.DiscountServicesIds.ToEntities(discountId));
+				await _syncDataContextService.DiscountServiceEntitySyncService.ReplaceDiscountServices(discountData.DiscountServicesIds.ToEntities(discountId));
 			}
 
 			IInternalNotificationHubService internalService = _internalNotificationHubService;

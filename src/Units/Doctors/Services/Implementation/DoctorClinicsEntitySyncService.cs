@@ -25,7 +25,7 @@ namespace welbeTra.Core.Units.Doctors.Services.Implementation
         }
 
         /// <summary>
-        /// Writes the whole list without checking for stored doctor–clinic pairs. Returns the same
+        /// Writes the whole list in place of the listed doctors' stored links. Returns the same
         /// items, or an empty list when the input is null or empty.
         /// </summary>
         public async Task<List<DoctorClinicEntity>> Insert(List<DoctorClinicEntity> doctorClinicEntities)
@@ -39,6 +39,10 @@ namespace welbeTra.Core.Units.Doctors.Services.Implementation
 
                 if (doctorClinicEntities != null && doctorClinicEntities.Any())
                 {
+                    // A local save and the server's push of the same doctor may interleave their
+                    // delete and insert, so the doctors' links are replaced here, never doubled.
+                    var doctorIds = doctorClinicEntities.Select(x => x.DoctorId).Distinct().ToList();
+                    await _context.DoctorClinicsRepository.DeleteAsync(x => doctorIds.Contains(x.DoctorId)).ConfigureAwait(false);
                     await _context.DoctorClinicsRepository.InsertAllAsync(doctorClinicEntities).ConfigureAwait(false);
                     resultDoctorClinicEntities.AddRange(doctorClinicEntities);
                 }
