@@ -345,6 +345,131 @@ namespace welbeTra.Core.Tests
             Assert.Empty(run.Alerts);
         }
 
+        [Fact]
+        public async Task C14_C15_a_service_gets_prices_and_materials_per_department_then_loses_one_department()
+        {
+            await using var run = await AppRun.LoggedInAsync("ADMIN-1111", "admin");
+            var list = await Open<ServicesListViewModel>(run, "Services");
+            Assert.True(await AppRun.Until(() => list.ItemsSource != null));
+            await run.Type("set SearchText TSH", "run SearchCommand");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 1 && list.ItemsSource[0].Id == "svc-tsh"));
+
+            await run.Type("run AddNewServiceCommand", "run SaveCommand", "set Name Ferritin", "run SaveCommand", "pick SelectedCategory Categories 0",
+                "set DefaultPrice abc", "run SaveCommand", "set DefaultPrice 410.5", "set Code 3001", "run AddDepartmentServiceInfoCommand");
+            var service = Assert.IsType<ServiceViewModel>(run.Current);
+            int Department(string id) => service.Departments.IndexOf(service.Departments.Single(d => d.Id == id));
+            await run.Type($"pick SelectedDepartment Departments {Department("dep-station-1")}", "run AddDepartmentServiceInfoCommand", "set DepartmentPrice x",
+                "run AddDepartmentServiceInfoCommand", "set DepartmentPrice 400", "run PickUpMaterialsCommand");
+            // Picking a material in the picker sends it to the service screen and takes it off the picker's list.
+            var picker = Assert.IsType<PickupMaterialsViewModel>(run.Current);
+            await picker.SelectionChangedCommand.ExecuteAsync(picker.ItemsSource.Single(m => m.Id == "mat-serum"));
+            Assert.DoesNotContain(picker.ItemsSource, m => m.Id == "mat-serum");
+            await run.Type("back", "run AddDepartmentServiceInfoCommand", $"pick SelectedDepartment Departments {Department("dep-station-1")}",
+                "set DepartmentPrice 390", "run AddDepartmentServiceInfoCommand", $"pick SelectedDepartment Departments {Department("dep-station-2")}",
+                "run AddDepartmentServiceInfoCommand", "run SaveCommand");
+            Said(run, "EmptyServiceNameErrorText", "ChooseCategoryErrorText", "IncorrectPriceErrorText", "ChooseDepartmentErrorText", "AddPriceErrorText",
+                "IncorrectPriceErrorText", "DepartmentServiceIsAlreadyExistsErrorText");
+            Assert.Same(list, run.Current);
+            await run.Type("set SearchText null", "run ClearSearchCommand");
+
+            var id = (string)run.Server.Store.Where("services", x => (string)x["name"] == "Ferritin").Single()["id"];
+            var prices = run.Server.Store.Where("department_service_info", x => (string)x["service_id"] == id).ToDictionary(x => (string)x["department_id"]);
+            Assert.Equal((400.0, "mat-serum"), ((double)prices["dep-station-1"]["price"], (string)prices["dep-station-1"]["material_ids"].Single()));
+            Assert.Equal((390.0, 0), ((double)prices["dep-station-2"]["price"], prices["dep-station-2"]["material_ids"].Count()));
+            Assert.Equal(410.5, (await Mvx.Resolve<IServiceCacheService>().GetService(id)).DefaultPrice);
+            var infos = Mvx.Resolve<IDepartmentServiceInfoCacheService>();
+            Assert.Equal(2, (await infos.GetDepartmentServiceInfo(id)).Count);
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Any(x => x.Id == id)));
+
+            await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(x => x.Id == id));
+            service = Assert.IsType<ServiceViewModel>(run.Current);
+            var row = service.DepartmentServices.IndexOf(service.DepartmentServices.Single(x => x.DepartmentId == "dep-station-2"));
+            await run.Type($"row DepartmentServices {row} RemoveDepartmentServiceCommand", "set DefaultPrice 450", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            Assert.True((bool)run.Server.Store.Get("department_service_info", (string)prices["dep-station-2"]["id"])["deleted"]);
+            Assert.Equal("dep-station-1", (await infos.GetDepartmentServiceInfo(id)).Single().DepartmentServiceView.DepartmentId);
+            Assert.Equal(450, list.ItemsSource.Single(x => x.Id == id).Price);
+            Assert.Empty(run.Alerts);
+        }
+
+        [Fact]
+        public async Task C16_C17_a_director_creates_a_material_and_edits_it_but_cannot_add_departments()
+        {
+            await using var run = await AppRun.LoggedInAsync("DIRECTOR-2222", "director");
+            var menu = ((BaseViewModel)run.Current).MenuItemsSource.SelectMany(m => m.SubItems ?? new List<CoreMenuItem>()).Select(i => i.Title).ToList();
+            Assert.DoesNotContain("Regions", menu);
+            Assert.False((await Open<DepartmentsListViewModel>(run, "Departments")).CanAddItem);
+            await run.Type("back");
+
+            var list = await Open<MaterialsListViewModel>(run, "Materials");
+            Assert.True(await AppRun.Until(() => list.ItemsSource?.Count == 3));
+            await run.Type("pick SelectedMaterialCategory MaterialCategories 1");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 1 && list.ItemsSource[0].Id == "mat-swab"));
+            await run.Type("run AddNewMaterialCommand", "run SaveCommand", "set Name Citrate tube", "run SaveCommand", "set Code M13", "set ExternalId 13",
+                $"pick SelectedMaterialCategory MaterialCategories {0}", "run SaveCommand");
+            Said(run, "EmptyMaterialErrorText", "ChooseCategoryErrorText");
+            Assert.Same(list, run.Current);
+            var id = (string)run.Server.Store.Where("materials", m => (string)m["name"] == "Citrate tube").Single()["id"];
+            Assert.Equal(("M13", "mcat-tubes"), ((string)run.Server.Store.Get("materials", id)["code"], (string)run.Server.Store.Get("materials", id)["category_id"]));
+            Assert.Equal("M13", (await Mvx.Resolve<IMaterialsCacheService>().GetMaterial(id)).Code);
+
+            await run.Type("set SearchText Citr", "pick SelectedMaterialCategory MaterialCategories 0");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 1 && list.ItemsSource[0].Id == id));
+            await run.Type("run SelectionChangedCommand @ItemsSource[0]", "set Description 3.2% citrate", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            Assert.Equal("3.2% citrate", (string)run.Server.Store.Get("materials", id)["description"]);
+            Assert.Equal("3.2% citrate", (await Mvx.Resolve<IMaterialsCacheService>().GetMaterial(id)).Description);
+            Assert.Equal("3.2% citrate", list.ItemsSource.Single().Description);
+        }
+
+        [Fact]
+        public async Task C18_C19_a_director_creates_a_discount_with_picked_and_bulk_added_services_then_edits_it()
+        {
+            await using var run = await AppRun.LoggedInAsync("DIRECTOR-2222", "director");
+            var list = await Open<DiscountsListViewModel>(run, "Discounts");
+            Assert.True(list.CanAddItem);
+            Assert.Equal("disc-pensioner", list.ItemsSource.Single().Id);
+
+            await run.Type("run AddNewDiscountCommand", "run SaveCommand", "set Name Student 5%", "run SaveCommand", "pick SelectedDiscountType DiscountTypes 1",
+                "set Amount five", "run SaveCommand", "set Amount 5", "set DateStart 2026-01-01", "set DateEnd 2026-12-31", "run PickUpServicesCommand");
+            var picker = Assert.IsType<PickUpServicesViewModel>(run.Current);
+            await picker.SelectionChangedCommand.ExecuteAsync(picker.ItemsSource.Single(x => x.Id == "svc-glucose"));
+            await run.Type("back");
+            var discount = Assert.IsType<DiscountViewModel>(run.Current);
+            discount.SelectedDepartments = new(discount.Departments.Where(d => d.Id.StartsWith("dep-station")));
+            // Codes typed in bulk are looked up in the cache; only discountable services are found.
+            var bulk = discount.BulkAddServicesCommand.ExecuteAsync();
+            await Shown<BulkAddServicesViewModel>(run);
+            run.Answers.Enqueue("y");
+            await run.Type("run AddServicesCommand", "set ServicesText 2001", "run AddServicesCommand", "set ServicesText 1001, 1002, 2001", "run AddServicesCommand");
+            await bulk;
+            Assert.Equal(new[] { "svc-cbc", "svc-glucose" }, discount.Services.Select(x => x.Id).OrderBy(x => x));
+            await run.Type($"row Services {discount.Services.IndexOf(discount.Services.Single(x => x.Id == "svc-cbc"))} RemoveServiceCommand");
+            Assert.True(await AppRun.Until(() => discount.Services.Count == 1));
+            await run.Type("run SaveCommand");
+            Said(run, "EmptyDiscountNameErrorText", "ChooseDiscountTypeErrorText", "IncorrectDiscountErrorText", "Services string empty", "Services not found");
+            Assert.Same(list, run.Current);
+
+            var saved = run.Server.Store.Where("discounts", d => (string)d["name"] == "Student 5%").Single();
+            var id = (string)saved["id"];
+            Assert.Equal(("svc-glucose", 5.0), ((string)saved["discount_services_ids"].Single(), (double)saved["value"]));
+            Assert.Equal(new[] { "dep-station-1", "dep-station-2" }, saved["department_ids"].Select(x => (string)x).OrderBy(x => x));
+            Assert.Equal(new DateTime(2026, 12, 31), (await Mvx.Resolve<IDiscountCacheService>().GetDiscount(id)).DateEnd?.Date);
+            Assert.True(await Eventually(async () => (await Mvx.Resolve<IDiscountServiceCacheService>().GetServicesForDiscount(id)).SingleOrDefault()?.Id == "svc-glucose"));
+            Assert.Contains(list.ItemsSource, d => d.Id == id);
+
+            await PushSettled();
+            await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(d => d.Id == id));
+            discount = Assert.IsType<DiscountViewModel>(run.Current);
+            Assert.Equal(2, discount.SelectedDepartments.Count);
+            await run.Type("set Amount 7", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            Assert.Equal(7.0, (double)run.Server.Store.Get("discounts", id)["value"]);
+            Assert.Equal(7.0, (await Mvx.Resolve<IDiscountCacheService>().GetDiscount(id)).Value);
+            Assert.Equal(2, (await Mvx.Resolve<IDiscountCacheService>().GetDiscountDepartments(id)).Count);
+            Assert.Empty(run.Alerts);
+        }
+
         #region Helpers
 
         /// <summary>
