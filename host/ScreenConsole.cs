@@ -152,7 +152,8 @@ namespace welbeTra.Host
         {
             (target, name) = Owner(target, name);
             var property = target.GetType().GetProperty(name) ?? throw new InvalidOperationException($"no property {name}");
-            property.SetValue(target, Convert(property.PropertyType, text));
+            // An emptied text box gives an empty text, not null.
+            property.SetValue(target, Convert(property.PropertyType, text ?? string.Empty));
         }
 
         private static void SetObject(object target, string name, object value)
