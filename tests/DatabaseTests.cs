@@ -2,10 +2,10 @@ using welbeTra.Core.Common.Database.Abstractions;
 using welbeTra.Core.Common.Database.DbView;
 using welbeTra.Core.Common.Database.Repositories;
 using welbeTra.Core.Common.Database.Services;
-using welbeTra.Core.Units.Discounts.DbViews;
 using welbeTra.Core.Units.Discounts.Entities;
 using welbeTra.Core.Units.Discounts.Enums;
 using welbeTra.Core.Units.Discounts.Repositories;
+using welbeTra.Core.Units.Discounts.Services.Implementation;
 using welbeTra.Core.Units.Patients.Entities;
 using welbeTra.Core.Units.Patients.Repositories;
 using Xunit;
@@ -79,25 +79,7 @@ namespace welbeTra.Core.Tests
             await new DiscountDepartmentsRepository(_connection).InsertAllAsync(new[] { "a", "b", "old" }
                 .Select(x => new DiscountDepartmentEntity { Id = x, DiscountId = x, DepartmentId = "dep" }));
 
-            const string discountsForOrderQuery = @"SELECT
-                discount.Id as Id,
-                discount.Name as Name,
-                discount.Type as Type,
-                discount.DateStart as DateStart,
-                discount.DateEnd as DateEnd,
-                discount.Value as Value,
-                discount.IsActive as IsActive
-            FROM Discounts discount
-            LEFT JOIN DiscountDepartments discountdepartments ON (discountdepartments.DiscountId = discount.Id)
-            WHERE discountdepartments.DepartmentId = ? AND ({0}) AND discount.IsActive = 1 
-            GROUP BY discount.Id ORDER BY Name collate UTF8CI";
-            var now = "'2024-03-05 12:00:00'";
-            var datesFilterPart = $" datetime({now}) BETWEEN datetime(discount.DateStart) AND datetime(discount.DateEnd) " +
-                        $"OR CASE WHEN discount.DateStart IS NULL THEN datetime({now}) <= datetime(discount.DateEnd) END " +
-                        $"OR CASE WHEN discount.DateEnd IS NULL THEN datetime({now}) >= datetime(discount.DateStart) END " +
-                        $"OR CASE WHEN discount.DateEnd IS NULL AND discount.DateStart IS NULL THEN datetime({now}) END";
-
-            var found = await new QueryWrapper(_connection).QueryAsync<OrderDiscountView>(string.Format(discountsForOrderQuery, datesFilterPart), "dep");
+            var found = await new DiscountCacheService(new DataContextService(_connection)).GetDiscountsForOrder("dep", new DateTime(2024, 3, 5, 12, 0, 0));
 
             Assert.Equal(new[] { "альфа", "Бета" }, found.Select(x => x.Name));
             Assert.Equal((march, DiscountTypeEnum.SumInclude), (found[0].DateStart, found[0].Type));
