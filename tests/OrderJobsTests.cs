@@ -51,6 +51,8 @@ namespace welbeTra.Core.Tests
             var saved = run.Server.Store.All("orders").Single();
             Assert.Equal((1, "pat-1", "doc-1", 525d), ((int)saved["status"], (string)saved["patient_id"], (string)saved["doctor_id"], (double)saved["amount"]));
 
+            // The server's echo of the save rewrites the order's rows; a user reopens it after that.
+            await Task.Delay(500);
             await run.Type("run SelectionChangedCommand @ItemsSource[0]");
             var again = ((OrderViewModel)run.Current).OrderPoco;
             Assert.True(await AppRun.Until(() => again.SelectedDiscount != null));
