@@ -61,8 +61,12 @@ namespace welbeTra.Core.Tests
         public static async Task<bool> Until(Func<bool> condition, int milliseconds = 10000)
         {
             var until = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (!condition() && DateTime.UtcNow < until)
+            while (DateTime.UtcNow < until)
+            {
+                if (condition())
+                    return true;
                 await Task.Delay(25);
+            }
             return condition();
         }
 

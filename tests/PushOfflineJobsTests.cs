@@ -1,9 +1,12 @@
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
+using welbeTra.Core.Common.Database.DbView;
+using welbeTra.Core.Common.Enums;
 using welbeTra.Core.Units.Orders.Models;
 using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Core.ViewModels.Cabinet;
 using welbeTra.Core.ViewModels.Lists;
+using welbeTra.Core.ViewModels.Orders;
 using Xunit;
 
 namespace welbeTra.Core.Tests
@@ -11,7 +14,7 @@ namespace welbeTra.Core.Tests
     /// <summary>
     /// Jobs J1–J7: a change another desk makes on the server reaches this client as an update_* push that
     /// rewrites the SQLite cache and refreshes the screens that listen. Job A7: saves made while the server
-    /// is away are queued in OfflineRequests and replayed in priority order once it is back.
+    /// is away are queued in OfflineRequests and replayed in priority order once it is back; a refused one stays with its status.
     /// </summary>
     public class PushOfflineJobsTests
     {
@@ -218,6 +221,36 @@ namespace welbeTra.Core.Tests
             JObject Saved(string set, string lastName) => run.Server.Store.Where(set, r => (string)r["last_name"] == lastName).Single();
             Assert.True((long)Saved("patients", "Savchenko")["updated"] < (long)Saved("doctors", "Hrytsenko")["updated"]);
             Assert.NotNull(Saved("patients", "Bondar"));
+        }
+
+        [Fact]
+        public async Task A_replay_the_server_refuses_stays_queued_with_its_status_and_the_sync_still_ends()
+        {
+            await using var run = await AppRun.LoggedInAsync("NURSE-4444", "nurse");
+            var room = (TestRoomViewModel)run.Current;
+            await run.RestartServerAsync(async () =>
+            {
+                await run.Type("run NewOrderCommand");
+                var order = (OrderViewModel)run.Current;
+                Assert.True(await AppRun.Until(() => order.ItemsSource?.Count == 3));
+                await run.Type("run ServicePickUpDoubleClickCommand @ItemsSource[1]", "set OrderPoco.Barcode 33333333");
+                order.OrderPoco.SelectedPatient = new PatientFioView { Id = "pat-1" };
+                // Offline the preanalytics can't load: the nurse goes on without them, then pays by card.
+                run.Answers.Enqueue("y");
+                run.Answers.Enqueue("y");
+                await run.Type("run ProceedOrderCommand", "run SetCardPaymentTypeCommand");
+                Assert.True(await AppRun.Until(() => run.Current == room));
+                Assert.Contains("proceed_order", Sql(run, "SELECT Command FROM OfflineRequests"));
+            });
+
+            // Another desk gave the lab the same barcode meanwhile; the next reply reopens the socket.
+            run.Server.Store.Put("orders", new JObject { ["id"] = "elsewhere", ["barcode"] = 33333333, ["order_type"] = 0, ["status"] = 2 });
+            await Open(run, "Patients");
+            await run.Type("run AddNewPatientCommand", "set LastName Bondar", "set Name Ivan", "pick CurrentGender Genders 0", "set SelectedDate 1985-01-02", "run SaveCommand");
+            await AppRun.Until(() => Sql(run, "SELECT Command FROM OfflineRequests WHERE ServerStatus IS NOT NULL").Count == 1);
+            Assert.Equal(new[] { "proceed_order" }, Sql(run, "SELECT Command FROM OfflineRequests"));
+            Assert.Equal(400, (int)JObject.Parse(Sql(run, "SELECT ServerStatus FROM OfflineRequests").Single())["code"]);
+            Assert.True(await AppRun.Until(() => room.SyncStatus == SyncStatus.Synced));
         }
 
         private static JObject Order(string id, string creator, string payment, long time) => JObject.FromObject(new

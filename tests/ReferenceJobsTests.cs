@@ -513,8 +513,12 @@ namespace welbeTra.Core.Tests
         /// </summary>
         private static async Task<bool> Eventually(Func<Task<bool>> check)
         {
-            for (var i = 0; i < 200 && !await check(); i++)
+            for (var i = 0; i < 200; i++)
+            {
+                if (await check())
+                    return true;
                 await Task.Delay(25);
+            }
             return await check();
         }
 

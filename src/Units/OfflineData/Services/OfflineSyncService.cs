@@ -24,7 +24,7 @@ namespace welbeTra.Core.Units.OfflineData.Services
 
         /// <summary>
         /// Sends stored commands one at a time in the order returned, and returns true only when
-        /// every one was accepted or there was nothing to send.
+        /// every one was delivered or there was nothing to send.
         /// </summary>
         public async Task<bool> SyncOfflineData()
         {
@@ -44,10 +44,11 @@ namespace welbeTra.Core.Units.OfflineData.Services
                     // Each command is awaited before the next, so later commands are posted only
                     // after earlier ones have been answered.
                     var serverResult = await _privateRestApiService.TryPostAsyncOfflineCommand(OfflineRequestMapper.ToRequest(offlineCommand));
-                    if (!serverResult.OperationSucceeded)
+                    if (!serverResult.OperationSucceeded || serverResult.ApiResult == Common.Network.Rest.Enums.ApiResult.ServerError)
                     {
-                        result = false;
-                        // Only a server error keeps its reply and gets a new timestamp; other
+                        // A delivered but refused command does not fail the sync.
+                        result &= serverResult.OperationSucceeded;
+                        // Only a server refusal keeps its reply and gets a new timestamp; other
                         // failures leave the stored row unchanged for the next sync.
                         if (serverResult.ApiResult == Common.Network.Rest.Enums.ApiResult.ServerError)
                         {
