@@ -181,13 +181,13 @@ namespace welbeTra.Core.ViewModels.WorkSheduler
 
             // The null check above must run first. A comparison with a missing date is false, so a
             // slot without dates would pass these checks unnoticed.
-            if (IsDateEqualsOrLess())
+            if (IsDateEqualsOrLess(SheduleUnits))
             {
                 await AsyncAlertFromResources("SelectedDateStartEqualsOrLessThenEndError");
                 return;
             };
 
-            if (IsDateIntersect())
+            if (IsDateIntersect(SheduleUnits))
             {
                 await AsyncAlertFromResources("DateIntersectError");
                 return;
@@ -220,9 +220,9 @@ namespace welbeTra.Core.ViewModels.WorkSheduler
         })
         );
 
-        private bool IsDateEqualsOrLess()
+        internal static bool IsDateEqualsOrLess(IEnumerable<SheduleUnit> sheduleUnits)
         {
-            foreach (var it in SheduleUnits)
+            foreach (var it in sheduleUnits)
             {
                 // Equal start and end also fails, so every slot must last longer than zero.
                 if (it.SelectedFromDate >= it.SelectedToDate)
@@ -237,13 +237,13 @@ namespace welbeTra.Core.ViewModels.WorkSheduler
         /// Touching slots such as 9:00–12:00 and 12:00–15:00 therefore count as overlapping. A slot
         /// that lies entirely around another is caught when that inner slot is the one tested.
         /// </summary>
-        private bool IsDateIntersect()
+        internal static bool IsDateIntersect(IEnumerable<SheduleUnit> sheduleUnits)
         { 
-            foreach (SheduleUnit sheduleUnit in SheduleUnits)
+            foreach (SheduleUnit sheduleUnit in sheduleUnits)
             {
                     // Slots are compared by reference, so this leaves out only the slot itself,
                     // not other slots with equal times.
-                    var collectionWithoutSelected = SheduleUnits.Where(x => x != sheduleUnit).ToList();
+                    var collectionWithoutSelected = sheduleUnits.Where(x => x != sheduleUnit).ToList();
                     // With a single slot the filtered list is empty, so there is nothing to
                     // overlap and the check ends early.
                     if (!collectionWithoutSelected.Any())

@@ -196,15 +196,13 @@ namespace welbeTra.Core.ViewModels.WorkSheduler
                 return;
             }
 
-            if (SheduleUnits.Any(x => x.SelectedFromDate >= x.SelectedToDate))
+            if (EditSheduleViewModel.IsDateEqualsOrLess(SheduleUnits))
             {
                 await AsyncAlertFromResources("SelectedDateStartEqualsOrLessThenEndError");
                 return;
             }
 
-            // Ends included, as in the day editor: 9:00-12:00 and 12:00-15:00 overlap.
-            if (SheduleUnits.Any(x => SheduleUnits.Any(y => y != x
-                && y.SelectedFromDate <= x.SelectedToDate && y.SelectedToDate >= x.SelectedFromDate)))
+            if (EditSheduleViewModel.IsDateIntersect(SheduleUnits))
             {
                 await AsyncAlertFromResources("DateIntersectError");
                 return;
