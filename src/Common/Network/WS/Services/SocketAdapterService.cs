@@ -50,14 +50,14 @@ namespace welbeTra.Core.Common.Network.WS.Services
             _notificationHubService = notificationHubService;
             InternetConnectionStatus = _networkManagerService.InternetConnectionStatus;
 
-            _networkManagerService.OnConnectivityChanged
-                += ConnectivityChanged;
-            _notificationHubService.OnSuccessfullRestResponse += TryReconnect;
-
             _webSocket = new WebSocket(SettingUriData.WebSocketUri);
             _webSocket.OnMessage += OnMessageReceived;
             _webSocket.OnError += OnError;
             _webSocket.OnClose += OnClose;
+
+            _networkManagerService.OnConnectivityChanged
+                += ConnectivityChanged;
+            _notificationHubService.OnSuccessfullRestResponse += TryReconnect;
         }
 
         /// <summary>
