@@ -147,7 +147,7 @@ namespace welbeTra.Core.Tests
         }
 
         [Fact]
-        public async Task F7_services_report_simple_and_by_creator_while_its_mail_command_only_keeps_the_settings()
+        public async Task F7_services_report_simple_and_by_creator_is_saved_and_mailed()
         {
             await using var run = await Director("ServicesReport");
             Departments(run, "dep-station-1", "dep-callout");
@@ -160,7 +160,8 @@ namespace welbeTra.Core.Tests
             Has(Saved(run), "Shevchuk Natalia", "Dzvinko Taras");
 
             await run.Type("set Email services@lab.example", "run SendToMailCommand");
-            Assert.Empty(Mails(run));
+            Assert.Equal("get_services_grouping_by_creator_report_to_mail services@lab.example", Assert.Single(Mails(run)));
+            Has(Attachment(run), "Shevchuk Natalia", "Dzvinko Taras", "Home visit", "!TSH", "Complete blood count</Data></Cell><Cell><Data ss:Type=\"Number\">1<");
             Assert.Contains("services@lab.example", File.ReadAllText(Path.Combine(run.Launcher.DataFolder, "settings.json")));
 
             await run.Type(Empty.Append("run ExecuteCommand").ToArray());
@@ -168,7 +169,7 @@ namespace welbeTra.Core.Tests
         }
 
         [Fact]
-        public async Task F8_patients_report_lists_the_patients_of_the_departments_and_sends_no_mail()
+        public async Task F8_patients_report_lists_the_patients_of_the_departments_and_is_mailed()
         {
             await using var run = await Director("PatientsReportTitle");
             await run.Type($"set SelectedDateFrom {From}", $"set SelectedDateTo {To}", "set XlsSelected true", "run ExecuteCommand");
@@ -181,7 +182,8 @@ namespace welbeTra.Core.Tests
             await run.Type("set Email not-a-mail", "run SendToMailCommand");
             Assert.Equal(string.Format(Text("EmailNotValidString"), "not-a-mail"), run.Alerts.Last());
             await run.Type("set Email patients@lab.example", "run SendToMailCommand");
-            Assert.Empty(Mails(run));
+            Assert.Equal("get_patients_report_to_mail patients@lab.example", Assert.Single(Mails(run)));
+            Has(Attachment(run), "Petrenko Olena", "!Petrenko Ivan");
 
             Departments(run, "dep-office");
             await run.Type("run ExecuteCommand");
@@ -334,6 +336,12 @@ namespace welbeTra.Core.Tests
 
         private static List<string> Mails(AppRun run) =>
             run.Server.Store.All("mails").Select(m => $"{m["command"]} {string.Join(" ", m["to"].Select(t => (string)t))}").ToList();
+
+        /// <summary>
+        /// The file attached to the last recorded mail.
+        /// </summary>
+        private static string Attachment(AppRun run) =>
+            System.Text.Encoding.UTF8.GetString((byte[])run.Server.Store.All("mails").Last()["attachment"]);
 
         private static string Text(string key) => Translator.GetText(key);
 

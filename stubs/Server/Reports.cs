@@ -31,7 +31,7 @@ namespace welbeTra.Stubs.Server
             "simple_order_report_to_email", "order_report_to_email", "simple_doctor_report_to_email", "doctor_report_to_email",
             "get_cashboxes_report_to_mail", "get_money_transfers_report_to_mail", "get_simple_money_transfers_by_departments_report_to_mail",
             "get_money_transfers_by_departments_report_to_mail", "get_simple_nurse_report_to_mail", "get_nurse_report_to_mail",
-            "get_discounts_report_to_mail"
+            "get_discounts_report_to_mail", "get_services_report_to_mail", "get_services_grouping_by_creator_report_to_mail", "get_patients_report_to_mail"
         };
 
         /// <summary>

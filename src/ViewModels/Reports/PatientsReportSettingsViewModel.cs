@@ -610,11 +610,20 @@ namespace welbeTra.Core.ViewModels.Reports
         }
 
         /// <summary>
-        /// The email request is built and validated, but nothing is sent and the settings are not
-        /// saved.
+        /// The settings are saved only when the mail request succeeds. A failure of any kind is
+        /// shown as "no data for the period".
         /// </summary>
         private async Task GetReportToMail(GetPatientsReportToMailData patientsReportData)
         {
+            var result = await _reportsApiService.GetPatientsReportToMail(patientsReportData);
+
+            if (!result.OperationSucceeded)
+            {
+                await AsyncAlertFromResources("NoDataForCurrentPeriodString");
+                return;
+            }
+
+            SaveReportState();
         }
         #endregion
     }

@@ -647,7 +647,7 @@ namespace welbeTra.Core.ViewModels.Reports
 
 						if (!checkEmails.OperationSucceeded) return;
 
-						var orderReportData = new GetOrderReportToMailData
+						var servicesReportData = new GetServicesReportToMailData
 						                      {
 							                      DateStart = DateConvertor.DateTimeInUtcMilliseconds(dateFrom),
 							                      DateEnd = DateConvertor.DateTimeInUtcMilliseconds(dateTo),
@@ -656,17 +656,26 @@ namespace welbeTra.Core.ViewModels.Reports
 							                      Emails = checkEmails.Result,
 						                      };
 
-						await GetReportToMail(orderReportData);
+						await GetReportToMail(servicesReportData);
 					});
 				}));
 			}
 		}
 
-		private async Task GetReportToMail(GetOrderReportToMailData orderReportData)
+		/// <summary>
+		/// The state is saved only when the mail request succeeds. A failure of any kind is shown
+		/// as "no data for the period".
+		/// </summary>
+		private async Task GetReportToMail(GetServicesReportToMailData servicesReportData)
 		{
-			// Only the settings are saved here, so that a later visit starts from the last
-			// choices.
-			SaveReportState();
+			var mailResult = SelectedReportType.Type == ReportTypeEnum.Full
+				? await _reportsApiService.GetServicesDetailReportToMail(servicesReportData)
+				: await _reportsApiService.GetServicesReportToMail(servicesReportData);
+
+			if (!mailResult.OperationSucceeded)
+				await AsyncAlertFromResources("NoDataForCurrentPeriodString");
+			else
+				SaveReportState();
 		}
 
 		#endregion

@@ -87,6 +87,10 @@ namespace welbeTra.Core.Units.Reports.API
         /// </summary>
         public static readonly ReportsApiCommand GetDiscountTypesReportToMail = new ReportsApiCommand(Int32.Parse("27"), "get_discounts_report_to_mail");
 
+        public static readonly ReportsApiCommand GetServicesReportToMail = new ReportsApiCommand(Int32.Parse("28"), "get_services_report_to_mail");
+        public static readonly ReportsApiCommand GetServicesDetailReportToMail = new ReportsApiCommand(Int32.Parse("29"), "get_services_grouping_by_creator_report_to_mail");
+        public static readonly ReportsApiCommand GetPatientsReportToMail = new ReportsApiCommand(Int32.Parse("30"), "get_patients_report_to_mail");
+
         #endregion
 
     }

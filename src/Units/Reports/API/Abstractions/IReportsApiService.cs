@@ -46,5 +46,14 @@ namespace welbeTra.Core.Units.Reports.API.Abstractions
         /// Report on discount types sent by mail.
         /// </summary>
         Task<TryApiResult<ResponseStatus>> GetDiscountTypesReportToMail(GetDiscountTypesReportToMailData data);
+
+        /// <summary>
+        /// Services report by mail, simple or grouped by creator.
+        /// </summary>
+        Task<TryApiResult<ResponseStatus>> GetServicesReportToMail(GetServicesReportToMailData data);
+
+        Task<TryApiResult<ResponseStatus>> GetServicesDetailReportToMail(GetServicesReportToMailData data);
+
+        Task<TryApiResult<ResponseStatus>> GetPatientsReportToMail(GetPatientsReportToMailData data);
     }
 }

@@ -104,5 +104,24 @@ namespace welbeTra.Core.Units.Reports.API.Services
 			return this._privateRestApiService.TryPostAsync<Core.Units.Reports.DTO.GetDiscountTypesReportToMailData>(data, 500.ToString(), ReportsApiCommand.GetDiscountTypesReportToMail.Name);
 
 		}
+
+		/// <summary>
+		/// The simple and by-creator services reports share one request type and differ only in the
+		/// command name.
+		/// </summary>
+		public Task<TryApiResult<ResponseStatus>> GetServicesReportToMail(Core.Units.Reports.DTO.GetServicesReportToMailData data)
+		{
+			return this._privateRestApiService.TryPostAsync<Core.Units.Reports.DTO.GetServicesReportToMailData>(data, 500.ToString(), ReportsApiCommand.GetServicesReportToMail.Name);
+		}
+
+		public Task<TryApiResult<ResponseStatus>> GetServicesDetailReportToMail(Core.Units.Reports.DTO.GetServicesReportToMailData data)
+		{
+			return this._privateRestApiService.TryPostAsync<Core.Units.Reports.DTO.GetServicesReportToMailData>(data, 500.ToString(), ReportsApiCommand.GetServicesDetailReportToMail.Name);
+		}
+
+		public Task<TryApiResult<ResponseStatus>> GetPatientsReportToMail(Core.Units.Reports.DTO.GetPatientsReportToMailData data)
+		{
+			return this._privateRestApiService.TryPostAsync<Core.Units.Reports.DTO.GetPatientsReportToMailData>(data, 500.ToString(), ReportsApiCommand.GetPatientsReportToMail.Name);
+		}
 	}
 }
