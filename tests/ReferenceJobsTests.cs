@@ -1,4 +1,6 @@
 using MvvmCross.Platform;
+using welbeTra.Core.Common.Enums;
+using welbeTra.Core.Common.Network.WS.Enums;
 using welbeTra.Core.Resources;
 using welbeTra.Core.Units.Cities.Services.Abstractions;
 using welbeTra.Core.Units.Clinics.Services.Abstractions;
@@ -13,6 +15,7 @@ using welbeTra.Core.Units.Services.Services.Abstractions;
 using welbeTra.Core.Units.Users.Enums;
 using welbeTra.Core.Units.Users.Services.Abstractions;
 using welbeTra.Core.ViewModels.Abstract;
+using welbeTra.Core.ViewModels.Cabinet;
 using welbeTra.Core.ViewModels.Lists;
 using welbeTra.Core.ViewModels.Map;
 using welbeTra.Core.ViewModels.Units;
@@ -85,6 +88,7 @@ namespace welbeTra.Core.Tests
         public async Task C3_C4_C6_a_doctor_is_created_with_a_found_clinic_and_one_made_on_the_spot_then_edited()
         {
             await using var run = await AppRun.LoggedInAsync("ADMIN-1111", "admin");
+            var cabinet = (BaseCabinetViewModel)run.Current;
             var list = await Open<DoctorsListViewModel>(run, "Doctors");
             Assert.Equal(2, list.ItemsSource.Count);
             await run.Type("pick SelectedRegion Regions 0");
@@ -143,6 +147,20 @@ namespace welbeTra.Core.Tests
             Assert.Equal((string)newClinic["id"], (string)run.Server.Store.Get("doctors", id)["clinic_ids"].Single());
             Assert.Equal("Podil family clinic", (string)run.Server.Store.Get("clinics", (string)newClinic["id"])["name"]);
             Assert.True(await Eventually(async () => (await clinics.GetClinicsForDoctor(id)).SingleOrDefault()?.Name == "Podil family clinic"));
+
+            // A doctor without clinics doesn't stop the next sync, and the others keep their clinics.
+            await run.Type("set SearchText Bondar", "run AddNewDoctorCommand", "set Name Petro", "pick SelectedRegion Regions 0");
+            Assert.True(await AppRun.Until(() => ((DoctorViewModel)run.Current).Cities != null));
+            await run.Type("pick SelectedCity Cities 0", "run SaveCommand");
+            Assert.Same(list, run.Current);
+            var synced = false;
+            cabinet.PropertyChanged += (_, e) => synced |= e.PropertyName == nameof(cabinet.SyncStatus) && cabinet.SyncStatus == SyncStatus.Synced;
+            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.Disconnected;
+            Assert.True(await AppRun.Until(() => cabinet.SocketStatus == SocketStatus.Disconnected));
+            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.InternetConnected;
+            Assert.True(await AppRun.Until(() => synced));
+            Assert.Equal("clinic-1", (await clinics.GetClinicsForDoctor("doc-1")).Single().Id);
+            Assert.Single(await clinics.GetClinicsForDoctor(id));
             Assert.Empty(run.Alerts);
         }
 
@@ -154,6 +172,8 @@ namespace welbeTra.Core.Tests
             Assert.Equal(2, list.ItemsSource.Count);
             await run.Type("set SearchText Brovary", "run SearchCommand");
             Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 1 && list.ItemsSource[0].Id == "clinic-2"));
+            await run.Type("run ClearSearchCommand");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 2));
 
             await run.Type("run AddNewClinicCommand", "run SaveCommand", "set Name Brovary lab clinic", "run SaveCommand", "pick SelectedRegion Regions 0");
             var clinic = Assert.IsType<ClinicViewModel>(run.Current);

@@ -162,12 +162,15 @@ namespace welbeTra.Stubs.Server
         }
 
         /// <summary>
-        /// Outgoing form of a row: users lose their password, regions list the cities that point at them.
+        /// Outgoing form of a row: users lose their password, regions list the cities that point at them, a doctor
+        /// without clinics has an empty clinic list.
         /// </summary>
         private JObject Wire(string set, JObject row)
         {
             if (set == "users")
                 row["password"] = null;
+            if (set == "doctors" && row["clinic_ids"] is not JArray)
+                row["clinic_ids"] = new JArray();
             if (set == "regions")
                 row["city_ids"] = new JArray(_store.Where("cities", c => (string)c["region_id"] == (string)row["id"]).Select(c => c["id"]));
             return row;

@@ -272,7 +272,7 @@ namespace welbeTra.Core.ViewModels.Lists
         public IMvxAsyncCommand ClearSearchCommand =>
             _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () =>
             {
-                Search(SearchText, SelectedRegion?.Id, SelectedCity?.Id, SelectedIsActive);
+                Search(string.Empty, SelectedRegion?.Id, SelectedCity?.Id, SelectedIsActive);
             }));
 
         public string SearchText

@@ -123,7 +123,7 @@ namespace welbeTra.Core.ViewModels.Orders
                 return;
             }
 
-            // This relies on the enum order: any status ranked after Pending is treated as started
+            // This relies on the enum order: any status ranked after Scheduled is treated as started
             // or finished.
             if (Status > CalloutStatusEnum.Scheduled)
             {
