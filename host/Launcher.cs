@@ -33,6 +33,8 @@ namespace welbeTra.Host
             Interaction = new ConsoleInteractionService(input, output);
             Files = new FolderSaveFileService(DataFolder, output);
             Platform = new ConsolePlatformService(DataFolder, Start, () => Closed = true);
+            // The devices show what they print or do on the console.
+            Phone.Output = output;
             if (server != null)
             {
                 // The core's addresses keep their defaults unless a server is given.
@@ -79,6 +81,9 @@ namespace welbeTra.Host
                 List<IMvxViewModel> closed;
                 lock (shown) { closed = shown.Except(stack).ToList(); shown.Clear(); shown.AddRange(stack); }
                 closed.OfType<BaseViewModel>().ToList().ForEach(viewModel => viewModel.OnDestroy());
+                // The last screen closed is the main window closed: the program ends.
+                if (closed.Count > 0 && stack.Count == 0 && sender == Navigation)
+                    Platform.CloseApplication();
             };
             Mvx.RegisterSingleton<IMvxNavigationService>(Navigation);
             Mvx.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
@@ -90,7 +95,7 @@ namespace welbeTra.Host
             Mvx.RegisterSingleton<ISaveFileService>(Files);
             Mvx.RegisterSingleton<IUserInteractionService>(Interaction);
             Mvx.RegisterSingleton<IPlatformService>(Platform);
-            Mvx.RegisterSingleton<IUnisystemFrService>(FiscalRegister ??= new FiscalRegisterStandIn(Settings));
+            Mvx.RegisterSingleton<IUnisystemFrService>(FiscalRegister ??= new FiscalRegisterStandIn(Settings) { Output = _output });
             Mvx.RegisterSingleton<IComPortService>(new ComPortStandIn());
             Mvx.RegisterSingleton<ISipClientService>(Phone);
 

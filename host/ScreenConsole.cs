@@ -10,7 +10,7 @@ namespace welbeTra.Host
 {
     public class ScreenConsole(Launcher launcher, TextWriter output)
     {
-        public const string Help = "show | list P | set P value | pick P ListP i | choose P ListP i j.. | run C [arg] | row ListP i C [arg] | call M [args] | back | wait ms | quit   (P may be a path such as MenuItemsSource[2].SubItems; arg: text, or @ListP[i] for a row)";
+        public const string Help = "show | list P | set P value | pick P ListP i | choose P ListP i j.. | run C [arg] | row ListP i C [arg] | call M [args] | ring number | back | wait ms | quit   (P may be a path such as MenuItemsSource[2].SubItems; arg: text, @P for a row such as @ItemsSource[2].Cities[1], or @P1 @P2.. for an argument made of rows)";
 
         private object Screen => launcher.Current;
 
@@ -43,11 +43,7 @@ namespace welbeTra.Host
                         var a = rest.Split(' ');
                         var (o, n) = Owner(Screen, a[0]);
                         var property = o.GetType().GetProperty(n) ?? throw new InvalidOperationException($"no property {n}");
-                        var type = property.PropertyType;
-                        var chosen = (IList)Activator.CreateInstance(type.IsInterface ? typeof(List<>).MakeGenericType(type.GetGenericArguments()) : type);
-                        foreach (var index in a.Skip(2))
-                            chosen.Add(Item(Value(Screen, a[1]), int.Parse(index)));
-                        property.SetValue(o, chosen);
+                        property.SetValue(o, Selection(property.PropertyType, a.Skip(2).Select(index => Item(Value(Screen, a[1]), int.Parse(index)))));
                         break;
                     }
                     case "run": { var (c, arg) = Split(rest); await Run(Screen, c, arg); break; }
@@ -58,6 +54,8 @@ namespace welbeTra.Host
                         break;
                     }
                     case "call": { var (m, args) = Split(rest); await Call(Screen, m, args); break; }
+                    // The SIP line rings with a call from the number, as the exchange would put it through.
+                    case "ring": launcher.Phone.SimulateIncomingCall(rest); break;
                     case "back": await launcher.Navigation.Close((IMvxViewModel)Screen); break;
                     case "wait": await Task.Delay(int.Parse(rest)); break;
                     default: output.WriteLine(Help); break;
@@ -142,10 +140,52 @@ namespace welbeTra.Host
             if (text == null) return null;
             if (text.StartsWith("@"))
             {
-                var open = text.IndexOf('[');
-                return Item(Value(Screen, text.Substring(1, open - 1)), int.Parse(text[(open + 1)..^1]));
+                var rows = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(path => Value(Screen, path.TrimStart('@'))).ToArray();
+                return rows.Length == 1 ? rows[0] : Compose(type, rows);
             }
             return Convert(type, text);
+        }
+
+        /// <summary>
+        /// An argument made of several rows, as a view hands it over: through the constructor taking them
+        /// (a KeyValuePair of row and cell), or else into the public fields and properties in order (the
+        /// start and destination cells of a DragAndDropData).
+        /// </summary>
+        private static object Compose(Type type, object[] rows)
+        {
+            var constructor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == rows.Length);
+            if (constructor != null) return constructor.Invoke(rows);
+            var composed = Activator.CreateInstance(type);
+            var members = type.GetFields().Cast<MemberInfo>().Concat(type.GetProperties().Where(p => p.CanWrite)).ToList();
+            for (var i = 0; i < rows.Length; i++)
+                if (members[i] is FieldInfo field) field.SetValue(composed, rows[i]); else ((PropertyInfo)members[i]).SetValue(composed, rows[i]);
+            return composed;
+        }
+
+        /// <summary>
+        /// A selection list of the property's type holding the rows: a List for an interface, otherwise built
+        /// as the code builds it, from the rows and the code's shared instances (new CityCollection(cities,
+        /// CityComparer.Instance)), or else empty and filled row by row.
+        /// </summary>
+        private static object Selection(Type type, IEnumerable<object> rows)
+        {
+            var element = type.GetInterfaces().Append(type).First(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>)).GetGenericArguments()[0];
+            var chosen = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+            foreach (var row in rows)
+                chosen.Add(row);
+            if (type.IsInstanceOfType(chosen)) return chosen;
+            foreach (var constructor in type.GetConstructors().Where(c => c.GetParameters().FirstOrDefault()?.ParameterType.IsInstanceOfType(chosen) == true))
+            {
+                var values = constructor.GetParameters().Skip(1)
+                    .Select(p => type.Assembly.GetTypes().Where(p.ParameterType.IsAssignableFrom)
+                        .Select(t => t.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static)?.GetValue(null)).FirstOrDefault(v => v != null))
+                    .Prepend(chosen).ToArray();
+                if (values.All(v => v != null)) return constructor.Invoke(values);
+            }
+            var filled = (IList)Activator.CreateInstance(type);
+            foreach (var row in chosen)
+                filled.Add(row);
+            return filled;
         }
 
         private static void SetValue(object target, string name, string text)
@@ -222,6 +262,9 @@ namespace welbeTra.Host
             if (item == null) return "null";
             var type = item.GetType();
             if (type.IsPrimitive || item is string || item is Enum) return item.ToString();
+            // A dictionary's row, such as a nurse and her cells on the board.
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(KeyValuePair<,>))
+                return $"{Describe(Value(item, "Key"))} => {Format(Value(item, "Value"))}";
             var parts = Properties(item)
                 .Where(p => p.PropertyType.IsPrimitive || p.PropertyType == typeof(string) || p.PropertyType.IsEnum || p.PropertyType == typeof(DateTime) || Nullable.GetUnderlyingType(p.PropertyType) != null)
                 .Select(p => $"{p.Name}={Safe(p, item)}");

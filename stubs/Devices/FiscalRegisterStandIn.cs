@@ -1,8 +1,9 @@
 // Stands in for the fiscal register on a COM port that the platform drove (not the real device or
 // its driver): it keeps the register's cash, shift and receipts in memory and answers with the
-// register's error codes.
+// register's error codes, and shows on Output what it prints or does, one line each.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using welbeTra.Core.PlatformAbstractions;
 using welbeTra.Core.Units.Departments.Enums;
@@ -47,6 +48,11 @@ namespace welbeTra.Devices
         public int PortSpeed { get; set; }
 
         public int Password { get; set; }
+
+        /// <summary>
+        /// Where the register shows what it prints or does (receipts, reports, cash moves, refusals); none when null.
+        /// </summary>
+        public TextWriter Output { get; set; }
 
         /// <summary>
         /// Whether the last InitFrClient found a port; commands answer PortError while it is false.
@@ -113,6 +119,7 @@ namespace welbeTra.Devices
             }
 
             PortOpen = !string.IsNullOrEmpty(PortNumber);
+            Show(PortOpen ? $"port {PortNumber} at {PortSpeed} baud" : "no port set");
         }
 
         public TryFrResult<FrResult> PrintOrderOnFr(IEnumerable<OrderServicePOCO> orderServices, PaymentType paymentType, TaxTypeEnum taxType)
@@ -137,6 +144,7 @@ namespace welbeTra.Devices
             ShiftStart ??= DateTime.Now;
             Cash = Math.Round(Cash + amount, 2);
             CashIn = Math.Round(CashIn + amount, 2);
+            Show(FormattableString.Invariant($"cash in {amount:0.00}, cash {Cash:0.00}"));
             return Result(FrErrorCode.Ok);
         }
 
@@ -157,6 +165,7 @@ namespace welbeTra.Devices
             ShiftStart ??= DateTime.Now;
             Cash = Math.Round(Cash - amount, 2);
             CashOut = Math.Round(CashOut + amount, 2);
+            Show(FormattableString.Invariant($"cash out {amount:0.00}, cash {Cash:0.00}"));
             return Result(FrErrorCode.Ok);
         }
 
@@ -172,6 +181,7 @@ namespace welbeTra.Devices
             ShiftStart ??= DateTime.Now;
             _lastReceipt = new List<string> { "EMPTY", "TOTAL 0.00" };
             ReceiptCount++;
+            ShowReceipt();
             return Result(FrErrorCode.Ok);
         }
 
@@ -186,6 +196,7 @@ namespace welbeTra.Devices
                 return Result(FrErrorCode.CommandRestricted);
 
             _openReceipt = null;
+            Show("receipt cancelled");
             return Result(FrErrorCode.Ok);
         }
 
@@ -203,7 +214,7 @@ namespace welbeTra.Devices
         {
             var code = Check(false);
             if (code == FrErrorCode.Ok)
-                LastReport = Report("X");
+                Show(LastReport = Report("X"));
             return Result(code);
         }
 
@@ -216,7 +227,7 @@ namespace welbeTra.Devices
             if (code != FrErrorCode.Ok)
                 return Result(code);
 
-            LastReport = Report("Z");
+            Show(LastReport = Report("Z"));
             ShiftStart = null;
             CashSales = CardSales = CashRefunds = CardRefunds = CashIn = CashOut = 0;
             return Result(FrErrorCode.Ok);
@@ -317,6 +328,7 @@ namespace welbeTra.Devices
             _lastReceipt = _openReceipt;
             _openReceipt = null;
             ReceiptCount++;
+            ShowReceipt();
             return Result(FrErrorCode.Ok);
         }
 
@@ -327,9 +339,27 @@ namespace welbeTra.Devices
                 $"{kind} report, shift {shift}: cash sales {CashSales:0.00}, card sales {CardSales:0.00}, cash refunds {CashRefunds:0.00}, card refunds {CardRefunds:0.00}, cash in {CashIn:0.00}, cash out {CashOut:0.00}, cash {Cash:0.00}");
         }
 
-        private static TryFrResult<FrResult> Result(FrErrorCode code)
+        /// <summary>
+        /// A refused command shows its error code.
+        /// </summary>
+        private TryFrResult<FrResult> Result(FrErrorCode code)
         {
+            if (code != FrErrorCode.Ok)
+                Show($"refused: {code}");
             return TryFrResult.Create(code == FrErrorCode.Ok, new FrResult(code));
+        }
+
+        /// <summary>
+        /// The printed receipt on one line: its kind, its lines and its total.
+        /// </summary>
+        private void ShowReceipt()
+        {
+            Show($"receipt {_lastReceipt[0]}: {string.Join("; ", _lastReceipt.Skip(1))}");
+        }
+
+        private void Show(string line)
+        {
+            Output?.WriteLine("[fr] " + line);
         }
 
         #endregion

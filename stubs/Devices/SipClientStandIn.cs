@@ -1,6 +1,8 @@
 // Stands in for the SIP telephony stack the platform supplied (not a real SIP client): it keeps the
-// registered account and the current call in memory and raises the call events as the call moves on.
+// registered account and the current call in memory, raises the call events as the call moves on and
+// shows on Output what it does, one line each.
 using System;
+using System.IO;
 using welbeTra.Core.Units.Sip.Enums;
 using welbeTra.Core.Units.Sip.Models;
 using welbeTra.Core.Units.Sip.Services.Abstractions;
@@ -21,6 +23,11 @@ namespace welbeTra.Devices
         public string SipPassword { get; set; }
 
         public bool IsIncomingCall { get; set; }
+
+        /// <summary>
+        /// Where the phone shows what it does (registration, ringing, dialling, answer, end); none when null.
+        /// </summary>
+        public TextWriter Output { get; set; }
 
         public SipRegistrationStateEnum RegistrationState { get; private set; }
 
@@ -68,6 +75,7 @@ namespace welbeTra.Devices
                            !string.IsNullOrEmpty(SipPassword);
             RegistrationState = complete ? SipRegistrationStateEnum.RegistrationSucceeded : SipRegistrationStateEnum.Error;
             RegisteredAccount = complete ? $"{SipExtension}@{SipAddress}" : null;
+            Show(complete ? $"registered {RegisteredAccount}" : "registration failed: address, extension or password missing");
         }
 
         /// <summary>
@@ -76,11 +84,15 @@ namespace welbeTra.Devices
         public bool SimulateIncomingCall(string callerId, string callerDisplay = null)
         {
             if (RegisteredAccount == null || CurrentCall != null)
+            {
+                Show($"call from {callerId} not put through: {Refusal()}");
                 return false;
+            }
 
             CurrentCall = new CallInformation { CallerId = callerId, CallerDisplay = callerDisplay, Dialed = SipExtension, DialedString = SipExtension };
             CallState = CallStateEnum.Ringing;
             IsIncomingCall = true;
+            Show($"ringing: call from {callerId}");
             IncomingCall?.Invoke(this, callerId);
             return true;
         }
@@ -92,6 +104,7 @@ namespace welbeTra.Devices
         {
             if (RegisteredAccount == null || CurrentCall != null)
             {
+                Show($"can't dial {destination}: {Refusal()}");
                 CallState = CallStateEnum.Error;
                 return;
             }
@@ -99,6 +112,7 @@ namespace welbeTra.Devices
             CurrentCall = new CallInformation { CallerId = SipExtension, Dialed = destination, DialedString = destination };
             CallState = CallStateEnum.Ringing;
             IsIncomingCall = false;
+            Show($"dialling {destination}");
         }
 
         /// <summary>
@@ -153,6 +167,7 @@ namespace welbeTra.Devices
         private void Connect()
         {
             CallState = CallStateEnum.InCall;
+            Show($"in call with {(IsIncomingCall ? CurrentCall.CallerId : CurrentCall.Dialed)}");
             IsIncomingCall = false;
             CallAnswer?.Invoke(this, EventArgs.Empty);
         }
@@ -162,7 +177,18 @@ namespace welbeTra.Devices
             CurrentCall = null;
             CallState = state;
             IsIncomingCall = false;
+            Show($"call {state.ToString().ToLowerInvariant()}");
             CallEnded?.Invoke(this, EventArgs.Empty);
+        }
+
+        private string Refusal()
+        {
+            return RegisteredAccount == null ? "not registered" : "line busy";
+        }
+
+        private void Show(string line)
+        {
+            Output?.WriteLine("[sip] " + line);
         }
 
         #endregion
