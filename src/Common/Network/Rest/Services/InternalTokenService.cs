@@ -38,7 +38,9 @@ namespace welbeTra.Core.Common.Network.Rest.Services
             {
                 // While the token is valid, a refresh task that has not finished yet is still
                 // handed out, so callers can await it instead of racing a second login.
-                return _tokenRefreshTask ?? Task.FromResult(TryResult.Create(true, JWToken));
+                return _tokenRefreshTask != null && !_tokenRefreshTask.IsCompleted
+                    ? _tokenRefreshTask
+                    : Task.FromResult(TryResult.Create(true, JWToken));
             }
             else
             {
