@@ -437,7 +437,8 @@ namespace welbeTra.Core.Common.Network.Rest.Services
 
                     // The same client instance serves every call. The timeout set here applies to
                     // all later requests until another method sets it back.
-                    _client.Timeout = DefaultFileTimeout;
+                    if (_client.Timeout != DefaultFileTimeout)
+                        _client.Timeout = DefaultFileTimeout;
 
                     using (HttpResponseMessage response = await _client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token).ConfigureAwait(false))
                     {
