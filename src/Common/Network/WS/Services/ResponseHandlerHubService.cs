@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Threading;
 using System.Threading.Tasks;
 using welbeTra.Core.Common.Abstractions;
 using welbeTra.Core.Common.Network.WS.Abstractions;
@@ -21,6 +22,10 @@ namespace welbeTra.Core.Common.Network.WS.Services
 
         private readonly BlockingCollection<ServerResponseData> _messageQueue = new BlockingCollection<ServerResponseData>();
 
+        private CancellationTokenSource _stopSource = new CancellationTokenSource();
+
+        private Task _loopTask;
+
         /// <summary>
         /// Starts true because the constructor already launches the loop.
         /// </summary>
@@ -32,18 +37,18 @@ namespace welbeTra.Core.Common.Network.WS.Services
             _loggerService = iLoggerService;
             _handlerLocatorService = iHandlerLocatorService;
 
-            Run();
+            _loopTask = Run();
         }
 
         /// <summary>
-        /// Only flips the flag. The running loop does not read it, so messages keep being processed
-        /// after Stop.
+        /// Flips the flag and signals the running loop to stop taking messages.
         /// </summary>
         public void Stop()
         {
             if (IsProccessing)
             {
                 IsProccessing = !IsProccessing;
+                _stopSource.Cancel();
             }
         }
 
@@ -52,9 +57,11 @@ namespace welbeTra.Core.Common.Network.WS.Services
             if (!IsProccessing)
             {
                 IsProccessing = !IsProccessing;
-                // Start after Stop launches another loop on the same queue, so two consumers may
-                // then take messages concurrently.
-                Run();
+                _stopSource = new CancellationTokenSource();
+                // Start after Stop launches the next loop only once the previous one has ended, so
+                // a single consumer takes messages at a time.
+                var previousLoop = _loopTask;
+                _loopTask = previousLoop.ContinueWith(_ => Run(), TaskScheduler.Default).Unwrap();
             }
         }
 
@@ -74,20 +81,27 @@ namespace welbeTra.Core.Common.Network.WS.Services
 
         public Task Run()
         {
-            return Task.Run(() =>
+            var token = _stopSource.Token;
+            return Task.Run(async () =>
                                 {
                                     while (!_messageQueue.IsCompleted)
                                     {
                                         // Blocks a thread-pool thread until a message arrives.
-                                        var messageResponse = _messageQueue.Take();
+                                        ServerResponseData messageResponse;
+                                        try
+                                        {
+                                            messageResponse = _messageQueue.Take(token);
+                                        }
+                                        catch (OperationCanceledException)
+                                        {
+                                            break;
+                                        }
 
                                         try
                                         {
-                                            // The returned task is not awaited, so the loop moves
-                                            // on as soon as the handler reaches its first await.
-                                            // Handlers can overlap, and their asynchronous
-                                            // exceptions never reach this catch.
-                                            HandleMessageResponse(messageResponse);
+                                            // The returned task is awaited, so handlers run one
+                                            // at a time and their exceptions reach this catch.
+                                            await HandleMessageResponse(messageResponse);
                                         }
                                         catch (Exception ex)
                                         {
