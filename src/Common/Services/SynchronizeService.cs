@@ -186,6 +186,11 @@ namespace welbeTra.Core.Common.Services
                 // The set of items to sync comes from the permission service, so users only pull
                 // the data their permissions allow.
                 var success = await SyncData(_permissionService.SyncItems, cancellationToken);
+                // A newer run owns the status once it has replaced this run's token source.
+                if (cancellationToken != _cancellationTokenSource.Token)
+                {
+                    return;
+                }
                 if (success)
                 {
                     SyncStatus = SyncStatus.Synced;
@@ -197,7 +202,10 @@ namespace welbeTra.Core.Common.Services
             }
             catch (Exception ex)
             {
-                SyncStatus = SyncStatus.Error;
+                if (cancellationToken == _cancellationTokenSource.Token)
+                {
+                    SyncStatus = SyncStatus.Error;
+                }
                 Mvx.Resolve<IExceptionHandlerService>().HandleExceptionWithoutNotify(ex);
             }
         }
