@@ -12,7 +12,7 @@ namespace welbeTra.Core.Units.Companies.Services.Implementation
     internal class CompanyCacheService : ICompanyCacheService
     {
         private readonly IDataContextService _dataContextService;
-        private readonly string GetCompaniesByIdsQuery = "SELECT * FROM `Departments` WHERE `CompanyId` IN({0})";
+        private readonly string GetCompaniesByIdsQuery = "SELECT * FROM `Companies` WHERE `Id` IN({0})";
 
         public CompanyCacheService(IDataContextService dataContextService)
         {
