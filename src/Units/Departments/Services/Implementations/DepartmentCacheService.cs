@@ -245,7 +245,11 @@ namespace welbeTra.Core.Units.Departments.Services.Implementations
 				{
 					query = string.Empty;
 				}
-				var queryParts = query.Split(' ');
+				var queryParts = query.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (queryParts.Length == 0)
+				{
+					queryParts = new[] { string.Empty };
+				}
 				// One "UPPER(Name) LIKE ?" placeholder per space-separated word, joined with OR,
 				// so a name matching any word is returned. "lab kyiv" gives "(UPPER(Name) LIKE ?
 				// OR UPPER(Name) LIKE ?)".
