@@ -25,7 +25,7 @@ namespace welbeTra.Core.Units.Doctors.Models
         }
 
         /// <summary>
-        /// IsActive and CityId are not copied here, so IsActive keeps its previous value.
+        /// CityId is not copied here.
         /// </summary>
         public void UpdateCurrentDoctor(DoctorView doctor)
         {
@@ -36,6 +36,7 @@ namespace welbeTra.Core.Units.Doctors.Models
             Phone = doctor.Phone;
             LastName = doctor.LastName;
             PaternalName = doctor.PaternalName;
+            IsActive = doctor.IsActive;
         }
 
 		/// <summary>
@@ -48,7 +49,7 @@ namespace welbeTra.Core.Units.Doctors.Models
 		}
 
 		/// <summary>
-		/// True when any shown field changed: name parts, region, city or phone.
+		/// True when any shown field changed: name parts, region, city, phone or active status.
 		/// </summary>
 		public bool NeedUpdate(DoctorView doctor)
 		{
@@ -57,7 +58,8 @@ namespace welbeTra.Core.Units.Doctors.Models
 					   && PaternalName == doctor.PaternalName
 				&& Region == doctor.Region
 				&& City == doctor.City)  
-				|| Phone != doctor.Phone;
+				|| Phone != doctor.Phone
+				|| IsActive != doctor.IsActive;
 		}
 
 		public string Id

@@ -21,9 +21,6 @@ namespace welbeTra.Core.Units.Materials.Models
 			UpdateCurrentMaterial(material);
 		}
 
-		/// <summary>
-		/// IsActive is not copied here, so it keeps its previous value.
-		/// </summary>
 		public void UpdateCurrentMaterial(MaterialView material)
 		{
 			Id = material.Id;
@@ -32,6 +29,7 @@ namespace welbeTra.Core.Units.Materials.Models
 			Category = material.Category;
 			Description = material.Description;
 			Code = material.Code;
+			IsActive = material.IsActive;
 		}
 
 		/// <summary>
@@ -41,7 +39,7 @@ namespace welbeTra.Core.Units.Materials.Models
 			=> Id == material.Id;
 
 		/// <summary>
-		/// True when any displayed text differs; IsActive is not compared.
+		/// True when any displayed text or the active status differs.
 		/// </summary>
 		public bool NeedUpdate(MaterialView material)
 		{
@@ -49,7 +47,8 @@ namespace welbeTra.Core.Units.Materials.Models
 			    && Category == material.Category
 			    && Description == material.Description
 			    && Code == material.Code
-			    && Color == material.Color)
+			    && Color == material.Color
+			    && IsActive == material.IsActive)
 				return false;
 			return true;
 		}
