@@ -239,7 +239,7 @@ namespace welbeTra.Core.Units.Doctors.Services.Implementation
 					searchPart += " AND ";
 				}
 			}
-			searchPart = $"({searchPart})";
+			searchPart = string.IsNullOrEmpty(searchPart) ? "(1 = 1)" : $"({searchPart})";
 			return _dataContextService.QueryWrapper.
 				QueryAsync<DoctorFioView>(string.Format(SearchDoctorsForAutoCompleteQuery, searchPart), parameters.ToArray());
 		}
