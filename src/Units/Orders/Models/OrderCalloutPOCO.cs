@@ -61,7 +61,7 @@ namespace welbeTra.Core.Units.Orders.Models
         public override bool NeedUpdate(OrderCalloutView order)
         {
             return !(DepartmentName == order.DepartmentName && Status == order.Status &&
-                   !(System.Math.Abs(Price - order.Amount) > 0) && WebCode == order.WebCode && Barcode == order.Barcode && 
+                   !(System.Math.Abs(Amount - order.Amount) > 0) && WebCode == order.WebCode && Barcode == order.Barcode && 
                    PatientId == order.PatientId && DoctorId == order.DoctorId && RefundType == order.RefundType
                    && OrderType == order.OrderType) || ExecutionDateTime != order.ExecutionDateTime;
         }
@@ -111,8 +111,8 @@ namespace welbeTra.Core.Units.Orders.Models
             get => _amount;
             set
             {
-                RaisePropertyChanged(() => AmountString);
                 SetProperty(ref _amount, value);
+                RaisePropertyChanged(() => AmountString);
             }
         }
         public double DiscountAmount
@@ -206,8 +206,8 @@ namespace welbeTra.Core.Units.Orders.Models
             get => _patientId;
             set
             {
-                RaisePropertyChanged(() => PatientFio);
                 SetProperty(ref _patientId, value);
+                RaisePropertyChanged(() => PatientFio);
             }
         }
 
@@ -225,8 +225,8 @@ namespace welbeTra.Core.Units.Orders.Models
             get => _doctorId;
             set
             {
-                RaisePropertyChanged(() => DoctorFio);
                 SetProperty(ref _doctorId, value);
+                RaisePropertyChanged(() => DoctorFio);
             }
         }
 

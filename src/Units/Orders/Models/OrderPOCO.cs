@@ -72,10 +72,9 @@ namespace welbeTra.Core.Units.Orders.Models
         /// </summary>
         public bool NeedUpdate(OrderView order)
         {
-            // Price is compared with the view's Amount because the view constructor never sets
-            // Price; the exact comparison flags any difference at all.
+            // The exact comparison of the amounts flags any difference at all.
             return (DepartmentName != order.DepartmentName || Status != order.Status ||
-                   Math.Abs(Price - order.Amount) > 0.0 || WebCode != order.WebCode ||
+                   Math.Abs(Amount - order.Amount) > 0.0 || WebCode != order.WebCode ||
                    Barcode != order.Barcode || PatientId != order.PatientId || DoctorId != order.DoctorId ||
                    RefundType != order.RefundType || OrderType != order.OrderType) || ExecutionDateTime != order.ExecutionDateTime;
         }
