@@ -92,10 +92,10 @@ namespace welbeTra.Core.Units.Orders.Models
             get => _amount;
             set
             {
-                // AmountString is raised before the backing field changes, so a binding that reads
-                // it straight away still sees the old amount.
-                RaisePropertyChanged(() => AmountString);
+                // AmountString is raised after the backing field changes, so a binding that reads
+                // it straight away sees the new amount.
                 SetProperty(ref _amount, value);
+                RaisePropertyChanged(() => AmountString);
             }
         }
         public double DiscountAmount
@@ -210,31 +210,30 @@ namespace welbeTra.Core.Units.Orders.Models
             get => _patientId;
             set
             {
-                // Raised before the id is stored, so PatientFio may be read while the old id is
-                // still in place.
-                RaisePropertyChanged(() => PatientFio);
+                // Raised after the id is stored, so PatientFio is read with the new id in place.
                 SetProperty(ref _patientId, value);
+                RaisePropertyChanged(() => PatientFio);
             }
         }
         /// <summary>
-        /// Shows "-" when there is no patient; otherwise it reads the stored view, so on an
-        /// entity-built row with a patient it dereferences a null _orderView.
+        /// Shows "-" when there is no patient or no stored view; otherwise it reads the names
+        /// from the stored view.
         /// </summary>
-        public string PatientFio => string.IsNullOrEmpty(PatientId) ? "-" : FullNameHelper.GetFullName(_orderView.PatientLastName, _orderView.PatientName, _orderView.PatientPaternalName);
+        public string PatientFio => string.IsNullOrEmpty(PatientId) || _orderView == null ? "-" : FullNameHelper.GetFullName(_orderView.PatientLastName, _orderView.PatientName, _orderView.PatientPaternalName);
 
         public string DoctorId
         {
             get => _doctorId;
             set
             {
-                RaisePropertyChanged(() => DoctorFio);
                 SetProperty(ref _doctorId, value);
+                RaisePropertyChanged(() => DoctorFio);
             }
         }
         /// <summary>
         /// Same rule as PatientFio, using the doctor's names from the stored view.
         /// </summary>
-        public string DoctorFio => string.IsNullOrEmpty(DoctorId) ? "-" : FullNameHelper.GetFullName(_orderView.DoctorLastName, _orderView.DoctorName, _orderView.DoctorPaternalName);
+        public string DoctorFio => string.IsNullOrEmpty(DoctorId) || _orderView == null ? "-" : FullNameHelper.GetFullName(_orderView.DoctorLastName, _orderView.DoctorName, _orderView.DoctorPaternalName);
 
         /// <summary>
         /// Each command is created on first use and cached. It only publishes a message, and the
