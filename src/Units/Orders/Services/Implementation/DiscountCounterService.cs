@@ -59,12 +59,12 @@ namespace welbeTra.Core.Units.Orders.Services.Implementation
                 return orderService;
             }
 
-            // Already carrying this discount: keep the stored amount unless it is zero, so a
-            // second pass does not recompute. This also matches when both ids are null, e.g. no
+            // Already carrying this discount: keep the stored amount unless it is zero with no
+            // discount taken, so a second pass does not recompute. This also matches when both ids are null, e.g. no
             // discount and no prior discount.
             if (orderService.DiscountId == discount?.Discount?.Id)
             {
-                orderService.Amount = orderService.Amount == 0 ? orderService.Price : orderService.Amount;
+                orderService.Amount = orderService.Amount == 0 && orderService.DiscountAmount == 0 ? orderService.Price : orderService.Amount;
                 return orderService;
             }
 
