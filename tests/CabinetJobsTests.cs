@@ -335,10 +335,11 @@ namespace welbeTra.Core.Tests
             run.Server.Store.Put("orders", Order("ord-old", 60000099, department: "dep-callout", time: Now - 400L * 86400000));
             var board = await CallCentre(run);
 
-            await run.Type("set SearchText Olena");
-            Assert.True(await AppRun.Until(() => board.OrdersItemsSource.SingleOrDefault()?.Id == "ord-c2"));
-            await run.Type("set SearchText Ol", "set SearchInHistory true", "set SearchText 6000");
-            Assert.Equal("ord-c2", board.OrdersItemsSource.Single().Id);
+            // Locally only the department's orders whose callout nurse serves the chosen city are found.
+            await run.Type("set SearchText Ivan");
+            Assert.True(await AppRun.Until(() => board.OrdersItemsSource.SingleOrDefault()?.Id == "ord-c1"));
+            await run.Type("set SearchText Iv", "set SearchInHistory true", "set SearchText 6000");
+            Assert.Equal("ord-c1", board.OrdersItemsSource.Single().Id);
             await run.Type("set SearchText 60000099");
             Assert.True(await AppRun.Until(() => board.OrdersItemsSource.SingleOrDefault()?.Id == "ord-old"));
 

@@ -156,11 +156,12 @@ namespace welbeTra.Core.Tests
             });
             await LogIn(run, "CALL-3333", "headcc");
             var board = (CallCenterDashboardViewModel)run.Current;
-            // The department's first city is chosen and the day's callout orders load; then the order is searched.
+            // The department's first city is chosen and the day's callout orders load; without a city the search also
+            // finds the department's orders that have no callout.
             var dayList = board.OrdersItemsSource;
             await run.Type("pick SelectedDepartment DepartmentsItemsSource 0");
             Assert.True(await AppRun.Until(() => board.SelectedCity != null && board.OrdersItemsSource != dayList));
-            await run.Type("set SearchText Petrenko");
+            await run.Type("set SelectedCity null", "set SearchText Petrenko");
             Assert.True(await AppRun.Until(() => board.OrdersItemsSource?.Count == 1));
             await run.Type("run OpenOrderCalloutCommand @OrdersItemsSource[0]");
             var screen = (OrderViewModel)run.Current;

@@ -171,6 +171,8 @@ calloutOrder.CalloutId as CalloutId
             LEFT JOIN Patients patient ON (patient.Id = ordere.PatientId)
 LEFT JOIN CalloutOrders calloutOrder ON (calloutOrder.OrderId = ordere.Id)
             LEFT JOIN Departments department ON (department.Id = ordere.DepartmentId)
+            LEFT JOIN Callouts callout ON (callout.Id = calloutOrder.CalloutId)
+            LEFT JOIN Users users ON (users.Id = callout.ResponsibleUserId)
             WHERE {{0}} LIMIT ? OFFSET ?";
 
         readonly string TestroomFinancialInfoQuery = $@"SELECT
@@ -395,11 +397,14 @@ LEFT JOIN CalloutOrders calloutOrder ON (calloutOrder.OrderId = ordere.Id)
 
 			if (!string.IsNullOrEmpty(cityId))
 			{
-			    newQuery = string.Format(newQuery, $"AND department.Id = '{departmentId}' AND users.ResponsibleCityId = '{cityId}'");
+			    newQuery += " AND department.Id = ? AND users.ResponsibleCityId = ?";
+			    args.Add(departmentId);
+			    args.Add(cityId);
 			}
 			else
 			{
-			    newQuery = string.Format(newQuery, $"AND department.Id = '{departmentId}'");
+			    newQuery += " AND department.Id = ?";
+			    args.Add(departmentId);
 			}
 
 			args.Add(count);
