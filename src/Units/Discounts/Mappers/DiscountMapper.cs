@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using welbeTra.Core.Units.Discounts.Entities;
@@ -19,8 +20,8 @@ namespace welbeTra.Core.Units.Discounts.Mappers
                 Comment = discount.Comment,
                 Name = discount.Name,
                 IsActive = discount.IsActive,
-                DateEnd = discount.DateEnd?.ToLocalTime(),
-                DateStart = discount.DateStart?.ToLocalTime(),
+                DateEnd = discount.DateEnd?.Kind == DateTimeKind.Unspecified ? discount.DateEnd : discount.DateEnd?.ToLocalTime(),
+                DateStart = discount.DateStart?.Kind == DateTimeKind.Unspecified ? discount.DateStart : discount.DateStart?.ToLocalTime(),
                 Type = discount.Type,
                 Value = discount.Value,
                 LastUpdated = discount.LastUpdated

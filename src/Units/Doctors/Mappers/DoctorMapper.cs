@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using welbeTra.Core.Units.Doctors.Entities;
@@ -20,7 +21,7 @@ namespace welbeTra.Core.Units.Doctors.Mappers
 				Phone = doctor.Phone,
 				Email = doctor.Email,
 				Gender = doctor.Gender,
-				Birthday = doctor.Birthday?.ToLocalTime(),
+				Birthday = doctor.Birthday?.Kind == DateTimeKind.Unspecified ? doctor.Birthday : doctor.Birthday?.ToLocalTime(),
 				Comment = doctor.Comment,
 				LastUpdated = doctor.LastUpdated,
 				CityId = doctor.CityId,

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using welbeTra.Core.Units.Patients.Entities;
@@ -24,7 +25,7 @@ namespace welbeTra.Core.Units.Patients.Mappers
                 Phone = patient.Phone,
                 Email = patient.Email,
                 Gender = patient.Gender,
-                Birthday = patient.Birthday?.ToLocalTime(),
+                Birthday = patient.Birthday?.Kind == DateTimeKind.Unspecified ? patient.Birthday : patient.Birthday?.ToLocalTime(),
                 Comment = patient.Comment,
                 LastUpdated = patient.LastUpdated
             };

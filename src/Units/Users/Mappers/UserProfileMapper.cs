@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using welbeTra.Core.Units.Users.Entities;
@@ -17,7 +18,7 @@ namespace welbeTra.Core.Units.Users.Mappers
 				Name = userProfile.Name,
 				PaternalName = userProfile.PaternalName,
 				LastName = userProfile.LastName,
-				Birthday = userProfile.Birthday?.ToLocalTime(),
+				Birthday = userProfile.Birthday?.Kind == DateTimeKind.Unspecified ? userProfile.Birthday : userProfile.Birthday?.ToLocalTime(),
 				Phone = userProfile.Phone,
 				Email = userProfile.Email,
 				Gender = userProfile.Gender
