@@ -100,7 +100,7 @@ namespace welbeTra.Core.Units.Patients.Services.Implementations
             {
                 _query = query.Replace("’", "'");
             }
-            string[] elements = _query.Split(' ');
+            string[] elements = _query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             // Each word adds four placeholders joined by OR, so a row matches if any word appears
             // in any of the four columns. For "ann 555" that is eight placeholders.
             var queryCombo = string.Join(" OR ", elements.Select(queryPart => "Name LIKE ? OR LastName LIKE ? OR PaternalName LIKE ? OR Phone LIKE ?"));
@@ -155,6 +155,8 @@ namespace welbeTra.Core.Units.Patients.Services.Implementations
             // position.
             elements = elements.Where(x => !string.IsNullOrWhiteSpace(x))
                                .ToArray();
+            if (elements.Length == 0)
+                return Task.FromResult(new List<PatientFioView>());
             var queryConditions = string.Empty;
             var parameters = new List<object>();
 
