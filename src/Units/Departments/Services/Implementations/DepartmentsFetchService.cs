@@ -47,7 +47,7 @@ namespace welbeTra.Core.Units.Departments.Services.Implementations
             var departments = departmentsFromApi.Result.Departments.ToEntities();
             // Server results are stored even when fewer come back than were asked for, so a later
             // call finds them locally.
-            await _syncDataContextService.DepartmentEntitySyncService.InsertOrUpdate(departments);
+            await _syncDataContextService.DepartmentEntitySyncService.InsertOrUpdate(departments.ToList());
 
             // If the server returned fewer departments than requested, the whole call fails rather
             // than returning a partial list.

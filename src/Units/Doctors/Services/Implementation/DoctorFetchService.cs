@@ -59,7 +59,7 @@ namespace welbeTra.Core.Units.Doctors.Services.Implementation
             var doctorEntities = getDoctorsApiResult.Result.Doctors.ToEntities();
             // Fetched doctors are cached even when the count check below fails, so a later call
             // finds them locally.
-            await _syncDataContextService.DoctorsEntitySyncService.InsertOrUpdate(doctorEntities);
+            await _syncDataContextService.DoctorsEntitySyncService.InsertOrUpdate(doctorEntities.ToList());
 
             // Any id the server did not return fails the whole call, and the locally found doctors
             // are dropped with it.

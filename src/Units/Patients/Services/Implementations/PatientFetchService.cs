@@ -63,7 +63,7 @@ namespace welbeTra.Core.Units.Patients.Services.Implementations
 
             // Fetched patients are stored even when the count check below fails, so a partial
             // answer still fills the cache.
-            await _syncDataContextService.PatientEntitySyncService.InsertOrUpdate(patients);
+            await _syncDataContextService.PatientEntitySyncService.InsertOrUpdate(patients.ToList());
 
             // Success only when the server returned exactly one patient per missing id; otherwise
             // the whole call fails and no cached patients are returned.
