@@ -148,6 +148,7 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
             entity.DepartmentId = value.DepartmentId;
             entity.CreatorId = value.CreatorId;
             entity.ResponsibleUserId = value.ResponsibleUserId;
+            entity.CityId = value.CityId;
             entity.Status = value.Status;
             entity.SheduledDateTime = value.SheduledDateTime;
             entity.CreationDateTime = value.CreationDateTime;
@@ -175,6 +176,7 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
             entity.DepartmentId = value.DepartmentId;
             entity.CreatorId = value.CreatorId;
             entity.ResponsibleUserId = value.ResponsibleUserId;
+            entity.CityId = value.CityId;
             entity.Status = value.Status;
             entity.SheduledDateTime = value.SheduledDateTime;
             entity.CreationDateTime = value.CreationDateTime;

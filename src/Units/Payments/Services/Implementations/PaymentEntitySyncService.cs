@@ -142,6 +142,7 @@ namespace welbeTra.Core.Units.Payments.Services.Implementations
 			entity.Comment = value.Comment;
 			entity.Type = value.Type;
 			entity.UserId = value.UserId;
+			entity.DebitCredit = value.DebitCredit;
 			entity.LastUpdated = value.LastUpdated;
 			entity.CreationDate = value.CreationDate;
 		}
@@ -162,6 +163,7 @@ namespace welbeTra.Core.Units.Payments.Services.Implementations
 			entity.Comment = value.Comment;
 			entity.Type = value.Type;
 			entity.UserId = value.UserId;
+			entity.DebitCredit = value.DebitCredit;
 			entity.LastUpdated = value.LastUpdated;
 			entity.CreationDate = value.CreationDate;
 		}
