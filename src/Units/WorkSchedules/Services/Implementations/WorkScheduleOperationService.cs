@@ -409,7 +409,7 @@ namespace welbeTra.Core.Units.WorkSchedules.Services.Implementations
                 var result = new Dictionary<UserScheduleViewWithAddress, List<UserMainShedulerPOCO>>();
                 var minDate = GetMinDate(selectedDate, userWorkSchedules);
                 var maxDate = GetMaxDate(selectedDate, userWorkSchedules);
-                var currentDayAddresses = WorkSchedules.SelectMany(x => x.Value.Where(z => z.Day.Day == selectedDate.Day)).Select(x => x.AddressId);
+                var currentDayAddresses = WorkSchedules.SelectMany(x => x.Value.Where(z => z.Day.DayPrecisionEquals(selectedDate))).Select(x => x.AddressId);
                 var currenDayAdresses = await _dataContextService.UserAddressesRepository.GetAll(x => currentDayAddresses.Contains(x.Id));
                 foreach (var shcedules in WorkSchedules)
                 {
@@ -419,7 +419,7 @@ namespace welbeTra.Core.Units.WorkSchedules.Services.Implementations
                         continue;
                     }
                     var workScheduleUserIfo = new UserScheduleViewWithAddress(currentDayUser);
-                    var currentDaySchedule = shcedules.Value.FirstOrDefault(x => x.Day.Day == selectedDate.Day);
+                    var currentDaySchedule = shcedules.Value.FirstOrDefault(x => x.Day.DayPrecisionEquals(selectedDate));
                     if (currentDaySchedule == null)
                     {
                         continue;
