@@ -44,8 +44,8 @@ namespace welbeTra.Core.Units.WorkSchedules.Services.Implementations
 
                 var userIds = _profileService.UserDepartmentIds;
 
-                // Merges results from all departments; Add throws on a key already returned by an
-                // earlier department, which ends the sync as a failure.
+                // Merges results from all departments; a nurse returned by more than one department
+                // is stored once.
                 var wsDict = new Dictionary<string, List<DayWorkSchedule>>();
                 
                 foreach (var userId in userIds)
@@ -64,7 +64,7 @@ namespace welbeTra.Core.Units.WorkSchedules.Services.Implementations
                     {
                         foreach (var keyPair in result.Result)
                         {
-                            wsDict.Add(keyPair.Key, keyPair.Value);
+                            wsDict[keyPair.Key] = keyPair.Value;
                         }
                     }
                 }  
