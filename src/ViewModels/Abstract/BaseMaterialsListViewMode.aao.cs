@@ -118,7 +118,8 @@ namespace welbeTra.Core.ViewModels.Abstract
             {
                 return _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () =>
                         {
-                            // Searches with empty text but leaves SearchText unchanged.
+                            // Clears SearchText and searches with empty text.
+                            SearchText = string.Empty;
                             Search(string.Empty, SelectedMaterialCategory?.Id, SelectedIsActive);
                         }));
             }
