@@ -251,7 +251,8 @@ namespace welbeTra.Core.ViewModels.Cabinet
 					var result = await _orderCacheService.GetOrderCallouts(SelectedDate, SelectedDepartment?.Id,
 						SelectedCity?.Id);
 
-					OrdersItemsSource = new RangedCollection<OrderCalloutPOCO, OrderCalloutView>(result, OrderCalloutComparer.Instance);
+					if (!_isSearch)
+						OrdersItemsSource = new RangedCollection<OrderCalloutPOCO, OrderCalloutView>(result, OrderCalloutComparer.Instance);
 				});
 
 				_blocker.Release();
@@ -494,7 +495,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 		/// </summary>
 		private async void Search(string query)
 		{
-			if (query.Length >= 3)
+			if (query?.Length >= 3)
 			{
 				_isSearch = true;
 				_canLoadMore = true;
@@ -637,7 +638,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 		/// </summary>
 		private async void InitAutocompleteSource()
 		{
-			if (AutocompleteText.Length >= 5)
+			if (AutocompleteText?.Length >= 5)
 			{
 				var query = "Украина";
 				var source = await _addressAutoCompleteService.GetAddresses($"{query} {AutocompleteText}");
@@ -1494,6 +1495,9 @@ namespace welbeTra.Core.ViewModels.Cabinet
 			_notificationHubService.OnOrdersChanged -= OrdersChanged;
 			_notificationHubService.OnOrdersDeleted -= OrderDeleted;
 			_notificationHubService.OnWorkScheduleChanged -= ScheduleChanged;
+			_notificationHubService.OnCalloutChanged -= CalloutChanged;
+			_notificationHubService.OnCalloutDeleted -= CalloutDeleted;
+			_departmentObserverService.DepartmentUpdated -= OnDepartmentUpdated;
 			_departmentObserverService.Unsubscribe();
 			_sipClientService.IncomingCall -= SipIncomingCall;
 			_sipClientService.CallAnswer -= SipCallAnswered;

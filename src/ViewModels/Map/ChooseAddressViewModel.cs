@@ -77,9 +77,9 @@ namespace welbeTra.Core.ViewModels.Map
         /// </summary>
         private async void InitAutocompleteSource()
         {
-            // Lookups start only from five characters, so "Kyiv" (4) sends no request; a null text
-            // would throw here.
-            if (AutocompleteText.Length >= 5)
+            // Lookups start only from five characters, so "Kyiv" (4) sends no request, nor does a
+            // null text.
+            if (AutocompleteText?.Length >= 5)
             {
                 var countryName = "Украина";
                 // The country name is prefixed to the query, e.g. "Украина Khreshchatyk".

@@ -633,12 +633,12 @@ namespace welbeTra.Core.ViewModels.Orders
         }
 
         /// <summary>
-        /// Queries shorter than 3 characters are ignored and the current list stays. A null query
-        /// would throw on Length.
+        /// Null queries and queries shorter than 3 characters are ignored and the current list
+        /// stays.
         /// </summary>
         private async void Search(string query)
         {
-            if (query.Length < 3)
+            if (query == null || query.Length < 3)
                 return;
 
             // Search mode never goes back to false, so after any search LoadMore keeps using the
