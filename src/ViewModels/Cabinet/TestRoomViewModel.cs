@@ -595,6 +595,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
             if (SearchInHistory)
             {
                 // History search replaces the list in one go and does not set up paging.
+                _canLoadMore = false;
                 await TrySearchInHistory(query);
             }
             else
@@ -642,6 +643,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 
             // Detaches from the long-lived services so they stop calling into this closed screen.
             _notificationHubService.OnOrdersChanged -= OrdersChanged;
+            _notificationHubService.OnOrdersDeleted -= OrderDeleted;
             _departmentObserverService.DepartmentUpdated -= DepartmentsUpdated;
             _departmentObserverService.Unsubscribe();
         }
