@@ -64,10 +64,10 @@ namespace welbeTra.Core.ViewModels.Financial
             get { return _amount; }
             set
             {
-                // An empty or null text is accepted as is, but _trueAmount keeps its last parsed
-                // value, so saving after clearing the field sends the previous amount.
+                // An empty or null text is accepted as is, and _trueAmount is reset to zero.
                 if (string.IsNullOrEmpty(value))
                 {
+                    _trueAmount = 0;
                     SetProperty(ref _amount, value);
                     return;
                 }
@@ -89,12 +89,12 @@ namespace welbeTra.Core.ViewModels.Financial
 
                 // Rounds to two decimals for the saved value, so "12.345" stores 12.35 with
                 // midpoint-to-even rounding and "12.344" stores 12.34. Amount is rebuilt from this
-                // value unless the input ends in a dot.
+                // value unless the input ends in a dot or in a zero after a dot.
                 _trueAmount = Math.Round(amount, 2);
                 // A value ending in "." still parses, since "12." gives 12, but it is kept as
                 // typed. Replacing it with "12" would strip the dot and the user could never type
-                // a decimal part.
-                if (value.EndsWith("."))
+                // a decimal part. A trailing zero after the dot, as in "12.0", is kept the same way.
+                if (value.EndsWith(".") || (value.Contains(".") && value.EndsWith("0")))
                 {
                     SetProperty(ref _amount, value);
                 }
