@@ -272,6 +272,7 @@ namespace welbeTra.Core.ViewModels.Lists
         public IMvxAsyncCommand ClearSearchCommand =>
             _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () =>
             {
+                SearchText = string.Empty;
                 Search(string.Empty, SelectedRegion?.Id, SelectedCity?.Id, SelectedIsActive);
             }));
 
@@ -361,6 +362,7 @@ namespace welbeTra.Core.ViewModels.Lists
             set
             {
                 SetProperty(ref _selectedRegion, value);
+                SetProperty(ref _selectedCity, null, nameof(SelectedCity));
                 Search(SearchText, value?.Id, null, SelectedIsActive);
 
                 InitCities();
