@@ -98,8 +98,8 @@ namespace welbeTra.Core.ViewModels.Lists
 
 			// Removal runs before merging so items that stop matching leave the list while
 			// matching ones are updated or added.
-			ItemsSource.Remove(removeIds);
-			ItemsSource.HandleRange(updatedList);
+			ItemsSource?.Remove(removeIds);
+			ItemsSource?.HandleRange(updatedList);
 		}
 
 		#endregion
@@ -238,7 +238,8 @@ namespace welbeTra.Core.ViewModels.Lists
 		private async Task ExecuteClearSearchCommandAsync()
 		{
 			// Clearing passes an empty query but keeps the selected type and active state;
-			// SearchText itself is left unchanged.
+			// SearchText is emptied too so later pages use the same query.
+			SearchText = string.Empty;
 			Search(string.Empty, SelectedDepartmentType, SelectedIsActive);
 		}
 
@@ -261,7 +262,7 @@ namespace welbeTra.Core.ViewModels.Lists
 				if (!_isSearch)
 					result = await _departmentCacheService.GetDepartments(_currentLimit, _currentOffset);
 				else
-					result = await _departmentCacheService.SearchDepartments(SearchText, _currentLimit, _currentOffset,SelectedDepartmentType?.Type ?? DepartmentTypeEnum.Default);
+					result = await _departmentCacheService.SearchDepartments(SearchText, _currentLimit, _currentOffset,SelectedDepartmentType?.Type ?? DepartmentTypeEnum.Default, SelectedIsActive);
 
 				// The offset advances by a whole page regardless of how many rows came back. For
 				// example, after two pages of 60 it is 120.
