@@ -98,6 +98,8 @@ namespace welbeTra.Core.ViewModels.Lists
 
             // Removal runs before HandleRange; a discount appears in only one of the two lists, so
             // the order only matters for how the collection applies the changes.
+            if (ItemsSource == null)
+                return;
             ItemsSource.Remove(dea);
                ItemsSource.HandleRange(act);
             
@@ -218,7 +220,7 @@ namespace welbeTra.Core.ViewModels.Lists
                 // Paging continues the same query that filled the list, search or plain listing,
                 // so later pages match the first one.
                 if (_isSearch)
-                    discounts = await _discountCacheService.SearchDiscounts(SearchText, _currentLimit, _currentOffset, SelectedDiscountType?.Type ?? DiscountTypeEnum.Default);
+                    discounts = await _discountCacheService.SearchDiscounts(SearchText, _currentLimit, _currentOffset, SelectedDiscountType?.Type ?? DiscountTypeEnum.Default, SelectedIsActive);
                 else
                     discounts = await _discountCacheService.GetDiscounts(_currentLimit, _currentOffset);
 
@@ -285,7 +287,9 @@ namespace welbeTra.Core.ViewModels.Lists
 
         public IMvxAsyncCommand ClearSearchCommand => _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () =>
         {
-            // Clearing runs a search with an empty query but keeps the type and active filters.
+            // Clearing empties SearchText and runs a search with an empty query but keeps the type
+            // and active filters.
+            SearchText = string.Empty;
             Search(string.Empty, _selectedDiscountType, this._selectedIsActive);
         }));
         public bool? SelectedIsActive
