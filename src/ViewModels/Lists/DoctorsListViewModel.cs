@@ -76,7 +76,7 @@ namespace welbeTra.Core.ViewModels.Lists
             base.RefreshLocale();
         }
         
-        private void DoctorsChanged(object sender, IEnumerable<DoctorView> doctors)
+        private async void DoctorsChanged(object sender, IEnumerable<DoctorView> doctors)
         {
             // An empty or null notification changes nothing, so it returns before any filter state
             // is read.
@@ -110,8 +110,19 @@ namespace welbeTra.Core.ViewModels.Lists
             // Changed doctors that no longer match are dropped by id, and only then are matching
             // ones merged. A doctor that moved out of the filter disappears, and one that moved in
             // appears.
-            ItemsSource.Remove(outResult);
-            ItemsSource.HandleRange(result);
+            await _blocker.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                if (ItemsSource != null)
+                {
+                    ItemsSource.Remove(outResult);
+                    ItemsSource.HandleRange(result);
+                }
+            }
+            finally
+            {
+                _blocker.Release();
+            }
         }
 
 
@@ -271,10 +282,13 @@ namespace welbeTra.Core.ViewModels.Lists
         private MvxAsyncCommand _clearSearchCommand;
         /// <summary>
         /// Clearing searches with an empty query but keeps the region, city and active filters.
-        /// SearchText itself is left as it was.
+        /// SearchText itself is emptied as well.
         /// </summary>
         public IMvxAsyncCommand ClearSearchCommand => _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () =>
-            Search(string.Empty, SelectedRegion?.Id, SelectedCity?.Id, SelectedIsActive)));
+        {
+            SearchText = string.Empty;
+            Search(string.Empty, SelectedRegion?.Id, SelectedCity?.Id, SelectedIsActive);
+        }));
 
         private string _searchText;
         public string SearchText
@@ -364,6 +378,7 @@ namespace welbeTra.Core.ViewModels.Lists
             set
             {
                 SetProperty(ref _selectedRegion, value);
+                SetProperty(ref _selectedCity, null, nameof(SelectedCity));
                 // The city is passed as null because a city chosen under the previous region no
                 // longer applies.
                 Search(SearchText, value?.Id, null, SelectedIsActive);
