@@ -100,6 +100,8 @@ namespace welbeTra.Core.ViewModels.Lists
 
 			// Removal runs before HandleRange, so a patient that stops matching the search leaves
 			// the list rather than being updated in place.
+			if (ItemsSource == null)
+				return;
 			ItemsSource.Remove(toDelete);
 			ItemsSource.HandleRange(toAdd);
 		}
@@ -221,8 +223,8 @@ namespace welbeTra.Core.ViewModels.Lists
 		{
 			get
 			{
-				// Clearing runs an empty-query search. SearchText itself is left unchanged.
-				return _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () => Search(string.Empty)));
+				// Clearing empties SearchText and runs an empty-query search.
+				return _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () => { SearchText = string.Empty; Search(string.Empty); }));
 			}
 		}
 
