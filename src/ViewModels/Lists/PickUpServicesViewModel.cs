@@ -55,7 +55,7 @@ namespace welbeTra.Core.ViewModels.Lists
                 await ServerCommandWrapperService.ServerCommandWrapperParallel(async () =>
                 {
                     _currentOffset = 0;
-                    var items = await _serviceCacheService.GetServices(_currentLimit, _currentOffset);
+                    var items = await _serviceCacheService.GetServicesForDiscount(_currentLimit, _currentOffset);
                     _currentOffset += _currentLimit;
                     ItemsSource = new ServiceCollection(items, ServiceComparer.Instance);
                     // A short page (fewer than 60 items) means the source is exhausted, so further
@@ -156,6 +156,7 @@ namespace welbeTra.Core.ViewModels.Lists
                 {
                     // Clearing still runs a search, with an empty query, so the list stays in
                     // search mode and keeps paging through search results.
+                    SearchText = string.Empty;
                     Search(string.Empty);
                 }));
         }
