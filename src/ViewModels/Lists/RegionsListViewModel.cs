@@ -112,8 +112,8 @@ namespace welbeTra.Core.ViewModels.Lists
                 .Select(x => x.Id)
                 ;
 
-            ItemsSource.Remove(deletes);
-            ItemsSource.HandleRange(updates);
+            ItemsSource?.Remove(deletes);
+            ItemsSource?.HandleRange(updates);
         }
 
         public override async Task Initialize()
@@ -283,6 +283,7 @@ namespace welbeTra.Core.ViewModels.Lists
         public IMvxAsyncCommand ClearSearchCommand =>
             _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () =>
             {
+                SearchText = string.Empty;
                 Search(string.Empty);
             }));
 
