@@ -69,7 +69,7 @@ namespace welbeTra.Core.ViewModels.Lists
                         var serviceIdsDepartmentIds = await _serviceCacheService
                             .GetServiceDepartmentIds(filterList.Select(x => x.Id).ToList(), SelectedDepartment.Id);
                         var usersForSelectedDepartment = serviceIdsDepartmentIds
-                            .Select(x => x.DepartmentId);
+                            .Select(x => x.ServiceId);
 
                         removeList.AddRange(filterList.Where(x => !usersForSelectedDepartment.Contains(x.Id))
                             .Select(x => x.Id)
@@ -80,8 +80,8 @@ namespace welbeTra.Core.ViewModels.Lists
 
                     // Removals are applied before HandleRange, so a service that has left the
                     // filter does not stay in the list.
-                    ItemsSource.Remove(removeList);
-                    ItemsSource.HandleRange(filterList);
+                    ItemsSource?.Remove(removeList);
+                    ItemsSource?.HandleRange(filterList);
                 }
             });
 
@@ -101,7 +101,7 @@ namespace welbeTra.Core.ViewModels.Lists
                     _selectedDepartment = Departments.FirstOrDefault();
                     // With no departments, SelectedDepartment is null and the search is not
                     // limited by department.
-                    Search(SearchText, departmentId: SelectedDepartment?.Id);
+                    Search(SearchText, departmentId: SelectedDepartment?.Id, isActive: _selectedIsActive);
                     ShowPrice = true;
                     DepartmentHint = string.Empty;
                 }
@@ -311,7 +311,8 @@ namespace welbeTra.Core.ViewModels.Lists
 
         public IMvxAsyncCommand ClearSearchCommand => _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () =>
         {
-            // Searches with an empty query but leaves SearchText unchanged.
+            // Empties SearchText and searches with an empty query.
+            SearchText = string.Empty;
             Search(string.Empty, SelectedCategory?.Id, SelectedDepartment?.Id, _selectedIsActive);
         }));
 

@@ -1,10 +1,11 @@
 namespace welbeTra.Core.Units.Services.DbViews
 {
     /// <summary>
-    /// Single-column query row listing departments of a service.
+    /// Query row pairing a service with a department that offers it.
     /// </summary>
     public class ServiceDepartmentIdView
     {
+        public string ServiceId { get; set; }
         public string DepartmentId { get; set; }
     }
 }

@@ -159,6 +159,7 @@ namespace welbeTra.Core.Units.Services.Services.Implementations
         }
 
         private readonly string GetServiceDepartmentIdsQuery = @"SELECT 
+                serviceDepartment.ServiceId as ServiceId,
                 serviceDepartment.DepartmentId as DepartmentId
             FROM DepartmentServiceInfo serviceDepartment
             WHERE serviceDepartment.ServiceId IN ({0}) AND serviceDepartment.DepartmentId = ?";
