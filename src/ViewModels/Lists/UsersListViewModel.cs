@@ -149,8 +149,16 @@ namespace welbeTra.Core.ViewModels.Lists
 
                     // Removals run before HandleRange, so a user who left the filter is gone
                     // before the matching users are merged in.
-                    ItemsSource.Remove(usersToRemoveIds);
-                    ItemsSource.HandleRange(usersForCurrentFilter);
+                    await _blocker.WaitAsync().ConfigureAwait(false);
+                    try
+                    {
+                        ItemsSource?.Remove(usersToRemoveIds);
+                        ItemsSource?.HandleRange(usersForCurrentFilter);
+                    }
+                    finally
+                    {
+                        _blocker.Release();
+                    }
                 }
             });
         }
@@ -372,6 +380,7 @@ namespace welbeTra.Core.ViewModels.Lists
             _clearSearchCommand ?? (_clearSearchCommand = new MvxAsyncCommand(async () =>
             {
                 // Clears the text filter but keeps the role, department and active filters.
+                SearchText = string.Empty;
                 Search(string.Empty, SelectedRole?.Role, SelectedDepartment?.Id, SelectedIsActive);
             }));
 
