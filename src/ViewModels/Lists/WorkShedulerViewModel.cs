@@ -280,9 +280,13 @@ namespace welbeTra.Core.ViewModels.Lists
             {
                 Users = await _userCacheService.GetMobileNurces(departmentId);
 
-                // With no nurses in the department, no schedule fetch is made and ItemsSource is
-                // left as it was.
-                if (!Users.Any()) return;
+                // With no nurses in the department, no schedule fetch is made, the list that Search
+                // filters from is emptied and ItemsSource is left as it was.
+                if (!Users.Any())
+                {
+                    _currentItems = null;
+                    return;
+                }
 
                 var response =
                     await
