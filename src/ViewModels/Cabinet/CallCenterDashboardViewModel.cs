@@ -606,7 +606,12 @@ namespace welbeTra.Core.ViewModels.Cabinet
 			get => _autocompleteText;
 			set
 			{
-				if (string.IsNullOrEmpty(value)) TempLocation = null;
+				if (string.IsNullOrEmpty(value))
+				{
+					TempLocation = null;
+					// A lookup still running for the earlier text may not set it again.
+					_tempPointVersion++;
+				}
 
 				if (SelectedAutocompletePrediction != null &&
 				    value == SelectedAutocompletePrediction.ToString()) return;
@@ -641,7 +646,10 @@ namespace welbeTra.Core.ViewModels.Cabinet
 			if (AutocompleteText?.Length >= 5)
 			{
 				var query = "Украина";
-				var source = await _addressAutoCompleteService.GetAddresses($"{query} {AutocompleteText}");
+				var text = AutocompleteText;
+				var source = await _addressAutoCompleteService.GetAddresses($"{query} {text}");
+				// A reply for text that has since changed is dropped.
+				if (text != AutocompleteText) return;
 
 				if (source.OperationSucceeded)
 				{
@@ -670,16 +678,20 @@ namespace welbeTra.Core.ViewModels.Cabinet
 			}
 		}
 
+		private int _tempPointVersion;
+
 		/// <summary>
-		/// Leaves TempLocation unchanged when the place cannot be geocoded or returns no result.
+		/// Leaves TempLocation unchanged when the place cannot be geocoded or returns no result,
+		/// or when a later lookup has started meanwhile.
 		/// </summary>
 		private async void InitTempPoint(Predictions point)
 		{
 			if (point != null)
 			{
+				var version = ++_tempPointVersion;
 				var geocode = await _googleGeocodeService.GetGeocodeByPlaceId(point.PlaceId);
 
-				if (!geocode.OperationSucceeded)
+				if (version != _tempPointVersion || !geocode.OperationSucceeded)
 					return;
 
 				var result = geocode.Result.FirstOrDefault();

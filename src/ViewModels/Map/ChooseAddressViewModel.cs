@@ -52,9 +52,12 @@ namespace welbeTra.Core.ViewModels.Map
             get => _autocompleteText;
             set {
                 // Clearing the text drops the resolved location, so Save warns instead of
-                // returning a stale point.
+                // returning a stale point, and a lookup still running may not set it again.
                 if (string.IsNullOrEmpty(value))
+                {
                     TempLocation = null;
+                    _tempPointVersion++;
+                }
                 // When the text is set to the selected prediction's own text, the assignment is
                 // ignored, so picking an item does not start a new lookup.
                 if (SelectedAutocompletePrediction != null && value == SelectedAutocompletePrediction.ToString()) return;
@@ -83,7 +86,10 @@ namespace welbeTra.Core.ViewModels.Map
             {
                 var countryName = "Украина";
                 // The country name is prefixed to the query, e.g. "Украина Khreshchatyk".
-                var result = await _addressAutoCompleteService.GetAddresses($"{countryName} {AutocompleteText}");
+                var query = AutocompleteText;
+                var result = await _addressAutoCompleteService.GetAddresses($"{countryName} {query}");
+                // A reply for text that has since changed is dropped.
+                if (query != AutocompleteText) return;
                 if (result.OperationSucceeded)
                 {
                     AutocompleteItemsSource = new MvxObservableCollection<Predictions>(result.Result);
@@ -94,11 +100,16 @@ namespace welbeTra.Core.ViewModels.Map
             }
         }
 
+        private int _tempPointVersion;
+
         private async void InitTempPoint(Predictions point)
         {
             // An empty suggestion list yields null here and leaves TempLocation unchanged.
             if (point == null) return;
+            var version = ++_tempPointVersion;
             var result = await _googleGeocodeService.GetGeocodeByPlaceId(point.PlaceId);
+            // Only the most recently started lookup may set the location.
+            if (version != _tempPointVersion) return;
             if (!result.OperationSucceeded) return;
             // Only the first geocode result is used.
             Results geocode = result.Result.FirstOrDefault();
