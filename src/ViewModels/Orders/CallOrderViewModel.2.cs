@@ -336,10 +336,10 @@ namespace welbeTra.Core.ViewModels.Orders
 				{
 						var index = ItemsSource.IndexOf(SelectedTab);
 
-						// On the first tab a fresh template replaces the selection, keeping the
-						// current city or falling back to the first city, and restoring the
-						// department matching _departmentId or the first one.
-						if (index == 0)
+						// On the first tab, or a tab not in the list, a fresh template replaces the
+						// selection, keeping the current city or falling back to the first city, and
+						// restoring the department matching _departmentId or the first one.
+						if (index <= 0)
 			            {
 							var cityPoco = SelectedCity;
 
