@@ -63,6 +63,11 @@ namespace welbeTra.Core.ViewModels.Orders
             if (!string.IsNullOrEmpty(oldPatientId) && oldPatientId != newPatientId)
             {
                 PatientAddresses.Remove(PatientAddresses.Where(x => x.PatientId == oldPatientId).Select(x => x.Id).ToList());
+
+                if (initialAddressId != null && PatientAddresses.All(x => x.Id != initialAddressId))
+                {
+                    initialAddressId = null;
+                }
             }
 
             if (!string.IsNullOrEmpty(newPatientId))
