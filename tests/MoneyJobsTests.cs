@@ -1,4 +1,5 @@
 using Newtonsoft.Json.Linq;
+using welbeTra.Core.Resources;
 using welbeTra.Core.Units.Fr.Models;
 using welbeTra.Core.Units.Orders.Models;
 using welbeTra.Core.Units.Payments.Models;
@@ -81,10 +82,9 @@ namespace welbeTra.Core.Tests
             var id = Order(run, "dep-station-1", 12345678, PaymentType.Cash, 2, ("svc-cbc", 250), ("svc-glucose", 120));
             Assert.True(await AppRun.Until(() => room.ItemsSource?.Count == 2));
 
-            // A saved order is refused; the register is still empty, so the nurse is told and declines.
+            // A saved order is refused; the register is still empty, so the nurse is told and the refund stops.
             Assert.False(await OpenRefund(run, saved));
             Assert.True(await OpenRefund(run, id));
-            run.Answers.Enqueue("n");
             await run.Type("run RefundOrderCommand");
             Assert.Equal(2, run.Alerts.Count);
             Assert.Empty(run.Server.Store.All("order_refunds"));
@@ -113,7 +113,7 @@ namespace welbeTra.Core.Tests
         }
 
         [Fact]
-        public async Task E1_a_refund_the_register_cannot_pay_is_recorded_and_its_receipt_cancelled()
+        public async Task E1_a_refund_the_register_cannot_pay_is_not_recorded()
         {
             await using var run = await Nurse();
             var room = (TestRoomViewModel)run.Current;
@@ -124,9 +124,9 @@ namespace welbeTra.Core.Tests
             run.Answers.Enqueue("y");
             await run.Type("run RefundOrderCommand");
 
-            // Too little cash is told first; after the yes the refund is saved, the receipt fails and is cancelled.
-            Assert.Equal(2, run.Alerts.Count);
-            Assert.Single(run.Server.Store.All("order_refunds"));
+            // Too little cash is told, and the refund stops there: nothing is asked, saved or printed.
+            Assert.Equal(Translator.GetText("CashboxAmountLowerThanNeededAddMoneyToCashbox"), Assert.Single(run.Alerts));
+            Assert.Empty(run.Server.Store.All("order_refunds"));
             Assert.False(run.Launcher.FiscalRegister.ReceiptOpen);
             Assert.Equal(0, run.Launcher.FiscalRegister.ReceiptCount);
         }

@@ -284,6 +284,7 @@ namespace welbeTra.Core.ViewModels.Orders
                 if (!tryGetCashboxInfo.OperationSucceed)
                 {
                     await AsyncAlertFromResources($"Fr error {tryGetCashboxInfo.Result.ResultCode}");
+                    return;
                 }
 
                 // Compares the register's money with the unrounded item sum, while the records
@@ -291,6 +292,9 @@ namespace welbeTra.Core.ViewModels.Orders
                 if (tryGetCashboxInfo.Result.MoneyAmount < ItemsSource.Sum(x => x.Amount))
                 {
                     await AsyncAlertFromResources("CashboxAmountLowerThanNeededAddMoneyToCashbox");
+                    // Only a cash refund is paid out of the register.
+                    if (paymentType == PaymentType.Cash)
+                        return;
                 }
             }
 
