@@ -39,6 +39,7 @@ namespace welbeTra.Core.ViewModels.Orders
             // Search mode and paging are reset before waiting on the blocker, so a queued search
             // already shows as a fresh search.
             _isSearch = true;
+            _searchQuery = query;
             _canLoadMore = true;
 
             // The blocker lets only one search hold the loading state at a time; it is released

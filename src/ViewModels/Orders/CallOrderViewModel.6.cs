@@ -158,6 +158,7 @@ namespace welbeTra.Core.ViewModels.Orders
             {
                 // A fresh load always restarts at offset zero without search text; with a limit of
                 // 20 the next page then asks from offset 20.
+                _isSearch = false;
                 _currentOffset = 0;
 
                 var servicesResult = await _departmentServiceInfoCacheService.GetAvaliableServicesForDepartmentOrder(SelectedDepartment?.Id, _currentLimit, _currentOffset);
@@ -193,9 +194,9 @@ namespace welbeTra.Core.ViewModels.Orders
                 List<DepartmentOrderServiceMaterialView> servicesResult;
 
                 // Paging follows the mode of the current list, so search results continue with the
-                // same search text and department.
+                // same search query and department.
                 if (_isSearch)
-                    servicesResult = await _departmentServiceInfoCacheService.SearchAvaliableServicesForDepartmentOrder(SearchText, SelectedDepartment?.Id, _currentLimit, _currentOffset);
+                    servicesResult = await _departmentServiceInfoCacheService.SearchAvaliableServicesForDepartmentOrder(_searchQuery, SelectedDepartment?.Id, _currentLimit, _currentOffset);
                 else
                     servicesResult = await _departmentServiceInfoCacheService.GetAvaliableServicesForDepartmentOrder(SelectedDepartment?.Id, _currentLimit, _currentOffset);
 

@@ -83,6 +83,7 @@ namespace welbeTra.Core.ViewModels.Orders
         private int _currentOffset;
         private bool _canLoadMore;
         private bool _isSearch;
+        private string _searchQuery;
         private DateTime _initialDateTime;
         private MvxObservableCollection<DepartmentCalloutServiceMaterialView> _selectedCalloutServices;
         private MvxObservableCollection<DepartmentCalloutServiceMaterialView> _calloutServicesItemsSource;

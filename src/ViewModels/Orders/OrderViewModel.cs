@@ -611,6 +611,10 @@ namespace welbeTra.Core.ViewModels.Orders
 
         private bool _canLoadMore;
         private bool _isSearch;
+        /// <summary>
+        /// Query of the last search, used by LoadMoreServices for the following pages.
+        /// </summary>
+        private string _searchQuery;
 
         /// <summary>
         /// Resets the offset to 0 and loads the first page. After a page of 60 the offset is 60.
@@ -618,6 +622,7 @@ namespace welbeTra.Core.ViewModels.Orders
         /// </summary>
         private async Task CollectionServices()
         {
+            _isSearch = false;
             _currentOffset = 0;
 
             var services = await _departmentServiceInfoCacheService.
@@ -641,9 +646,10 @@ namespace welbeTra.Core.ViewModels.Orders
             if (query == null || query.Length < 3)
                 return;
 
-            // Search mode never goes back to false, so after any search LoadMore keeps using the
-            // search query, even after the search is cleared.
+            // Search mode stays on until the first page is reloaded without a query, so LoadMore
+            // keeps using the search query until then.
             _isSearch = true;
+            _searchQuery = query;
             _canLoadMore = true;
 
             // The semaphore is waited on only after the length check. Returning early must not
@@ -688,7 +694,7 @@ namespace welbeTra.Core.ViewModels.Orders
             {
                 services = await _departmentServiceInfoCacheService
                .SearchAvaliableServicesForDepartmentOrder(
-               SearchText, OrderPoco.DepartmentId, _currentLimit, _currentOffset);
+               _searchQuery, OrderPoco.DepartmentId, _currentLimit, _currentOffset);
             }
 
             _currentOffset += _currentLimit;
