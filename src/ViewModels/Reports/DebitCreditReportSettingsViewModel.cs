@@ -252,14 +252,14 @@ namespace welbeTra.Core.ViewModels.Reports
                             if (!await CheckDatesPeriodTypeData())
                                 return;
 
-                            currentPeriodFrom = SelectedDateFrom.Value.Date;
+                            currentPeriodFrom = SelectedDateFrom.Value.Date.ToUniversalTime();
 
-                            currentPeriodTo = SelectedDateTo.Value.Date;
+                            currentPeriodTo = SelectedDateTo.Value.Date.ToUniversalTime();
                             // Stretch the end date to 23:59:59 so the whole last day is included.
                             // For example, a date of 5 March becomes 5 March 23:59:59.
                             currentPeriodTo = currentPeriodTo.AddHours(23);
                             currentPeriodTo = currentPeriodTo.AddMinutes(59);
-                            currentPeriodTo = currentPeriodTo.AddSeconds(59).ToLocalTime();
+                            currentPeriodTo = currentPeriodTo.AddSeconds(59);
                         }
 
                         // When both formats are flagged, Excel is the one requested from the
@@ -292,7 +292,7 @@ namespace welbeTra.Core.ViewModels.Reports
 
                         // For PDF the user picks between saving and opening. Other output is saved
                         // directly.
-                        if (PdfSelected)
+                        if (fileType == FileTypeEnum.Pdf)
                         {
                             var saveSelected = await UserInteractionService.ConfirmAsync(
                                 Translator.GetText("ReportsActionDialogText"), null,
@@ -314,7 +314,7 @@ namespace welbeTra.Core.ViewModels.Reports
                         }
                         else
                         {
-                            _saveFileService.SaveFile(serverResult.Result.File, PdfSelected ? FileTypeEnum.Pdf : FileTypeEnum.Xls, fileName);
+                            _saveFileService.SaveFile(serverResult.Result.File, fileType, fileName);
                         }
                     });
                 }));
