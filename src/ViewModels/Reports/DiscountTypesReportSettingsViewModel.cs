@@ -512,12 +512,9 @@ namespace welbeTra.Core.ViewModels.Reports
                                        return;
 
                                    dateStart = new DateTime(DateTime.Today.Year, SelectedMonthIndex.Value + 1, 1);
-                                   // The mail request takes the same month end and moves it two
-                                   // more hours earlier, so a month ending at 23:59:59 is sent as
-                                   // 21:59:59; this matches the 21:59:59 end used for a period
-                                   // below.
-                                   dateEnd = (new DateTime(SelectedMonthIndex.Value == 11 ? DateTime.Today.Year + 1 : DateTime.Today.Year, SelectedMonthIndex.Value == 11 ? 1 : SelectedMonthIndex.Value + 2, 1)).AddSeconds(-1)
-                                                                                                                                                                                            .AddHours(-2);
+                                   // The mail request takes the same month end as the file
+                                   // request, the last second of the month.
+                                   dateEnd = (new DateTime(SelectedMonthIndex.Value == 11 ? DateTime.Today.Year + 1 : DateTime.Today.Year, SelectedMonthIndex.Value == 11 ? 1 : SelectedMonthIndex.Value + 2, 1)).AddSeconds(-1);
                                }
 
                                if (SelectedReportPeriodType.Type == ReportPeriodEnum.Period)
@@ -528,10 +525,9 @@ namespace welbeTra.Core.ViewModels.Reports
                                        return;
 
                                    dateStart = SelectedDateFrom.Value.Date;
-                                   // The mail request ends the period at 21:59:59 of the last day,
-                                   // while the file request ends it at 23:59:59, and these dates
-                                   // are not passed through ToUniversalTime before conversion.
-                                   dateEnd = SelectedDateTo.Value.Date.AddHours(21).AddMinutes(59).AddSeconds(59);
+                                   // The mail request ends the period at 23:59:59 of the last day,
+                                   // as the file request does.
+                                   dateEnd = SelectedDateTo.Value.Date.AddHours(23).AddMinutes(59).AddSeconds(59);
                                }
 
                                // The addresses are checked last, after the period and report
@@ -544,8 +540,8 @@ namespace welbeTra.Core.ViewModels.Reports
 
                                var getDiscountTypesReportData = new GetDiscountTypesReportToMailData
                                {
-                                   DateStart = dateStart.DateTimeInUtcMilliseconds(),
-                                   DateEnd = dateEnd.DateTimeInUtcMilliseconds(),
+                                   DateStart = dateStart.ToUniversalTime().DateTimeInUtcMilliseconds(),
+                                   DateEnd = dateEnd.ToUniversalTime().DateTimeInUtcMilliseconds(),
                                    DepartmentIds = SelectedDepartments?.Select(x => x.Id).ToList(),
                                    IncludeDiscountIds = SelectedDiscounts?.Select(x => x.Id).ToList(),
                                    FileType = PdfSelected ? FileTypeEnum.Pdf : FileTypeEnum.Xls,
