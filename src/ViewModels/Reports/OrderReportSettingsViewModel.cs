@@ -497,7 +497,7 @@ namespace welbeTra.Core.ViewModels.Reports
                             dateTo = new DateTime(
                                 SelectedMonthIndex.Value != 11 ? DateTime.Today.Year : DateTime.Today.Year + 1,
                                 SelectedMonthIndex.Value == 11 ? 1 : SelectedMonthIndex.Value + 2,
-                                1).AddSeconds(-1).AddHours(-2);
+                                1).AddSeconds(-1);
                         }
 
                         if (SelectedReportPeriodType.Type == ReportPeriodEnum.Period)
@@ -506,9 +506,9 @@ namespace welbeTra.Core.ViewModels.Reports
                                 return;
 
                             dateFrom = SelectedDateFrom.Value.Date;
-                            // This ends at 21:59:59 rather than 23:59:59, in line with the
-                            // two-hour shift used for months in this path.
-                            dateTo = SelectedDateTo.Value.Date.AddHours(21).AddMinutes(59).AddSeconds(59);
+                            // The end date is widened to 23:59:59 of the chosen day, so orders
+                            // from the whole last day are included.
+                            dateTo = SelectedDateTo.Value.Date.AddHours(23).AddMinutes(59).AddSeconds(59);
                         }
 
                         var excludeServices = ServicesString.SplitWithTrim(',');
