@@ -63,6 +63,7 @@ namespace welbeTra.Core.ViewModels.Reports
 				// Period is the default. RecoverReportSavedState, called next, replaces it when a
 				// saved state exists.
 				SelectedReportPeriodType = ReportPeriodTypes.FirstOrDefault(x => x.Type == ReportPeriodEnum.Period);
+				SelectedReportType = ReportTypes.FirstOrDefault(x => x.Type == ReportTypeEnum.Simple);
 
 				RecoverReportSavedState();
 			});
@@ -563,9 +564,8 @@ namespace welbeTra.Core.ViewModels.Reports
 		{
 			byte[] bytesArray = null;
 
-			// Exactly one of the two branches runs for a known report type. If SelectedReportType
-			// is null, this line throws. That happens when no saved state set it, and nothing else
-			// assigns it here.
+			// Exactly one of the two branches runs for a known report type. SelectedReportType
+			// defaults to Simple in Initialize when no saved state sets it.
 			if (SelectedReportType.Type == ReportTypeEnum.Simple)
 			{
 				var simpleReportResult = await _filesFetchService.GetServicesReport(servicesReportData);
