@@ -159,7 +159,8 @@ namespace welbeTra.Core.ViewModels.Units
             get => _selectedRegion;
             set
             {
-                SetProperty(ref _selectedRegion, value);
+                if (SetProperty(ref _selectedRegion, value))
+                    SelectedCity = null;
                 // Runs without await, so the setter returns before Cities is filled. Any exception
                 // is logged inside InitCities and never reaches the caller.
                 InitCities();

@@ -308,7 +308,8 @@ namespace welbeTra.Core.ViewModels.Units
             get { return _selectedRegion; }
             set 
             {
-                SetProperty (ref _selectedRegion, value, nameof(SelectedRegion));
+                if (SetProperty (ref _selectedRegion, value, nameof(SelectedRegion)))
+                    SelectedCity = null;
                 InitCities ();
             }
         }
