@@ -232,11 +232,12 @@ namespace welbeTra.Core.ViewModels.Units
         {
             if (prevType != null)
             {
-                // Selecting the same type again only refreshes the binding, yet still falls
-                // through and resets the region and reloads cities for it.
+                // Selecting the same type again only refreshes the binding and keeps the region
+                // and cities.
                 if (type == prevType)
                 {
                     RaisePropertyChanged(nameof(SelectedDepartmentType));
+                    return;
                 }
                 else
                 {
@@ -705,6 +706,7 @@ namespace welbeTra.Core.ViewModels.Units
                     // Keeping the new id lets the credential command target the department just
                     // created.
                     _departmentId = result.Result.Id;
+                    _operation = Operation.Update;
 
                     saveResult = true;
                 }
