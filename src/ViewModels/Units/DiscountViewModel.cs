@@ -331,9 +331,9 @@ namespace welbeTra.Core.ViewModels.Units
                 return false;
             }
             
-            // Amount must parse with invariant culture, so a comma decimal separator such as "5,5"
-            // is either rejected or read with the comma as a group separator rather than as 5.5.
-            if (!double.TryParse(Amount, NumberStyles.Any, CultureInfo.InvariantCulture, out var amount))
+            // Amount must parse with invariant culture and without group separators, so a comma
+            // such as in "5,5" is rejected rather than read as 55.
+            if (!double.TryParse(Amount, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var amount))
             {
                 await AsyncAlertFromResources("IncorrectDiscountErrorText");
 
