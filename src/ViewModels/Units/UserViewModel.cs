@@ -527,7 +527,7 @@ namespace welbeTra.Core.ViewModels.Units
                     || CurrentGender != GenderHelper.GetCurrentGenderString(_userProfile.Gender)
                     || CurrentNurceCategory != NurceCategoryHelper.GetCurrentNurceCategoryString(_user.NurceCategory)
                     || _user.IsActive != IsActiveData.IsActive
-                    || !(SelectedDate?.DayPrecisionEquals(_userProfile?.Birthday) ?? true);
+                    || !SelectedDate.DayPrecisionEquals(_userProfile?.Birthday);
         }
 
         /// <summary>
