@@ -92,13 +92,12 @@ namespace welbeTra.Core.ViewModels.Units
                 SelectedMaterialCategory = MaterialCategories?.FirstOrDefault(x => x.Id == _material.CategoryId);
 
 
-                // When the stored category is not in the list, editing stays unlocked and the
-                // permission check below is skipped.
-                if (SelectedMaterialCategory == null) return;
+                // When the stored category is not in the list, only the permission check below
+                // applies.
 
                 // A non-editable category locks both the data and the view, while missing user
                 // rights only lock the view.
-                if (!SelectedMaterialCategory.CanEdit)
+                if (SelectedMaterialCategory != null && !SelectedMaterialCategory.CanEdit)
                 {
                     EditableData = false;
                     CanEditView = false;
@@ -167,13 +166,14 @@ namespace welbeTra.Core.ViewModels.Units
         {
             // A new material counts as changed when any of name, description, code or category is
             // filled, or when IsActive is off; an update compares against the loaded entity.
-            // ExternalId is not compared in either branch, so editing only it neither triggers the
-            // save prompt nor a save on SaveCommand.
+            // ExternalId is not compared for a new material, so filling only it neither triggers
+            // the save prompt nor a save on SaveCommand.
             return _material == null
                 ? !(string.IsNullOrWhiteSpace(Name) && string.IsNullOrWhiteSpace(Description) && 
                 string.IsNullOrWhiteSpace(Code) && string.IsNullOrWhiteSpace(SelectedMaterialCategory?.Id)) || !IsActiveData.IsActive
                 : !(Name == _material.Name && Description == _material.Description && 
-                SelectedMaterialCategory?.Id == _material.CategoryId && Code == _material.Code) || _material.IsActive != IsActiveData.IsActive;
+                SelectedMaterialCategory?.Id == _material.CategoryId && Code == _material.Code &&
+                ExternalId == _material.ExtId) || _material.IsActive != IsActiveData.IsActive;
         }
 
         private async Task<bool> SaveChanges()
