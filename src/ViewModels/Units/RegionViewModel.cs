@@ -405,8 +405,8 @@ namespace welbeTra.Core.ViewModels.Units
         }));
 
         /// <summary>
-        /// Closing with unsaved changes: if the user confirms, the command only saves and returns.
-        /// The screen stays open, whether or not the save succeeded, so the user must close again.
+        /// Closing with unsaved changes: if the user confirms, the command saves and closes the
+        /// screen when the save succeeds. If the save fails, the screen stays open.
         /// If they decline, the changes are dropped and the screen closes.
         /// </summary>
         public override ICommand CloseCommand => _closeCommand ?? (_closeCommand = new MvxCommand(async () =>
@@ -417,7 +417,8 @@ namespace welbeTra.Core.ViewModels.Units
 
                 if (result)
                 {
-                    await SaveChanges();
+                    if (await SaveChanges())
+                        await NavigationService.Close(this);
                     return;
                 }
             }
