@@ -165,20 +165,14 @@ namespace welbeTra.Core.ViewModels.Units
 
 				// A category that cannot be edited locks both data and view. Otherwise only the
 				// permission check decides, and the data fields stay editable.
-				if (SelectedCategory != null)
+				if (SelectedCategory != null && !SelectedCategory.CanEdit)
 				{
-					if (!SelectedCategory.CanEdit)
-					{
-						EditableData = false;
-						CanEditView = false;
-					}
-					else
-					{
-						if (!_permissionService.CanEditData(DataItem.Services))
-						{
-							CanEditView = false;
-						}
-					}
+					EditableData = false;
+					CanEditView = false;
+				}
+				else if (!_permissionService.CanEditData(DataItem.Services))
+				{
+					CanEditView = false;
 				}
 			});
 		}
@@ -300,7 +294,7 @@ namespace welbeTra.Core.ViewModels.Units
 
 					// The invariant culture means "." is the decimal separator, so "12.5" parses
 					// as 12.5 whatever the device locale is.
-					if (!double.TryParse(DepartmentPrice, NumberStyles.Any, CultureInfo.InvariantCulture, out var depPrice))
+					if (!double.TryParse(DepartmentPrice, NumberStyles.Float, CultureInfo.InvariantCulture, out var depPrice))
 					{
 						await AsyncAlertFromResources("IncorrectPriceErrorText");
 						return;
@@ -491,7 +485,7 @@ namespace welbeTra.Core.ViewModels.Units
 			// A blank default price is allowed and saves as 0. Only non-blank text that does not
 			// parse is rejected.
 			var defPrice = 0.0d;
-			if (!string.IsNullOrWhiteSpace(DefaultPrice) && !double.TryParse(DefaultPrice, NumberStyles.Any, CultureInfo.InvariantCulture, out defPrice))
+			if (!string.IsNullOrWhiteSpace(DefaultPrice) && !double.TryParse(DefaultPrice, NumberStyles.Float, CultureInfo.InvariantCulture, out defPrice))
 			{
 				await AsyncAlertFromResources("IncorrectPriceErrorText");
 				return false;
