@@ -482,14 +482,12 @@ namespace welbeTra.Core.ViewModels.Reports
 							// month gives that month of this year.
 							dateFrom = new DateTime(DateTime.Today.Year, SelectedMonthIndex.Value + 1, 1);
 							// Month mode sends the whole month as one range: start is the first
-							// day, end is the first day of the next month minus one second, then
-							// minus two more hours. For index 11 (December), the next month is
-							// January of the following year. Example: index 1 in 2024 gives
-							// 2024-02-01 00:00:00 to 2024-02-29 21:59:59. The email path ends at
-							// 23:59:59 instead, so the two paths send different end times for the
-							// same month.
+							// day, end is the first day of the next month minus one second. For
+							// index 11 (December), the next month is January of the following
+							// year. Example: index 1 in 2024 gives 2024-02-01 00:00:00 to
+							// 2024-02-29 23:59:59, as the email path does.
 							dateTo = new DateTime((SelectedMonthIndex.Value == 11 ? DateTime.Today.Year + 1 : DateTime.Today.Year),
-												  (SelectedMonthIndex.Value == 11 ? 1 : SelectedMonthIndex.Value + 2), 1).AddSeconds(-1).AddHours(-2);
+												  (SelectedMonthIndex.Value == 11 ? 1 : SelectedMonthIndex.Value + 2), 1).AddSeconds(-1);
 
 							// The computed month range is written back to the visible dates. This
 							// keeps the title below, and the saved state, in step with what was
@@ -505,10 +503,9 @@ namespace welbeTra.Core.ViewModels.Reports
 							if (!checkPeriodData) return;
 
 							dateFrom = SelectedDateFrom.Value.Date;
-							// The end of a custom range is set to 21:59:59 of the chosen day, not
-							// 23:59:59 as in the email path. Changing either one changes which
-							// records the server counts on the last day.
-							dateTo = SelectedDateTo.Value.Date.AddHours(21).AddMinutes(59).AddSeconds(59);
+							// The end of a custom range is set to 23:59:59 of the chosen day, as in
+							// the email path.
+							dateTo = SelectedDateTo.Value.Date.AddHours(23).AddMinutes(59).AddSeconds(59);
 						}
 
 						var servicesReportData = new GetServicesReportData
