@@ -83,9 +83,8 @@ namespace welbeTra.Core.ViewModels.Lists
 				return;
 
 			// Any one space-separated word in the name counts as a match, so "North Sales" keeps
-			// departments containing either word. A doubled space yields an empty word, which
-			// every name contains.
-			var searchParts = SearchText?.Split(' ');
+			// departments containing either word. A doubled space yields no empty word.
+			var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
 			var updatedList = departmentViews.Where(x => x.IsActive == SelectedIsActive &&
 				(searchParts == null || searchParts.Any(s => x.Name.Contains(s))) &&
 				(SelectedDepartmentType == null || SelectedDepartmentType.Type == x.Type)).ToList();

@@ -84,7 +84,7 @@ namespace welbeTra.Core.ViewModels.Lists
             // The search text is split on single spaces, and a discount matches if its name
             // contains any one part. A null search text matches everything, while an empty string
             // splits into one empty part that every name contains.
-            string[] searchParts = this.SearchText?.Split(' ');
+            string[] searchParts = this.SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             var act = discounts.Where(x => x.IsActive == SelectedIsActive &&
                                           (searchParts == null || searchParts.Any(s => x.Name.Contains(s))) &&
                                           (SelectedDiscountType == null || SelectedDiscountType.Type == x.Type)).ToList();

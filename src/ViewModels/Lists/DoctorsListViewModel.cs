@@ -81,7 +81,7 @@ namespace welbeTra.Core.ViewModels.Lists
             // An empty or null notification changes nothing, so it returns before any filter state
             // is read.
             if (doctors == null || !doctors.Any()) return;
-            var searchParts = SearchText?.Split(' ');
+            var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             
             // Changed doctors that match the current filters (active state, any search word in a
             // name or phone field, region, city) are merged into the list.

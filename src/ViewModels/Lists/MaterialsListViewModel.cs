@@ -41,9 +41,8 @@ namespace welbeTra.Core.ViewModels.Lists
 			if (materials == null || !materials.Any())
 				return;
 
-			// Splitting on single spaces keeps empty parts when spaces repeat; an empty part
-			// matches every name. With no search text the search condition passes for every item.
-			var searchParts = SearchText?.Split(' ');
+			// Repeated spaces give no empty parts. With no search text the search condition passes for every item.
+			var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
 			var newMaterials = materials.Where(x =>
 				 x.IsActive == SelectedIsActive && (searchParts?.Any(s => x.Name.Contains(s)) != false) &&
 				(SelectedMaterialCategory == null || SelectedMaterialCategory.Id == x.MaterialCategoryId)).ToList();

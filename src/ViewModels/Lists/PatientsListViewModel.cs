@@ -72,10 +72,9 @@ namespace welbeTra.Core.ViewModels.Lists
 			if (patients == null || !patients.Any())
 				return;
 
-			// Splitting on a single space means doubled spaces yield empty parts, and an empty
-			// part matches every patient through Contains. An empty SearchText therefore keeps
-			// every pushed patient.
-			var searchParts = SearchText?.Split(' ');
+			// Doubled spaces yield no empty parts. An empty SearchText gives one empty part, which
+			// matches every patient through Contains, so every pushed patient is kept.
+			var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
 			var toAdd = patients
 				.Where(x =>
 					searchParts == null ||

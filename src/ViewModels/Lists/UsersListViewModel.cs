@@ -92,7 +92,7 @@ namespace welbeTra.Core.ViewModels.Lists
             {
                 if (users != null && users.Any())
                 {
-                    var searchParts = SearchText?.Split(' ');
+                    var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
 
                     // Keeps only changed users that pass every filter except department. With no
                     // search text, searchParts is null and the text test passes. A term matches by

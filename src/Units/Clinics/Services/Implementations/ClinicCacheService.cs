@@ -156,8 +156,8 @@ namespace welbeTra.Core.Units.Clinics.Services.Implementations
             // A null query becomes empty, which yields one "%%" pattern and so matches every row
             // with a non-null name or phone.
             query = query ?? string.Empty;
-            // Repeated spaces give empty words, each of which adds a match-all pattern.
-            var queryParts = query.Split(new[] { ' ' });
+            // Repeated spaces give no empty words.
+            var queryParts = query.Split(new[] { ' ' }).Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             var args = new List<object>();
             // Two arguments per word, in the same order as the two placeholders each word adds to
             // the clause.

@@ -171,9 +171,8 @@ namespace welbeTra.Core.Units.Discounts.Services.Implementation
             // name.
             query = query ?? string.Empty;
             // Each space-separated word becomes its own LIKE, joined with OR, so "big sale" finds
-            // names containing either word. Repeated spaces produce empty parts, and those match
-            // every name.
-            var queryParts = query.Split(' ');
+            // names containing either word. Repeated spaces produce no empty parts.
+            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             var whereCondition = string.Join(" OR ", queryParts.Select(queryPart => "UPPER(Name) LIKE ?"));
             // Words are upper-cased to match UPPER(Name), so the search ignores case. The
             // parameters are added in the same order as the "?" marks.

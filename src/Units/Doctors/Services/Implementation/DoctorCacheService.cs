@@ -146,9 +146,9 @@ namespace welbeTra.Core.Units.Doctors.Services.Implementation
 		{
 			if (query == null)
 				query = string.Empty;
-			// Splitting is on single spaces only. A null or empty query becomes one empty part
+			// Repeated spaces give no empty parts. A null or empty query becomes one empty part
 			// with the pattern "%%", which matches every row.
-			var queryParts = query.Split(' ');
+			var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
 			var parameters = new List<object>();
 			// Each word adds four placeholders joined by OR, so a doctor matches if any word
 			// appears in any name field or the phone. For example, "Ivan 067" gives eight

@@ -328,7 +328,7 @@ LEFT JOIN CalloutOrders calloutOrder ON (calloutOrder.OrderId = ordere.Id)
             }
 
             var args = new List<object>();
-            query = string.Join(" OR ", query.Split(' ')
+            query = string.Join(" OR ", query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty)
                 .Select(queryPart =>
                 {
                     var pattern = $"%{queryPart}%";
@@ -374,7 +374,7 @@ LEFT JOIN CalloutOrders calloutOrder ON (calloutOrder.OrderId = ordere.Id)
 			}
 
 			var args = new List<object>();
-			var queryParts = query.Split(' ');
+			var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
 			var newQuery = string.Join(" OR ", queryParts
 			    .Select(queryPart =>
 			    {

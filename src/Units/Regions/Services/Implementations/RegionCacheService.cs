@@ -88,8 +88,8 @@ namespace welbeTra.Core.Units.Regions.Services.Implementations
         {
             if (query == null) query = string.Empty;
             // Each space splits off a word, and a name matches if any word occurs in it.
-            // Consecutive spaces yield empty parts whose "%%" pattern matches everything.
-            var queryParts = query.Split(' ');
+            // Consecutive spaces yield no empty parts.
+            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             var sqlSearchString = string.Join(" OR ",
                 queryParts.Select(queryPart => "UPPER(NameUa) LIKE ?"));
             var boolNumber = Convert.ToInt32(isActive);

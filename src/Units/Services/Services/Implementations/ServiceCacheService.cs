@@ -133,7 +133,7 @@ namespace welbeTra.Core.Units.Services.Services.Implementations
         public Task<List<ServiceView>> SearchServicesForDiscount(string query, int count, int offset)
         {
             query = query ?? String.Empty;
-            var queryParts = query.Split(' ');
+            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             var whereQuery = String.Join(" OR ", queryParts.Select(queryPart => "UPPER(Name) LIKE ? OR UPPER(Code) LIKE ?"));
             // Each word adds two parameters, upper-cased and wrapped in "%" for a substring match.
             // Count and offset are appended after them to match the trailing LIMIT and OFFSET.
@@ -208,11 +208,11 @@ namespace welbeTra.Core.Units.Services.Services.Implementations
             string departmentId = null, bool? isActive = null)
         {
             query = query ?? String.Empty;
-            var queryParts = query.Split(' ');
+            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             // Each space-separated word must match either the name or the code. For example,
             // "blood test" gives four placeholders bound to "%BLOOD%", "%BLOOD%", "%TEST%" and
-            // "%TEST%". An empty query, or a double space, gives an empty word, and "%%" matches
-            // every non-null value.
+            // "%TEST%". Repeated spaces give no empty words; an empty query gives one, and "%%"
+            // matches every non-null value.
             var whereQuery = String.Join(" OR ", queryParts.Select(queryPart => "UPPER(Name) LIKE ? OR UPPER(Code) LIKE ?"));
             var parameters = new List<object>(queryParts.SelectMany(queryPart => new object[] { $"%{queryPart.ToUpper()}%", $"%{queryPart.ToUpper()}%" }));
             // The brackets keep the OR chain together, so any AND filter added below applies to

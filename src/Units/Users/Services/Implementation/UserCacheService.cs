@@ -136,10 +136,10 @@ namespace welbeTra.Core.Units.Users.Services.Implementation
             // search is not narrowed by text.
             if (query == null)
                 query = string.Empty;
-            // Splitting on single spaces keeps empty parts. "ann  lee" gives three parts, "ann",
-            // "" and "lee", and so 12 pattern arguments. An empty part becomes "%%", which matches
-            // any non-null column value.
-            var queryParts = query.Split(' ');
+            // Repeated spaces give no empty parts: "ann  lee" gives "ann" and "lee", and so 8
+            // pattern arguments. An empty query gives one empty part, "%%", which matches any
+            // non-null column value.
+            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
             var args = new List<object>();
             foreach (var queryPart in queryParts)
             {
