@@ -430,7 +430,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
             // The takings are refreshed only when at least one pushed order falls in the shown day
             // and filter.
             if (!newOrders.Any()) return;
-            ItemsSource.HandleRange(newOrders);
+            ItemsSource?.HandleRange(newOrders);
             GetFinancialInfo();
         }
 
@@ -441,7 +441,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 
             // Removes the pushed ids from the list shown. An empty or null id list changes
             // nothing.
-            ItemsSource.Remove(orderIds);
+            ItemsSource?.Remove(orderIds);
         }
 
         public override async Task Initialize()

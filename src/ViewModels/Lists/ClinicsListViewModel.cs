@@ -92,8 +92,8 @@ namespace welbeTra.Core.ViewModels.Lists
 
             // Removal runs before the range is handled, so one notice never leaves a clinic both
             // added and removed.
-            ItemsSource.Remove(toRemove);
-            ItemsSource.HandleRange(toAdd);
+            ItemsSource?.Remove(toRemove);
+            ItemsSource?.HandleRange(toAdd);
         }
 
         /// <summary>

@@ -54,8 +54,8 @@ namespace welbeTra.Core.ViewModels.Lists
 
 			// Removal by id runs first, so items that stopped matching leave the list before
 			// matching ones are applied.
-			ItemsSource.Remove(materialsToSkip);
-			ItemsSource.HandleRange(newMaterials);
+			ItemsSource?.Remove(materialsToSkip);
+			ItemsSource?.HandleRange(newMaterials);
 		}
 
 		public IMvxAsyncCommand AddNewMaterialCommand
