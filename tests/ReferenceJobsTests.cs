@@ -91,6 +91,7 @@ namespace welbeTra.Core.Tests
             var cabinet = (BaseCabinetViewModel)run.Current;
             var list = await Open<DoctorsListViewModel>(run, "Doctors");
             Assert.Equal(2, list.ItemsSource.Count);
+            Assert.All(list.ItemsSource, d => Assert.True(d.IsActive));
             await run.Type("pick SelectedRegion Regions 0");
             Assert.True(await AppRun.Until(() => list.Cities != null));
             await run.Type($"pick SelectedCity Cities {list.Cities.IndexOf(list.Cities.Single(c => c.Id == "city-brovary"))}");
@@ -205,6 +206,11 @@ namespace welbeTra.Core.Tests
             var list = await Open<DepartmentsListViewModel>(run, "Departments");
             Assert.True(list.CanAddItem);
             Assert.Equal(4, list.ItemsSource.Count);
+            // A doubled space gives no empty word that would match every name.
+            await run.Type("set SearchText Home  visits", "run SearchCommand");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 1 && list.ItemsSource[0].Id == "dep-callout"));
+            await run.Type("run ClearSearchCommand");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 4));
             await run.Type($"pick SelectedDepartmentType DepartmentTypes {list.DepartmentTypes.FindIndex(t => t.Type == Units.Departments.Enums.DepartmentTypeEnum.Station)}");
             Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 2));
 
@@ -390,7 +396,7 @@ namespace welbeTra.Core.Tests
             Said(run, "EmptyServiceNameErrorText", "ChooseCategoryErrorText", "IncorrectPriceErrorText", "ChooseDepartmentErrorText", "AddPriceErrorText",
                 "IncorrectPriceErrorText", "DepartmentServiceIsAlreadyExistsErrorText");
             Assert.Same(list, run.Current);
-            await run.Type("set SearchText null", "run ClearSearchCommand");
+            await run.Type("run ClearSearchCommand");
 
             var id = (string)run.Server.Store.Where("services", x => (string)x["name"] == "Ferritin").Single()["id"];
             var prices = run.Server.Store.Where("department_service_info", x => (string)x["service_id"] == id).ToDictionary(x => (string)x["department_id"]);
@@ -409,6 +415,12 @@ namespace welbeTra.Core.Tests
             Assert.True((bool)run.Server.Store.Get("department_service_info", (string)prices["dep-station-2"]["id"])["deleted"]);
             Assert.Equal("dep-station-1", (await infos.GetDepartmentServiceInfo(id)).Single().DepartmentServiceView.DepartmentId);
             Assert.Equal(450, list.ItemsSource.Single(x => x.Id == id).Price);
+            // With a department picked, a service it offers stays in the list when edited.
+            await run.Type($"pick SelectedDepartment Departments {list.Departments.IndexOf(list.Departments.Single(d => d.Id == "dep-station-1"))}");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Count == 4));
+            await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(x => x.Id == id));
+            await run.Type("set DefaultPrice 460", "run SaveCommand");
+            Assert.True(await AppRun.Until(() => list.ItemsSource.Any(x => x.Id == id && x.Price == 460)));
             Assert.Empty(run.Alerts);
         }
 
@@ -451,7 +463,7 @@ namespace welbeTra.Core.Tests
             Assert.Equal("disc-pensioner", list.ItemsSource.Single().Id);
 
             await run.Type("run AddNewDiscountCommand", "run SaveCommand", "set Name Student 5%", "run SaveCommand", "pick SelectedDiscountType DiscountTypes 1",
-                "set Amount five", "run SaveCommand", "set Amount 5", "set DateStart 2026-01-01", "set DateEnd 2026-12-31", "run PickUpServicesCommand");
+                "set Amount five", "run SaveCommand", "set Amount 5,5", "run SaveCommand", "set Amount 5", "set DateStart 2026-01-01", "set DateEnd 2026-12-31", "run PickUpServicesCommand");
             var picker = Assert.IsType<PickUpServicesViewModel>(run.Current);
             await picker.SelectionChangedCommand.ExecuteAsync(picker.ItemsSource.Single(x => x.Id == "svc-glucose"));
             await run.Type("back");
@@ -467,7 +479,8 @@ namespace welbeTra.Core.Tests
             await run.Type($"row Services {discount.Services.IndexOf(discount.Services.Single(x => x.Id == "svc-cbc"))} RemoveServiceCommand");
             Assert.True(await AppRun.Until(() => discount.Services.Count == 1));
             await run.Type("run SaveCommand");
-            Said(run, "EmptyDiscountNameErrorText", "ChooseDiscountTypeErrorText", "IncorrectDiscountErrorText", "Services string empty", "Services not found");
+            Said(run, "EmptyDiscountNameErrorText", "ChooseDiscountTypeErrorText", "IncorrectDiscountErrorText", "IncorrectDiscountErrorText", "Services string empty",
+                "Services not found");
             Assert.Same(list, run.Current);
 
             var saved = run.Server.Store.Where("discounts", d => (string)d["name"] == "Student 5%").Single();

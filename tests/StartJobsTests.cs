@@ -196,6 +196,15 @@ namespace welbeTra.Core.Tests
                 ["creator_id"] = "user-head-cc", ["responsible_user_id"] = "user-mobile-nurse", ["status"] = 0, ["service_ids"] = new JArray(),
                 ["scheduled_date_time"] = DateTime.Today.AddHours(10).ToString("s"), ["deleted"] = false
             });
+            // The mobile nurse works in two departments and has a shift today: her schedule comes back for both.
+            var nurse = run.Server.Store.Get("users", "user-mobile-nurse");
+            nurse["department_ids"] = new JArray("dep-callout", "dep-station-1");
+            run.Server.Store.Put("users", nurse);
+            run.Server.Store.Put("work_schedules", new JObject
+            {
+                ["id"] = "user-mobile-nurse|" + DateTime.Today.ToString("s"), ["user_id"] = "user-mobile-nurse", ["address_id"] = "uaddr-1", ["day"] = DateTime.Today.ToString("s"),
+                ["day_work_schedules"] = new JArray(new JObject { ["from"] = DateTime.Today.AddHours(9).ToString("s"), ["to"] = DateTime.Today.AddHours(13).ToString("s") })
+            });
         }
 
         private static JObject Order(string id, long executed, string paymentId = null) => new JObject
