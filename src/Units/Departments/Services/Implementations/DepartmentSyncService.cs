@@ -83,7 +83,7 @@ namespace welbeTra.Core.Units.Departments.Services.Implementations
                 return true;
 
             // The next page starts from this page's newest LastUpdated, e.g. a page ending at 500
-            // requests changes from 500 onward.
+            // requests the changes made after 500.
             return await SyncRecursiveDepartments(departments.Max(x => x.LastUpdated));
         }
 
