@@ -53,7 +53,7 @@ namespace welbeTra.Core.Common.Collections
                         {
                             var poco = Create(item);
                             var index = this.BinarySearch(poco, _comparare);
-                            // A row whose sort key is already present is not added.
+                            // A row whose sort key is already present goes beside it.
                             if (index < 0 && ~index <= Count)
                                 Insert(~index, poco);
                         }
@@ -103,7 +103,7 @@ namespace welbeTra.Core.Common.Collections
 
         /// <summary>
         /// Inserts in sort order without locking or switching thread; an item comparing equal to an
-        /// existing one is not added.
+        /// existing one goes beside it.
         /// </summary>
         public void InsertItem(TPoco item)
         {

@@ -60,8 +60,8 @@ namespace welbeTra.Core.Units.Financial.Collections
 
                             var index = this.BinarySearch(obj, _comparer);
 
-                            // A non-negative result means an item comparing equal is already
-                            // present, so the new one is skipped.
+                            // The result is never non-negative: an item comparing equal gives the
+                            // complement of its position, so the new one goes beside it.
                             if (index >= 0) continue;
 
                             if (~index > Count) continue;
@@ -99,7 +99,7 @@ namespace welbeTra.Core.Units.Financial.Collections
 
                     var insertIndex = this.BinarySearch(obj, _comparer);
 
-                    // If another item compares equal, the refreshed one is not put back.
+                    // If another item compares equal, the refreshed one is put back beside it.
                     if (insertIndex < 0) Insert(~insertIndex, obj);
                 }
             });
@@ -157,7 +157,7 @@ namespace welbeTra.Core.Units.Financial.Collections
             RemoveAt(index);
             var obj = new MoneyTransferPOCO(entity);
             var insertIndex = this.BinarySearch(obj, _comparer);
-            // As in RefreshItem, an equal-comparing neighbour means the updated item is dropped.
+            // As in RefreshItem, the updated item goes beside an equal-comparing neighbour.
             if (insertIndex < 0) Insert(~insertIndex, obj);
         }
     }

@@ -57,9 +57,9 @@ namespace welbeTra.Core.Units.Orders.Collections
                         if (p == null)
                         {
                             var t = new OrderPOCO(item);
-                            // A negative result is the bitwise complement of the insertion point;
-                            // a non-negative one means an equal item exists, so the new one is
-                            // dropped.
+                            // The result is the bitwise complement of the insertion point; an equal
+                            // item gives the complement of its own position, so the new one goes
+                            // beside it.
                             var index = this.BinarySearch(t, _comparer);
                             if (index < 0)
                             {

@@ -75,8 +75,8 @@ namespace welbeTra.Core.Units.Patients.Collections
                         {
                             var pp = new PatientPOCO(patient);
                             var index = this.BinarySearch(pp, _comparare);
-                            // A patient whose sort key equals one already listed is not inserted,
-                            // because BinarySearch finds a match and returns a non-negative index.
+                            // A patient whose sort key equals one already listed is inserted beside
+                            // it, because BinarySearch returns the complement of the match's index.
                             if(index < 0 && ~index <= this.Count)
                             {
                                 Insert(~index, pp);
@@ -114,7 +114,7 @@ namespace welbeTra.Core.Units.Patients.Collections
                     // The item is removed first so BinarySearch does not find the item itself.
                     Remove(obj);
                     int index = this.BinarySearch(obj, _comparare);
-                    // If another item has the same key the refreshed item is not put back.
+                    // If another item has the same key the refreshed item is put back beside it.
                     if(index < 0)
                         Insert(~index, obj);
                 }
@@ -187,8 +187,7 @@ namespace welbeTra.Core.Units.Patients.Collections
             RemoveAt(index);
             var newPatient = new PatientPOCO(patient);
             int newIndex = this.BinarySearch(newPatient, _comparare);
-            // As in RefreshItem, the new item is dropped when an equal sort key is already
-            // present.
+            // As in RefreshItem, the new item goes beside an equal sort key already present.
             if(newIndex < 0)
                 Insert(~newIndex, newPatient);
         }

@@ -66,8 +66,8 @@ namespace welbeTra.Core.Units.Services.Collections
                             var t = new ServicePOCO(item);
 
                             var index = this.BinarySearch(t, _comparare);
-                            // A negative result means not present; its complement is the insertion
-                            // point, from 0 to Count. A name already present is not added again.
+                            // The result is negative, also for a name already present; its
+                            // complement is the insertion point, from 0 to Count.
                             if (index < 0 && ~index <= Count)
                             {
                                 Insert(~index, t);
@@ -112,8 +112,7 @@ namespace welbeTra.Core.Units.Services.Collections
 
                     int index = this.BinarySearch(obj, _comparare);
 
-                    // If another item compares equal, the item is not reinserted and drops out of
-                    // the list.
+                    // If another item compares equal, the item is reinserted beside it.
                     if (index < 0)
                         Insert(~index, obj);
                 }
@@ -181,8 +180,8 @@ namespace welbeTra.Core.Units.Services.Collections
         }
 
         /// <summary>
-        /// Replaces the old item with a fresh one from the row, placed by its new sort key. Dropped
-        /// if an equal name already exists.
+        /// Replaces the old item with a fresh one from the row, placed by its new sort key, beside
+        /// an equal name if one already exists.
         /// </summary>
         void FindAndInsertItem(ServicePOCO foundItem, ServiceView entity)
         {
@@ -198,7 +197,7 @@ namespace welbeTra.Core.Units.Services.Collections
 
         /// <summary>
         /// Inserts in sort order without locking or switching thread; an item comparing equal to an
-        /// existing one is not added.
+        /// existing one goes beside it.
         /// </summary>
         public void InsertItem(ServicePOCO foundItem)
         {

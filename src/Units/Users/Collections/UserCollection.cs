@@ -59,8 +59,8 @@ namespace welbeTra.Core.Units.Users.Collections
                             var userPOCO = new UserPOCO(item);
                             var index = this.BinarySearch(userPOCO, _comparare);
 
-                            // Only a negative result means no equal-named item exists; an existing
-                            // equal name stops the insert.
+                            // The result is negative, also when an equal-named item exists; the
+                            // new one then goes beside it.
                             if (index < 0 && ~index <= Count)
                             {
                                 Insert(~index, userPOCO);
@@ -98,7 +98,7 @@ namespace welbeTra.Core.Units.Users.Collections
                     Remove(obj);
                     var ind = this.BinarySearch(obj, _comparare);
 
-                    // If another item compares equal, the item is not put back.
+                    // If another item compares equal, the item is put back beside it.
                     if (ind < 0)
                         Insert(~ind, obj);
                 }
@@ -161,7 +161,7 @@ namespace welbeTra.Core.Units.Users.Collections
             RemoveAt(ind);
             var newItem = new UserPOCO(entity);
             var index = this.BinarySearch(newItem, _comparare);
-            // As above, an equal-comparing neighbour means the new item is dropped.
+            // As above, the new item goes beside an equal-comparing neighbour.
             if (index < 0)
                 Insert(~index, newItem);
         }
