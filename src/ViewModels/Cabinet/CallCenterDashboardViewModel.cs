@@ -1374,9 +1374,7 @@ namespace welbeTra.Core.ViewModels.Cabinet
 		{
 			var patientResult = await _patientFetchService.FetchPatientByNumber(number);
 
-			var result = patientResult;
-
-			CallingPatient = result.Result;
+			CallingPatient = patientResult.Result;
 			IsIncomingCall = true;
 		}
 

@@ -161,9 +161,7 @@ namespace welbeTra.Core.ViewModels.Orders
                 _isSearch = false;
                 _currentOffset = 0;
 
-                var servicesResult = await _departmentServiceInfoCacheService.GetAvaliableServicesForDepartmentOrder(SelectedDepartment?.Id, _currentLimit, _currentOffset);
-
-                var services = servicesResult;
+                var services = await _departmentServiceInfoCacheService.GetAvaliableServicesForDepartmentOrder(SelectedDepartment?.Id, _currentLimit, _currentOffset);
 
                 _currentOffset += _currentLimit;
 
@@ -191,16 +189,14 @@ namespace welbeTra.Core.ViewModels.Orders
                     return;
                 }
 
-                List<DepartmentOrderServiceMaterialView> servicesResult;
+                List<DepartmentOrderServiceMaterialView> services;
 
                 // Paging follows the mode of the current list, so search results continue with the
                 // same search query and department.
                 if (_isSearch)
-                    servicesResult = await _departmentServiceInfoCacheService.SearchAvaliableServicesForDepartmentOrder(_searchQuery, SelectedDepartment?.Id, _currentLimit, _currentOffset);
+                    services = await _departmentServiceInfoCacheService.SearchAvaliableServicesForDepartmentOrder(_searchQuery, SelectedDepartment?.Id, _currentLimit, _currentOffset);
                 else
-                    servicesResult = await _departmentServiceInfoCacheService.GetAvaliableServicesForDepartmentOrder(SelectedDepartment?.Id, _currentLimit, _currentOffset);
-
-                var services = servicesResult;
+                    services = await _departmentServiceInfoCacheService.GetAvaliableServicesForDepartmentOrder(SelectedDepartment?.Id, _currentLimit, _currentOffset);
 
                 _currentOffset += _currentLimit;
 

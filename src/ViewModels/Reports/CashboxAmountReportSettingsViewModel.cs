@@ -176,8 +176,7 @@ namespace welbeTra.Core.ViewModels.Reports
 
         private async Task<TryResult<byte[]>> GetReportFromServer(GetCashboxesReportData doctorReportData)
         {
-            var fileResult = await _filesFetchService.GetCashboxesReport(doctorReportData);
-            var result = fileResult;
+            var result = await _filesFetchService.GetCashboxesReport(doctorReportData);
             if (!result.OperationSucceeded)
             {
                 // Any failed fetch is reported as having no data for the period.

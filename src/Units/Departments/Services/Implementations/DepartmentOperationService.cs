@@ -61,13 +61,11 @@ namespace welbeTra.Core.Units.Departments.Services.Implementations
 
             await _syncDataContextService.DepartmentCitiesEntitySyncService.InsertOrUpdate(DepartmentCityMapper.ToEntities(departmentData.CityIds, departmentId).ToList()).ConfigureAwait(false);
 
-            var notification = _internalNotificationHubService;
-
             // Reads back from the cache after the local writes, so listeners get the stored view
             // rather than the raw input.
             var department = await _departmentCacheService.GetDepartmentView(departmentId);
 
-            notification.DepartmentsChanged(new[] { department });
+            _internalNotificationHubService.DepartmentsChanged(new[] { department });
 
             return response;
         }
@@ -90,11 +88,9 @@ namespace welbeTra.Core.Units.Departments.Services.Implementations
 
             await _syncDataContextService.DepartmentCitiesEntitySyncService.InsertOrUpdate(DepartmentCityMapper.ToEntities(departmentData.CityIds, departmentData.Id).ToList()).ConfigureAwait(false);
 
-            var notification = _internalNotificationHubService;
-
             var department = await _departmentCacheService.GetDepartmentView(departmentData.Id);
 
-            notification.DepartmentsChanged(new[] { department });
+            _internalNotificationHubService.DepartmentsChanged(new[] { department });
 
             return response;
         }

@@ -69,13 +69,11 @@ namespace welbeTra.Core.Units.Departments.Services.Implementations
                 _syncDataContextService.DepartmentCitiesEntitySyncService.InsertOrUpdate(
                     departments.SelectMany(x => x.CityIds.ToEntities(x.Id)).ToList()).ConfigureAwait(false);
 
-            var notificationService = _notificationHubService;
-
             // Views are read back from the local store after saving, so listeners see the stored
             // state of this page.
             var departmentViews =
                 await _departmentCacheService.GetDepartmentViewsByIds(departments.Select(x => x.Id).ToList());
-            notificationService.DepartmentsChanged(departmentViews);
+            _notificationHubService.DepartmentsChanged(departmentViews);
 
             // A page shorter than the page size is taken as the last one; an empty page also ends
             // here.
