@@ -85,14 +85,14 @@ namespace welbeTra.Core.ViewModels.Lists
             // contains any one part. A null search text matches everything, while an empty string
             // splits into one empty part that every name contains.
             string[] searchParts = this.SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
-            var act = discounts.Where(x => x.IsActive == SelectedIsActive &&
+            var discountsForCurrentFilter = discounts.Where(x => x.IsActive == SelectedIsActive &&
                                           (searchParts == null || searchParts.Any(s => x.Name.Contains(s))) &&
                                           (SelectedDiscountType == null || SelectedDiscountType.Type == x.Type)).ToList();
             
             // Ids of changed discounts that fail any current filter (active state, any search word
             // in the name, selected type) are removed; this is the exact complement of the match
             // condition above, so each changed discount lands in only one of the two lists.
-            var dea = discounts.Where(x => x.IsActive != SelectedIsActive ||
+            var discountsToRemoveIds = discounts.Where(x => x.IsActive != SelectedIsActive ||
                                            !(searchParts == null || searchParts.Any(s => x.Name.Contains(s))) ||
                                            (SelectedDiscountType != null && !(SelectedDiscountType.Type == x.Type))).Select(x => x.Id).ToList();
 
@@ -100,8 +100,8 @@ namespace welbeTra.Core.ViewModels.Lists
             // the order only matters for how the collection applies the changes.
             if (ItemsSource == null)
                 return;
-            ItemsSource.Remove(dea);
-               ItemsSource.HandleRange(act);
+            ItemsSource.Remove(discountsToRemoveIds);
+               ItemsSource.HandleRange(discountsForCurrentFilter);
             
         }
 		public async override Task Initialize()

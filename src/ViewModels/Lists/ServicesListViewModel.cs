@@ -68,14 +68,14 @@ namespace welbeTra.Core.ViewModels.Lists
                     {
                         var serviceIdsDepartmentIds = await _serviceCacheService
                             .GetServiceDepartmentIds(filterList.Select(x => x.Id).ToList(), SelectedDepartment.Id);
-                        var usersForSelectedDepartment = serviceIdsDepartmentIds
+                        var servicesForSelectedDepartment = serviceIdsDepartmentIds
                             .Select(x => x.ServiceId);
 
-                        removeList.AddRange(filterList.Where(x => !usersForSelectedDepartment.Contains(x.Id))
+                        removeList.AddRange(filterList.Where(x => !servicesForSelectedDepartment.Contains(x.Id))
                             .Select(x => x.Id)
                             .ToList());
 
-                        filterList = filterList.Where(x => usersForSelectedDepartment.Contains(x.Id)).ToList();
+                        filterList = filterList.Where(x => servicesForSelectedDepartment.Contains(x.Id)).ToList();
                     }
 
                     // Removals are applied before HandleRange, so a service that has left the

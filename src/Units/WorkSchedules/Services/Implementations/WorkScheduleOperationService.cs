@@ -361,8 +361,8 @@ namespace welbeTra.Core.Units.WorkSchedules.Services.Implementations
                 // In that case the slot loop produces no cells.
                 var minDate = GetMinDate(selectedDate, workScheduleResult.Result);
                 var maxDate = GetMaxDate(selectedDate, workScheduleResult.Result);
-                var currentDayAddresses = workScheduleResult.Result.SelectMany(x => x.Value.Where(z => z.Day.Day == selectedDate.Day)).Select(x => x.AddressId);
-                var currenDayAdresses = await _dataContextService.UserAddressesRepository.GetAll(x => currentDayAddresses.Contains(x.Id));
+                var currentDayAddressIds = workScheduleResult.Result.SelectMany(x => x.Value.Where(z => z.Day.Day == selectedDate.Day)).Select(x => x.AddressId);
+                var currentDayAddresses = await _dataContextService.UserAddressesRepository.GetAll(x => currentDayAddressIds.Contains(x.Id));
                 foreach (var shcedules in workScheduleResult.Result)
                 {
                     var currentDayUser = users.FirstOrDefault(x => x.Id == shcedules.Key);
@@ -378,7 +378,7 @@ namespace welbeTra.Core.Units.WorkSchedules.Services.Implementations
                     {
                         continue;
                     }
-                    var currentDayAddress = currenDayAdresses.FirstOrDefault(x => x.Id == currentDaySchedule.AddressId);
+                    var currentDayAddress = currentDayAddresses.FirstOrDefault(x => x.Id == currentDaySchedule.AddressId);
                     if (currentDayAddress != null)
                     {
                         workScheduleUserIfo.AddressLat = currentDayAddress.Lat;
@@ -409,8 +409,8 @@ namespace welbeTra.Core.Units.WorkSchedules.Services.Implementations
                 var result = new Dictionary<UserScheduleViewWithAddress, List<UserMainShedulerPOCO>>();
                 var minDate = GetMinDate(selectedDate, userWorkSchedules);
                 var maxDate = GetMaxDate(selectedDate, userWorkSchedules);
-                var currentDayAddresses = WorkSchedules.SelectMany(x => x.Value.Where(z => z.Day.DayPrecisionEquals(selectedDate))).Select(x => x.AddressId);
-                var currenDayAdresses = await _dataContextService.UserAddressesRepository.GetAll(x => currentDayAddresses.Contains(x.Id));
+                var currentDayAddressIds = WorkSchedules.SelectMany(x => x.Value.Where(z => z.Day.DayPrecisionEquals(selectedDate))).Select(x => x.AddressId);
+                var currentDayAddresses = await _dataContextService.UserAddressesRepository.GetAll(x => currentDayAddressIds.Contains(x.Id));
                 foreach (var shcedules in WorkSchedules)
                 {
                     var currentDayUser = users.FirstOrDefault(x => x.Id == shcedules.Key);
@@ -424,7 +424,7 @@ namespace welbeTra.Core.Units.WorkSchedules.Services.Implementations
                     {
                         continue;
                     }
-                    var currentDayAddress = currenDayAdresses.FirstOrDefault(x => x.Id == currentDaySchedule.AddressId);
+                    var currentDayAddress = currentDayAddresses.FirstOrDefault(x => x.Id == currentDaySchedule.AddressId);
                     if(currentDayAddress != null)
                     {
                         workScheduleUserIfo.AddressLat = currentDayAddress.Lat;
