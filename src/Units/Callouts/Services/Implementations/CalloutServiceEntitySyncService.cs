@@ -21,6 +21,9 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
 		/// </summary>
 		private readonly SemaphoreSlim _blocker = new SemaphoreSlim(1);
 
+		// SQLite's default limit on bound parameters in one statement.
+		private const int MaxQueryParameters = 999;
+
 		public CalloutServiceEntitySyncService(IDataContextService dataContext)
 		{
 			this._dataContext = dataContext;
@@ -50,8 +53,12 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
 				var entities = new List<CalloutServiceEntity>(); 
 				if (calloutServiceEntities != null && calloutServiceEntities.Any())
 				{
-					var ids = calloutServiceEntities.Select(x => x.Id);
-					entities = await this._dataContext.CalloutServiceRepository.GetAll(x => ids.Contains(x.Id)).ConfigureAwait(false);
+					var ids = calloutServiceEntities.Select(x => x.Id).Distinct().ToList();
+					for (var i = 0; i < ids.Count; i += MaxQueryParameters)
+					{
+						var batch = ids.Skip(i).Take(MaxQueryParameters).ToList();
+						entities.AddRange(await this._dataContext.CalloutServiceRepository.GetAll(x => batch.Contains(x.Id)).ConfigureAwait(false));
+					}
 
 					if (entities.Any())
 					{
