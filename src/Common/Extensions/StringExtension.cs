@@ -107,6 +107,14 @@ namespace welbeTra.Core.Common.Extensions
         }
 
         /// <summary>
+        /// Splits search text on spaces with no empty words, so repeated spaces add nothing. Text
+        /// without words gives one empty word, whose "%%" pattern matches every row. A null value
+        /// throws.
+        /// </summary>
+        public static string[] SearchWords(this string value) =>
+            value.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+
+        /// <summary>
         /// Splits the string, then drops blank pieces and trims the others. For example, " a, ,b "
         /// split on ',' gives ["a", "b"]. Null or empty input gives an empty list.
         /// </summary>

@@ -66,7 +66,7 @@ namespace welbeTra.Core.ViewModels.Lists
             // A null SearchText means no text filter. Otherwise each space-separated word is
             // tried, and a clinic matches if any word appears in its name or phone. A clinic with
             // no phone only matches on name.
-            var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var searchParts = SearchText?.SearchWords();
 
             // Rows that pass every filter in force (active state, text, region, city) are added or
             // updated in place.

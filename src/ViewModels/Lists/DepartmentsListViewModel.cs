@@ -19,6 +19,7 @@ using welbeTra.Core.Units.Permissions.Abstractions;
 using welbeTra.Core.Units.Permissions.Enums;
 using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Core.ViewModels.Units;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.ViewModels.Lists
 {
@@ -84,7 +85,7 @@ namespace welbeTra.Core.ViewModels.Lists
 
 			// Any one space-separated word in the name counts as a match, so "North Sales" keeps
 			// departments containing either word. A doubled space yields no empty word.
-			var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+			var searchParts = SearchText?.SearchWords();
 			var updatedList = departmentViews.Where(x => x.IsActive == SelectedIsActive &&
 				(searchParts == null || searchParts.Any(s => x.Name.Contains(s))) &&
 				(SelectedDepartmentType == null || SelectedDepartmentType.Type == x.Type)).ToList();

@@ -19,6 +19,7 @@ using welbeTra.Core.Units.Permissions.Abstractions;
 using welbeTra.Core.Units.Permissions.Enums;
 using welbeTra.Core.Units.Discounts.Enums;
 using welbeTra.Core.Units.Discounts.Helpers;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.ViewModels.Lists
 {
@@ -84,7 +85,7 @@ namespace welbeTra.Core.ViewModels.Lists
             // The search text is split on single spaces, and a discount matches if its name
             // contains any one part. A null search text matches everything, while an empty string
             // splits into one empty part that every name contains.
-            string[] searchParts = this.SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            string[] searchParts = this.SearchText?.SearchWords();
             var discountsForCurrentFilter = discounts.Where(x => x.IsActive == SelectedIsActive &&
                                           (searchParts == null || searchParts.Any(s => x.Name.Contains(s))) &&
                                           (SelectedDiscountType == null || SelectedDiscountType.Type == x.Type)).ToList();

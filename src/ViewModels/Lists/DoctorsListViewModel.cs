@@ -23,6 +23,7 @@ using welbeTra.Core.Units.Cities.Services.Abstractions;
 using welbeTra.Core.Units.Doctors.DbViews;
 using welbeTra.Core.Units.Doctors.Services.Abstractions;
 using welbeTra.Core.Units.Regions.Services.Abstractions;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.ViewModels.Lists
 {
@@ -81,7 +82,7 @@ namespace welbeTra.Core.ViewModels.Lists
             // An empty or null notification changes nothing, so it returns before any filter state
             // is read.
             if (doctors == null || !doctors.Any()) return;
-            var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var searchParts = SearchText?.SearchWords();
             
             // Changed doctors that match the current filters (active state, any search word in a
             // name or phone field, region, city) are merged into the list.

@@ -9,6 +9,7 @@ using welbeTra.Core.Units.Materials.Services.Abstractions;
 using welbeTra.Core.Units.Materials.DbViews;
 using welbeTra.Core.Units.Permissions.Abstractions;
 using System.Collections.Generic;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.ViewModels.Lists
 {
@@ -42,7 +43,7 @@ namespace welbeTra.Core.ViewModels.Lists
 				return;
 
 			// Repeated spaces give no empty parts. With no search text the search condition passes for every item.
-			var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+			var searchParts = SearchText?.SearchWords();
 			var newMaterials = materials.Where(x =>
 				 x.IsActive == SelectedIsActive && (searchParts?.Any(s => x.Name.Contains(s)) != false) &&
 				(SelectedMaterialCategory == null || SelectedMaterialCategory.Id == x.MaterialCategoryId)).ToList();

@@ -11,6 +11,7 @@ using welbeTra.Core.Units.Patients.Models;
 using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Core.ViewModels.Units;
 using MvvmCross.Core.ViewModels;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.ViewModels.Lists
 {
@@ -74,7 +75,7 @@ namespace welbeTra.Core.ViewModels.Lists
 
 			// Doubled spaces yield no empty parts. An empty SearchText gives one empty part, which
 			// matches every patient through Contains, so every pushed patient is kept.
-			var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+			var searchParts = SearchText?.SearchWords();
 			var toAdd = patients
 				.Where(x =>
 					searchParts == null ||

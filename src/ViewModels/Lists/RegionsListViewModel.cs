@@ -92,7 +92,7 @@ namespace welbeTra.Core.ViewModels.Lists
         {
             if (regions == null || !regions.Any()) return;
 
-            var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var searchParts = SearchText?.SearchWords();
 
             // Keeps incoming regions that match the selected state and, when search text is set,
             // contain at least one space-separated word of it in NameUa. A null SearchText applies

@@ -24,6 +24,7 @@ namespace welbeTra.Core.ViewModels.Lists
     using welbeTra.Core.Units.Permissions.Enums;
     using welbeTra.Core.Units.Services.Collections;
     using welbeTra.Core.ViewModels.Units;
+    using welbeTra.Core.Common.Extensions;
 
     public class ServicesListViewModel : BaseViewModel
     {       
@@ -47,7 +48,7 @@ namespace welbeTra.Core.ViewModels.Lists
                     // The search text is split on single spaces, and a name matches if it contains
                     // any one part, compared by case. For example "blood test" gives ["blood",
                     // "test"], so "Blood panel" matches neither part and is removed.
-                    var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+                    var searchParts = SearchText?.SearchWords();
                     var filterList = services
                         .Where(x => x.IsActive == SelectedIsActive
                             && (searchParts == null || searchParts.Any(s => x.Name.Contains(s)))

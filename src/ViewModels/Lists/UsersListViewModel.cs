@@ -19,6 +19,7 @@ using welbeTra.Core.Units.Users.Models;
 using welbeTra.Core.Units.Users.Services.Abstractions;
 using welbeTra.Core.ViewModels.Abstract;
 using welbeTra.Core.ViewModels.Units;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.ViewModels.Lists
 {
@@ -92,7 +93,7 @@ namespace welbeTra.Core.ViewModels.Lists
             {
                 if (users != null && users.Any())
                 {
-                    var searchParts = SearchText?.Split(' ').Where(s => s.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+                    var searchParts = SearchText?.SearchWords();
 
                     // Keeps only changed users that pass every filter except department. With no
                     // search text, searchParts is null and the text test passes. A term matches by

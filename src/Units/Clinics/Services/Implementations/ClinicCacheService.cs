@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using welbeTra.Core.Common.Database.Abstractions;
 using welbeTra.Core.Units.Clinics.DbView;
 using welbeTra.Core.Units.Clinics.Entities;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.Units.Clinics.Services.Implementations
 {
@@ -157,7 +158,7 @@ namespace welbeTra.Core.Units.Clinics.Services.Implementations
             // with a non-null name or phone.
             query = query ?? string.Empty;
             // Repeated spaces give no empty words.
-            var queryParts = query.Split(new[] { ' ' }).Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var queryParts = query.SearchWords();
             var args = new List<object>();
             // Two arguments per word, in the same order as the two placeholders each word adds to
             // the clause.

@@ -9,6 +9,7 @@ using welbeTra.Core.Units.Departments.DbViews;
 using welbeTra.Core.Units.Departments.Entities;
 using welbeTra.Core.Units.Departments.Enums;
 using welbeTra.Core.Units.Departments.Services.Abstractions;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.Units.Departments.Services.Implementations
 {
@@ -245,11 +246,7 @@ namespace welbeTra.Core.Units.Departments.Services.Implementations
 				{
 					query = string.Empty;
 				}
-				var queryParts = query.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				if (queryParts.Length == 0)
-				{
-					queryParts = new[] { string.Empty };
-				}
+				var queryParts = query.SearchWords();
 				// One "UPPER(Name) LIKE ?" placeholder per space-separated word, joined with OR,
 				// so a name matching any word is returned. "lab kyiv" gives "(UPPER(Name) LIKE ?
 				// OR UPPER(Name) LIKE ?)".

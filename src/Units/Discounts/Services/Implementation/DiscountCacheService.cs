@@ -7,6 +7,7 @@ using welbeTra.Core.Units.Discounts.DbViews;
 using welbeTra.Core.Units.Discounts.Entities;
 using welbeTra.Core.Units.Discounts.Enums;
 using welbeTra.Core.Units.Discounts.Services.Abstractions;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.Units.Discounts.Services.Implementation
 {
@@ -172,7 +173,7 @@ namespace welbeTra.Core.Units.Discounts.Services.Implementation
             query = query ?? string.Empty;
             // Each space-separated word becomes its own LIKE, joined with OR, so "big sale" finds
             // names containing either word. Repeated spaces produce no empty parts.
-            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var queryParts = query.SearchWords();
             var whereCondition = string.Join(" OR ", queryParts.Select(queryPart => "UPPER(Name) LIKE ?"));
             // Words are upper-cased to match UPPER(Name), so the search ignores case. The
             // parameters are added in the same order as the "?" marks.

@@ -8,6 +8,7 @@ namespace welbeTra.Core.Units.Doctors.Services.Implementation
 	using System.Collections.Generic;
 	using System.Linq;
 	using welbeTra.Core.Common.Database.DbView;
+	using welbeTra.Core.Common.Extensions;
 
 	internal class DoctorCacheService : IDoctorCacheService
 	{
@@ -148,7 +149,7 @@ namespace welbeTra.Core.Units.Doctors.Services.Implementation
 				query = string.Empty;
 			// Repeated spaces give no empty parts. A null or empty query becomes one empty part
 			// with the pattern "%%", which matches every row.
-			var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+			var queryParts = query.SearchWords();
 			var parameters = new List<object>();
 			// Each word adds four placeholders joined by OR, so a doctor matches if any word
 			// appears in any name field or the phone. For example, "Ivan 067" gives eight

@@ -136,7 +136,7 @@ namespace welbeTra.Core.Units.Materials.Services.Implementation
             query = query?? string.Empty;
             // Each space-separated word is OR'ed, so a name matching any single word is returned.
             // Consecutive spaces produce no empty parts.
-            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var queryParts = query.SearchWords();
             var sqlQuery = string.Join(" OR ", queryParts.Select(queryPart => "UPPER(Name) LIKE ?"));
             // Both sides are upper-cased for a case-insensitive match. Any % or _ typed by the
             // user still acts as a LIKE wildcard.

@@ -10,6 +10,7 @@ using welbeTra.Core.Units.Orders.Entities;
 using System.Linq;
 using welbeTra.Core.Units.Orders.Services.Abstractions;
 using welbeTra.Core.Units.Profile.Abstractions;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.Units.Orders.Services.Implementation
 {
@@ -328,7 +329,7 @@ LEFT JOIN CalloutOrders calloutOrder ON (calloutOrder.OrderId = ordere.Id)
             }
 
             var args = new List<object>();
-            query = string.Join(" OR ", query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty)
+            query = string.Join(" OR ", query.SearchWords()
                 .Select(queryPart =>
                 {
                     var pattern = $"%{queryPart}%";
@@ -374,7 +375,7 @@ LEFT JOIN CalloutOrders calloutOrder ON (calloutOrder.OrderId = ordere.Id)
 			}
 
 			var args = new List<object>();
-			var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+			var queryParts = query.SearchWords();
 			var newQuery = string.Join(" OR ", queryParts
 			    .Select(queryPart =>
 			    {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using welbeTra.Core.Common.Database.DbView;
 using welbeTra.Core.Units.Patients.DBViews;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.Units.Patients.Services.Implementations
 {
@@ -100,7 +101,7 @@ namespace welbeTra.Core.Units.Patients.Services.Implementations
             {
                 _query = query.Replace("’", "'");
             }
-            string[] elements = _query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            string[] elements = _query.SearchWords();
             // Each word adds four placeholders joined by OR, so a row matches if any word appears
             // in any of the four columns. For "ann 555" that is eight placeholders.
             var queryCombo = string.Join(" OR ", elements.Select(queryPart => "Name LIKE ? OR LastName LIKE ? OR PaternalName LIKE ? OR Phone LIKE ?"));

@@ -6,6 +6,7 @@ using welbeTra.Core.Common.Database.Abstractions;
 using welbeTra.Core.Units.Regions.Entities;
 using welbeTra.Core.Units.Regions.DbViews;
 using welbeTra.Core.Units.Regions.Services.Abstractions;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.Units.Regions.Services.Implementations
 {
@@ -89,7 +90,7 @@ namespace welbeTra.Core.Units.Regions.Services.Implementations
             if (query == null) query = string.Empty;
             // Each space splits off a word, and a name matches if any word occurs in it.
             // Consecutive spaces yield no empty parts.
-            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var queryParts = query.SearchWords();
             var sqlSearchString = string.Join(" OR ",
                 queryParts.Select(queryPart => "UPPER(NameUa) LIKE ?"));
             var boolNumber = Convert.ToInt32(isActive);

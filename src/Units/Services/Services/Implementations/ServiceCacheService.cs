@@ -6,6 +6,7 @@ using welbeTra.Core.Common.Database.Abstractions;
 using welbeTra.Core.Units.Services.DbViews;
 using welbeTra.Core.Units.Services.Entities;
 using welbeTra.Core.Units.Services.Services.Abstractions;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.Units.Services.Services.Implementations
 {
@@ -133,7 +134,7 @@ namespace welbeTra.Core.Units.Services.Services.Implementations
         public Task<List<ServiceView>> SearchServicesForDiscount(string query, int count, int offset)
         {
             query = query ?? String.Empty;
-            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var queryParts = query.SearchWords();
             var whereQuery = String.Join(" OR ", queryParts.Select(queryPart => "UPPER(Name) LIKE ? OR UPPER(Code) LIKE ?"));
             // Each word adds two parameters, upper-cased and wrapped in "%" for a substring match.
             // Count and offset are appended after them to match the trailing LIMIT and OFFSET.
@@ -208,7 +209,7 @@ namespace welbeTra.Core.Units.Services.Services.Implementations
             string departmentId = null, bool? isActive = null)
         {
             query = query ?? String.Empty;
-            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var queryParts = query.SearchWords();
             // Each space-separated word must match either the name or the code. For example,
             // "blood test" gives four placeholders bound to "%BLOOD%", "%BLOOD%", "%TEST%" and
             // "%TEST%". Repeated spaces give no empty words; an empty query gives one, and "%%"

@@ -8,6 +8,7 @@ using welbeTra.Core.Units.Users.DbViews;
 using welbeTra.Core.Units.Users.Enums;
 using System;
 using System.Linq;
+using welbeTra.Core.Common.Extensions;
 
 namespace welbeTra.Core.Units.Users.Services.Implementation
 {
@@ -139,7 +140,7 @@ namespace welbeTra.Core.Units.Users.Services.Implementation
             // Repeated spaces give no empty parts: "ann  lee" gives "ann" and "lee", and so 8
             // pattern arguments. An empty query gives one empty part, "%%", which matches any
             // non-null column value.
-            var queryParts = query.Split(' ').Where(x => x.Length > 0).DefaultIfEmpty(string.Empty).ToArray();
+            var queryParts = query.SearchWords();
             var args = new List<object>();
             foreach (var queryPart in queryParts)
             {
