@@ -7,6 +7,7 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
 	using System.Threading.Tasks;
 
 	using Common.Database.Abstractions;
+	using Common.Database.Extensions;
 
 	using Entities;
 
@@ -20,9 +21,6 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
 		/// insert of InsertOrUpdate.
 		/// </summary>
 		private readonly SemaphoreSlim _blocker = new SemaphoreSlim(1);
-
-		// SQLite's default limit on bound parameters in one statement.
-		private const int MaxQueryParameters = 999;
 
 		public CalloutServiceEntitySyncService(IDataContextService dataContext)
 		{
@@ -53,12 +51,10 @@ namespace welbeTra.Core.Units.Callouts.Services.Implementations
 				var entities = new List<CalloutServiceEntity>(); 
 				if (calloutServiceEntities != null && calloutServiceEntities.Any())
 				{
-					var ids = calloutServiceEntities.Select(x => x.Id).Distinct().ToList();
-					for (var i = 0; i < ids.Count; i += MaxQueryParameters)
-					{
-						var batch = ids.Skip(i).Take(MaxQueryParameters).ToList();
-						entities.AddRange(await this._dataContext.CalloutServiceRepository.GetAll(x => batch.Contains(x.Id)).ConfigureAwait(false));
-					}
+					// Ids are looked up in chunks of at most 999, as the other sync services do.
+					var ids = calloutServiceEntities.Select(x => x.Id).Distinct();
+					var results = await Task.WhenAll(ids.Batch(999).Select(x => this._dataContext.CalloutServiceRepository.GetAll(y => x.Contains(y.Id)))).ConfigureAwait(false);
+					entities = results.SelectMany(x => x).ToList();
 
 					if (entities.Any())
 					{
