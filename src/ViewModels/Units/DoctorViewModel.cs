@@ -628,7 +628,7 @@ namespace welbeTra.Core.ViewModels.Units
                   CurrentGender != _doctor.Gender.GetCurrentGenderString() ||
                   _doctor.CityId != (SelectedCity?.Id) ||
                   _doctor.IsActive != IsActiveData.IsActive ||
-                  (SelectedDate == null ? _doctor.Birthday != null : !SelectedDate.DayPrecisionEquals (_doctor.Birthday));
+                  !SelectedDate.DayPrecisionEquals (_doctor.Birthday);
         }
 
         private async Task<bool> SaveChanges ()

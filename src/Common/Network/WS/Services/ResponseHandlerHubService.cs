@@ -60,8 +60,7 @@ namespace welbeTra.Core.Common.Network.WS.Services
                 _stopSource = new CancellationTokenSource();
                 // Start after Stop launches the next loop only once the previous one has ended, so
                 // a single consumer takes messages at a time.
-                var previousLoop = _loopTask;
-                _loopTask = previousLoop.ContinueWith(_ => Run(), TaskScheduler.Default).Unwrap();
+                _loopTask = _loopTask.ContinueWith(_ => Run(), TaskScheduler.Default).Unwrap();
             }
         }
 
