@@ -295,15 +295,10 @@ namespace welbeTra.Stubs.Server
             On("update_order_barcode", c =>
             {
                 var order = Existing("orders", c.D["order_id"]);
-                if (c.D["doctor_id"] != null && c.D["doctor_id"].Type != JTokenType.Null)
-                    order["doctor_id"] = c.D["doctor_id"];
-                else
-                {
-                    CheckBarcode(order, (long?)c.D["barcode"] ?? 0);
-                    order["barcode"] = c.D["barcode"];
-                    if (Store.Enum(order["status"], OrderStatuses) == BarcodeFix)
-                        order["status"] = Proceeded;
-                }
+                CheckBarcode(order, (long?)c.D["barcode"] ?? 0);
+                order["barcode"] = c.D["barcode"];
+                if (Store.Enum(order["status"], OrderStatuses) == BarcodeFix)
+                    order["status"] = Proceeded;
                 return new JObject { ["last_updated"] = Save("orders", order)["updated"] };
             });
             On("update_order_doctor", c =>

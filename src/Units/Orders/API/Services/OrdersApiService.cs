@@ -79,15 +79,11 @@ namespace welbeTra.Core.Units.Orders.API.Services
                 OrderApiCommand.UpdateOrderBarcode.Name,
                 string.Empty);
         
-        /// <summary>
-        /// The doctor update is sent under the UpdateOrderBarcode command name, with
-        /// UpdateOrderDoctorData as the payload.
-        /// </summary>
         public Task<TryApiResult<AddOrderResponse>> UpdateOrderDoctor(string orderId, string doctorId) => 
             _privateRestApiService.TryPostAsync<UpdateOrderDoctorData, AddOrderResponse>(
                 new UpdateOrderDoctorData(orderId, doctorId),
                 ((int)HttpStatusCode.Unauthorized).ToString(),
-                OrderApiCommand.UpdateOrderBarcode.Name,
+                OrderApiCommand.UpdateOrderDoctor.Name,
                 string.Empty);
 
         public Task<TryApiResult<GetPreanalyticsResponse>> GetPreanalytics(string departmentId, List<string> serviceCodes) => 
