@@ -375,6 +375,11 @@ namespace welbeTra.Core.Tests
         public async Task C14_C15_a_service_gets_prices_and_materials_per_department_then_loses_one_department()
         {
             await using var run = await AppRun.LoggedInAsync("ADMIN-1111", "admin");
+            var cabinet = (BaseCabinetViewModel)run.Current;
+            // A price changed on the server without a push is still fetched by the next sync after this device saves a service.
+            var tsh = run.Server.Store.Get("department_service_info", "dsi-3");
+            tsh["price"] = 310.0;
+            run.Server.Store.Put("department_service_info", tsh);
             var list = await Open<ServicesListViewModel>(run, "Services");
             Assert.True(await AppRun.Until(() => list.ItemsSource != null));
             await run.Type("set SearchText TSH", "run SearchCommand");
@@ -405,6 +410,13 @@ namespace welbeTra.Core.Tests
             Assert.Equal(410.5, (await Mvx.Resolve<IServiceCacheService>().GetService(id)).DefaultPrice);
             var infos = Mvx.Resolve<IDepartmentServiceInfoCacheService>();
             Assert.Equal(2, (await infos.GetDepartmentServiceInfo(id)).Count);
+            var synced = false;
+            cabinet.PropertyChanged += (_, e) => synced |= e.PropertyName == nameof(cabinet.SyncStatus) && cabinet.SyncStatus == SyncStatus.Synced;
+            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.Disconnected;
+            Assert.True(await AppRun.Until(() => cabinet.SocketStatus == SocketStatus.Disconnected));
+            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.InternetConnected;
+            Assert.True(await AppRun.Until(() => synced));
+            Assert.Equal(310, (await infos.GetDepartmentServiceInfo("svc-tsh")).Single().DepartmentServiceView.Price);
             Assert.True(await AppRun.Until(() => list.ItemsSource.Any(x => x.Id == id)));
 
             await list.SelectionChangedCommand.ExecuteAsync(list.ItemsSource.Single(x => x.Id == id));

@@ -30,7 +30,7 @@ namespace welbeTra.Core.Units.Services.Services.Implementations
                 return;
             }
 
-            await _syncDataContextService.DepartmentServiceInfoEntitySyncService.InsertOrUpdate(DepartmentServiceInfoMapper.ToEntities(departmentServiceInfos)).ConfigureAwait(false);
+            await _syncDataContextService.DepartmentServiceInfoEntitySyncService.InsertOrUpdateWithoutTime(DepartmentServiceInfoMapper.ToEntities(departmentServiceInfos)).ConfigureAwait(false);
             // Existing links for these ids are dropped before reinserting, so a material removed
             // from an entry does not linger and a retained one is not stored twice.
             await _syncDataContextService.MaterialDepartmentServiceEntitySyncService.DeleteMaterialDepartmentServices(departmentServiceInfos.Select(x => x.Id).ToList()).ConfigureAwait(false);
