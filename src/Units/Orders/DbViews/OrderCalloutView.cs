@@ -27,8 +27,8 @@ namespace welbeTra.Core.Units.Orders.DbViews
         }
 
         /// <summary>
-        /// Copies every OrderView field except CreatorFullName. CalloutId is not set here either. A
-        /// null orderView throws NullReferenceException.
+        /// Copies every OrderView field; CalloutId is not set here. A null orderView throws
+        /// NullReferenceException.
         /// </summary>
         public OrderCalloutView(OrderView orderView)
         {
@@ -51,6 +51,7 @@ namespace welbeTra.Core.Units.Orders.DbViews
             DoctorName = orderView.DoctorName;
             DoctorPaternalName = orderView.DoctorPaternalName;
             CreatorId = orderView.CreatorId;
+            CreatorFullName = orderView.CreatorFullName;
         }
 
         #endregion

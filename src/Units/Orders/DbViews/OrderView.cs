@@ -207,7 +207,6 @@ namespace welbeTra.Core.Units.Orders.DbViews
         /// </summary>
         /// <value>The full name.</value>
         public string CreatorFullName {
-            // Not copied by the OrderCalloutView copy constructor.
             get;
             set;
         }
