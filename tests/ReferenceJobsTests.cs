@@ -154,12 +154,7 @@ namespace welbeTra.Core.Tests
             Assert.True(await AppRun.Until(() => ((DoctorViewModel)run.Current).Cities != null));
             await run.Type("pick SelectedCity Cities 0", "run SaveCommand");
             Assert.Same(list, run.Current);
-            var synced = false;
-            cabinet.PropertyChanged += (_, e) => synced |= e.PropertyName == nameof(cabinet.SyncStatus) && cabinet.SyncStatus == SyncStatus.Synced;
-            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.Disconnected;
-            Assert.True(await AppRun.Until(() => cabinet.SocketStatus == SocketStatus.Disconnected));
-            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.InternetConnected;
-            Assert.True(await AppRun.Until(() => synced));
+            await Resync(run, cabinet);
             Assert.Equal("clinic-1", (await clinics.GetClinicsForDoctor("doc-1")).Single().Id);
             Assert.Single(await clinics.GetClinicsForDoctor(id));
             Assert.Empty(run.Alerts);
@@ -410,12 +405,7 @@ namespace welbeTra.Core.Tests
             Assert.Equal(410.5, (await Mvx.Resolve<IServiceCacheService>().GetService(id)).DefaultPrice);
             var infos = Mvx.Resolve<IDepartmentServiceInfoCacheService>();
             Assert.Equal(2, (await infos.GetDepartmentServiceInfo(id)).Count);
-            var synced = false;
-            cabinet.PropertyChanged += (_, e) => synced |= e.PropertyName == nameof(cabinet.SyncStatus) && cabinet.SyncStatus == SyncStatus.Synced;
-            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.Disconnected;
-            Assert.True(await AppRun.Until(() => cabinet.SocketStatus == SocketStatus.Disconnected));
-            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.InternetConnected;
-            Assert.True(await AppRun.Until(() => synced));
+            await Resync(run, cabinet);
             Assert.Equal(310, (await infos.GetDepartmentServiceInfo("svc-tsh")).Single().DepartmentServiceView.Price);
             Assert.True(await AppRun.Until(() => list.ItemsSource.Any(x => x.Id == id)));
 
@@ -536,6 +526,19 @@ namespace welbeTra.Core.Tests
             await Shown<ChoosePointViewModel>(run);
             await run.Type("set LocationLat 50.44", "set LocationLng 30.51", "set Zoom 1", $"set Address {address}", "run SaveCommand");
             await choosing;
+        }
+
+        /// <summary>
+        /// Drops the network until the socket closes, brings it back and waits for the sync the new socket starts.
+        /// </summary>
+        private static async Task Resync(AppRun run, BaseCabinetViewModel cabinet)
+        {
+            var synced = false;
+            cabinet.PropertyChanged += (_, e) => synced |= e.PropertyName == nameof(cabinet.SyncStatus) && cabinet.SyncStatus == SyncStatus.Synced;
+            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.Disconnected;
+            Assert.True(await AppRun.Until(() => cabinet.SocketStatus == SocketStatus.Disconnected));
+            run.Launcher.Network.InternetConnectionStatus = InternetConnectionStatus.InternetConnected;
+            Assert.True(await AppRun.Until(() => synced));
         }
 
         /// <summary>
